@@ -1,0 +1,34 @@
+using Dugen.Items;
+
+namespace Dugen
+{
+	public enum PlayerCharacter
+	{
+		CHARACTER_STRONG,
+		CHARACTER_WISE,
+		CHARACTER_SLY,
+		CHARACTER_GENEROUS,
+		CHARACTER_NONE
+	}
+
+	public enum PlayerClass
+	{
+		WARRIOR,
+		BARBARIAN,
+		PALADIN,
+		DARK_KNIGHT,
+		ROGUE,
+		ASSASSIN,
+		RANGER,
+		NINJA,
+		CLERIC,
+		INQUISITOR,
+		NECROMANCER,
+		SHAMAN,
+		MAGE,
+		ICE_MAGE,
+		FIRE_MAGE,
+		ALCHEMIST,
+		ALL
+	}
+}

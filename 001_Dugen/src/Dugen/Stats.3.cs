@@ -1,0 +1,104 @@
+namespace Dugen
+{
+	public enum Resistance
+	{
+		POISON,
+		FREEZE,
+		FIRE,
+		LIGHTNING,
+		CURSE,
+		PHYSICAL,
+		ALL
+	}
+
+	public enum Trait
+	{
+		DEFENSE,
+		POWER,
+		SPEED,
+		WILL,
+		CRITICAL,
+		STUN,
+		EVASION,
+		REGENERATION_HP,
+		REGENERATION_MP,
+		MAX_HP,
+		MAX_MP,
+		HP,
+		MP,
+		RAGE,
+		RAGE_GROWTH,
+		VIEW_RANGE,
+		RESISTANCE_POISON,
+		RESISTANCE_FREEZE,
+		RESISTANCE_FIRE,
+		RESISTANCE_LIGHTNING,
+		RESISTANCE_CHARM,
+		RESISTANCE_PHYSICAL,
+		POTION_BONUS_HP,
+		BALL_BONUS_MP,
+		RESISTANCE_STUN,
+		POTION_BONUS_MP,
+		BALL_BONUS_HP,
+		RESERVED4,
+		ALL
+	}
+
+	public enum StateFlag
+	{
+		POISONED,
+		FROZEN,
+		FIRED,
+		STUNNED,
+		BERSERK,
+		INVISIBLE,
+		MIND_CONTROL,
+		WEAKNESS,
+		SHACKLED,
+		BIGHEAD,
+		HORROR,
+		MADNESS,
+		SLEEPY,
+		ACTIVE,
+		ALL,
+		STRONG
+	}
+
+	public enum StateFlagMask
+	{
+		POISONED		= 0x1,
+		FROZEN			= 0x2,
+		FIRED			= 0x4,
+		STUNNED			= 0x8,
+		BERSERK			= 0x10,
+		INVISIBLE		= 0x20,
+		MIND_CONTROL	= 0x40,
+		WEAKNESS		= 0x80,
+		SHACKLED		= 0x100,
+		BIGHEAD			= 0x200,
+		HORROR			= 0x400,
+		MADNESS			= 0x800,
+		SLEEPY			= 0x1000,
+		ACTIVE			= 0x2000,
+	}
+
+	public enum StatsChangeSource
+	{
+		SOURCE_SKILL,
+		SOURCE_ITEM,
+		SOURCE_STATUS,
+		SOURCE_POTION,
+		SOURCE_EQUIPMENT_SET,
+		SOURCE_TRAP,
+		SOURCE_PASSIVE_SKILL,
+		SOURCE_BOSS
+	}
+
+	public enum StatsChangeType
+	{
+		CHANGE_RELATIVE,
+		CHANGE_ABSOLUTE,
+		CHANGE_SET
+	}
+
+}

@@ -1,0 +1,22 @@
+using Qualezo.Items;
+
+namespace Qualezo
+{
+	public class AngerSkillImpl: SkillImpl
+	{
+		/* Adds passive stat change to RAGE_GROWTH with infinite duration */
+		#region implemented abstract members of SkillImpl
+
+		public override bool Process (PassiveSkillData data, int[] istats)
+				{
+						
+					/* Apply trait change with infinite duration */
+					data.userStats.AddTraitChange(Trait.RAGE_GROWTH, 
+						StatsChangeType.CHANGE_ABSOLUTE, (int) data.skill.param[0], 123456,
+						StatsChangeSource.SOURCE_PASSIVE_SKILL, data.skill);
+				
+					return true;
+				}
+		#endregion
+	}
+}

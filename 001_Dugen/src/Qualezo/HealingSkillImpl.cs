@@ -1,0 +1,31 @@
+using System.Collections;
+using System.Collections.Generic;
+
+using Qualezo.Items;
+
+namespace Qualezo
+{
+	public class HealingSkillImpl : SkillImpl
+	{
+		#region implemented abstract members of SkillImpl
+		
+		public override bool Process (SkillData data, BattleLogics battleLogics, DungeonProcessor processor)
+		{
+			/* Healing is scaled with own will */
+			int healAmount = (int) data.skill.param[0] + data.userStats.GetTrait(Trait.WILL) 
+				* (int) data.skill.param[1] / 100;
+			
+			
+			data.data = data.userStats.Heal (healAmount);
+
+			/* Queue animation effect */
+			processor.QueueHealEvent (data.user, data.data);
+			processor.QueueSkillEvent(data);
+			return true;
+		}
+		
+		#endregion
+		
+		
+	}
+}

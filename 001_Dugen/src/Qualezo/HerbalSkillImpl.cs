@@ -1,0 +1,28 @@
+using Qualezo.Items;
+
+namespace Qualezo
+{
+	public class HerbalSkillImpl: SkillImpl
+	{
+		/* Adds "fake" passive stat change with infinite duration for POTION_BONUS_HP (and MP) */
+		#region implemented abstract members of SkillImpl
+
+		public override bool Process (PassiveSkillData data, int[] istats)
+		{
+			/* Apply HP change bonus */
+			data.userStats.AddTraitChange(Trait.POTION_BONUS_HP, 
+				StatsChangeType.CHANGE_ABSOLUTE, (int) data.skill.param[0], 123456,
+				StatsChangeSource.SOURCE_PASSIVE_SKILL, data.skill);
+			
+			if (data.skill.param[1] != 0) {
+			/* Apply MP change bonus */
+				data.userStats.AddTraitChange(Trait.POTION_BONUS_MP, 
+				  StatsChangeType.CHANGE_ABSOLUTE, (int) data.skill.param[1], 123456,
+				  StatsChangeSource.SOURCE_PASSIVE_SKILL, data.skill);
+				}
+			
+			return true;
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,26 @@
+using Qualezo.Items;
+
+namespace Qualezo
+{
+	public class HorrorSkillImpl : SkillImpl
+	{
+		#region implemented abstract members of SkillImpl
+		
+		public override bool Process (SkillData data, BattleLogics battleLogics, DungeonProcessor processor)
+		{
+			int duration = (int)data.skill.param [0] + data.userStats.GetTrait (Trait.WILL) * (int)data.skill.param [1] / 100;
+			
+			if (data.target == null) {
+				return false;
+			}
+			
+			Status selfStats = data.userStats.GetStatus();
+			data.targetStats.SetHorror(duration);
+			
+			processor.QueueSkillEvent (data);
+			
+			return true;
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,24 @@
+using Qualezo.Items;
+
+namespace Qualezo
+{
+	public class IntuitionSkillImpl : SkillImpl
+	{
+		#region implemented abstract members of SkillImpl
+		
+		public override bool Process (SkillData data, BattleLogics battleLogics, DungeonProcessor processor)
+		{
+			if (! data.originalData.IsFlagSet(SkillFlags.CRITICAL)) {
+				return false;
+			}
+			
+			SkillData originalData = data.originalData;
+			originalData.damage = originalData.damage + ((originalData.damage * (int) data.skill.param [0] / 100));
+			return true;
+		}
+		
+		#endregion
+		
+		
+	}
+}

@@ -1,0 +1,47 @@
+using System.Xml.Linq;
+
+using Qualezo.Items;
+
+namespace Qualezo
+{
+	public class MadnessAllSkillImpl: SkillImpl
+	{
+		#region implemented abstract members of SkillImpl
+		
+		public override bool Process (SkillData data, BattleLogics battleLogics, DungeonProcessor processor)
+		{
+			Dungeon dungeon = battleLogics.GetDungeon();
+
+			int duration = (int)data.skill.param [0] + data.userStats.GetTrait(Trait.WILL) 
+				* (int) data.skill.param [1] / 100;
+				
+			DungeonPos pos = data.user.GetPos ();
+			
+			Status selfStats = data.user.GetStatus();
+			
+			DungeonObjectEnumerator<Monster> monsters = dungeon.GetMonstersInRectangle (pos.X-5, pos.Y-5, pos.X+5, pos.Y+5);
+		
+			Monster m = monsters.Reset ();
+			int count = 0;
+			while ((m = monsters.Next ()) != null) {
+				if (data.user.CanAttack (m)) {
+					/* Immune bosses */
+					if (m.IsBossOrMiniboss()) {
+						processor.QueueEvent( new EffectEvent(m.GetPos(), "blue_shield", true, false));
+						continue;	
+					}
+					
+				    Stats mstats = m.GetStats ();
+					mstats.SetMadness(duration);
+					/* Duplicate skill event */
+					SkillData nextData = new SkillData(data);
+					nextData.UpdateTarget(m);
+					processor.QueueSkillEvent (nextData);
+					count++;
+				}
+			}
+			return count > 0;
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,35 @@
+using System.Collections;
+using System.Collections.Generic;
+
+using Qualezo.Items;
+
+namespace Qualezo
+{
+	public class RecoverySkillImpl : SkillImpl
+	{
+		#region implemented abstract members of SkillImpl
+		
+		public override bool Process (SkillData data, BattleLogics battleLogics, DungeonProcessor processor)
+		{
+			/* Test if skill is used by target, if not it will fail (target don't have it) */
+			if (data.user != null)
+			{
+				/* Healing event for HUD */
+				data.userStats.ClearBad ();
+				
+				data.data = data.userStats.Heal ((int)data.skill.param[0]);
+				data.userStats.AddMana ((int)data.skill.param[1]);
+	
+				/* Queue animation effect */
+				processor.QueueHealEvent (data.user, data.data);
+				processor.QueueSkillEvent(data);
+				return true;
+			}
+			return false;
+		}
+		
+		#endregion
+		
+		
+	}
+}

@@ -1,0 +1,33 @@
+using Qualezo.Items;
+
+namespace Qualezo
+{
+	public class WeaknessSkillImpl: SkillImpl
+	{
+		#region implemented abstract members of SkillImpl
+		
+		public override bool Process (SkillData data, BattleLogics battleLogics, DungeonProcessor processor)
+		{
+			int duration = (int)data.skill.param [0] + data.userStats.GetTrait (Trait.WILL) * (int)data.skill.param [1] / 100;
+			
+			if (data.target == null) {
+				return false;
+			}
+			
+			data.effect = AttackEffectType.CHARM;
+			data.SetFlag (SkillFlags.MAGIC);
+			data.SetFlag (SkillFlags.FAR);
+			
+			/* No damage is made */
+			data.damage = 0;
+
+			Status selfStats = data.userStats.GetStatus();
+			data.targetStats.SetWeakness(duration);
+			
+			processor.QueueSkillEvent (data);
+			
+			return true;
+		}
+		#endregion
+	}
+}
