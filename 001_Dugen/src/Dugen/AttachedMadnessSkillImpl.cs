@@ -10,7 +10,7 @@ namespace Dugen {
           return false;
         } // if
         if ( data.target.IsBossOrMiniboss() ) {
-          processor.QueueEvent( new EffectEvent( data.target.GetPos(), "blue_shield", true ) );
+          processor.QueueEvent( new EffectEvent( data.target.GetPos(), "blue_shield", true, false ) );
           return false;
         } // if
         data.effect = AttackEffectType.CHARM;

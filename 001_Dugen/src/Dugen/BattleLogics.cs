@@ -7,10 +7,6 @@
  * SetDungeonProcessor before any evasion check, because a successful dodge queues an event on the
  * processor.
  */
-using Android.Content;
-using Android.Util;
-using Android.Graphics;
-using Android.Content.Res;
 
 namespace Dugen
 {

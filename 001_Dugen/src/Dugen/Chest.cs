@@ -3,7 +3,7 @@
  */
 using Dugen.Items;
 
-using DugenDgbn;
+using Dugen;
 
 namespace Dugen
 {

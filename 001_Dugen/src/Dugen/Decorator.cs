@@ -192,7 +192,7 @@ namespace Dugen
 
                 // A tile that already holds an object is skipped before the chance roll, so it
                 // consumes no random number.
-                if (map[posx, posy].objectType != DUNGEON_OBJECT_TYPE.DUNGEON_OBJECT_TYPE_NOTHING) {
+                if (map[posx, posy].objectType != DungeonObjectType.OBJECT_NONE) {
                     continue;
                 }
 

@@ -214,17 +214,17 @@ namespace Dugen
         {
             // True only when the bit is set; flags start at zero in every constructor, so a new
             // decoration is neither movable nor attackable until flags are set.
-            return (inner.flags & ((int)DecorationFlag.DECORATION_MOVABLE)) == ((int)DecorationFlag.DECORATION_MOVABLE);
+            return (inner.flags & ((int)DecorationFlag.DECOR_FLAG_CAN_MOVE)) == ((int)DecorationFlag.DECOR_FLAG_CAN_MOVE);
         }
 
         public bool CanHit()
         {
-            return (inner.flags & ((int)DecorationFlag.DECORATION_ATTACKABLE)) == ((int)DecorationFlag.DECORATION_ATTACKABLE);
+            return (inner.flags & ((int)DecorationFlag.DECOR_FLAG_CAN_DESTROY)) == ((int)DecorationFlag.DECOR_FLAG_CAN_DESTROY);
         }
 
         public bool IsDestroyed()
         {
-            return (inner.flags & ((int)DecorationFlag.DECORATION_DESTROYED)) == ((int)DecorationFlag.DECORATION_DESTROYED);
+            return (inner.flags & ((int)DecorationFlag.DECOR_FLAG_DESTROYED)) == ((int)DecorationFlag.DECOR_FLAG_DESTROYED);
         }
 
         /// <summary>
@@ -239,8 +239,8 @@ namespace Dugen
             if (inner.hp <= 0)
             {
                 inner.hp = 0;
-                inner.flags |= ((int)DecorationFlag.DECORATION_DESTROYED);
-                inner.flags |= ((int)DecorationFlag.DECORATION_PASSABLE);
+                inner.flags |= ((int)DecorationFlag.DECOR_FLAG_DESTROYED);
+                inner.flags |= ((int)DecorationFlag.DECOR_FLAG_CAN_PASS);
             }
         }
 

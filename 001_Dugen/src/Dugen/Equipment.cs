@@ -8,7 +8,7 @@
  */
 using Dugen.Items;
 
-using DugenDgbn;
+using Dugen;
 
 namespace Dugen
 {

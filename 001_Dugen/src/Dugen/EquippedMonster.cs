@@ -1,8 +1,4 @@
-using Android.Widget;
-using Dugen.PlayerClasses;
-using Dugen.Status;
 using Dugen.Items;
-using Dugen.Skills;
 
 namespace Dugen
 {
@@ -60,7 +56,7 @@ public class EquippedMonster : Monster
 	public override void RecalcStates(bool init)
 	{
 		Stats stats = GetStats();
-		Status.Status status = stats.GetStatus();
+		Status status = stats.GetStatus();
 		base.RecalcStates(init);
 		stats = GetStats();
 		stats.CalculateStats(status, equipment, this);
@@ -90,7 +86,7 @@ public class EquippedMonster : Monster
 	public override void RecalcStatesAfterLoading()
 	{
 		Stats stats = GetStats();
-		Status.Status status = stats.GetStatus();
+		Status status = stats.GetStatus();
 		stats.SetStatsPreserving(GetBaseStats());
 		stats.CalculateStatsAfterLoading(status, equipment, this);
 	}
@@ -111,7 +107,7 @@ public class EquippedMonster : Monster
 
 	public void ClearAll()
 	{
-		Status.Status status = GetStatus();
+		Status status = GetStatus();
 		status.Clear();
 		Stats stats = GetStats();
 		stats.SetTrait(Trait.RAGE, 0);

@@ -164,7 +164,7 @@ namespace Dugen
 
 		public bool IsUndead()
 			{
-			return (inner.flags & (int)MonsterFlag.MONSTER_IS_UNDEAD) == (int)MonsterFlag.MONSTER_IS_UNDEAD;
+			return (inner.flags & (int)MonsterFlag.MONSTER_UNDEAD) == (int)MonsterFlag.MONSTER_UNDEAD;
 			}
 
 		public bool IsBoss()
@@ -180,7 +180,7 @@ namespace Dugen
 
 		public bool NoSkillAcceptable()
 			{
-			return (inner.flags & (int)MonsterFlag.MONSTER_NO_SKILL_ACCEPTABLE) == (int)MonsterFlag.MONSTER_NO_SKILL_ACCEPTABLE;
+			return (inner.flags & (int)MonsterFlag.MONSTER_NOSKILL) == (int)MonsterFlag.MONSTER_NOSKILL;
 			}
 
 		public bool CanRessurect()
@@ -360,7 +360,7 @@ namespace Dugen
 
 		public void SetXY(DungeonPos posToSet, DungeonTile[,] map)
 			{
-			map[posToSet.X,posToSet.Y].occupied=null;
+			map[inner.pos.X,inner.pos.Y].occupied=null;
 			inner.pos=posToSet;
 			map[posToSet.X,posToSet.Y].occupied=this;
 			}
@@ -578,7 +578,7 @@ namespace Dugen
 			{
 			// Bosses, minibosses and sleeping monsters always count as seeing the target.
 			// Otherwise only a target at Manhattan distance 1 or less is seen.
-			if(AreFlagsSet((int)MonsterFlag.MONSTER_BOSS | (int) MonsterFlag.MONSTER_SLEEP | (int) MonsterFlag.MONSTER_MINIBOSS))
+			if(AreFlagsSet((int)MonsterFlag.MONSTER_BOSS | (int) MonsterFlag.MONSTER_MINIBOSS) || stats.IsSleepy())
 				return true;
 
 			if (DistanceTo(monster) <= 1)
@@ -1409,7 +1409,7 @@ namespace Dugen
 		public bool IsPossibleToUse (Skill skill) {
 			// A rage skill needs only that some rage is present and ignores need_mp; any other
 			// skill needs its MP cost.
-			if (skill.rage != RageType.NORAGE) {
+			if (skill.rage != RageType.NONE) {
 				return stats.HaveRage ();
 			}
 			return stats.HaveMP (skill.need_mp);
@@ -1828,7 +1828,7 @@ namespace Dugen
 				compBehavior = MonsterBehavior.BEHAVIOR_CONTROLLED;
 
 			// Set the chaos for invisibility if we are not in madness, horror or mind control
-			if (compBehavior == MonsterBehavior.BEHAVIOR_AGRESSIVE)
+			if (compBehavior == MonsterBehavior.BEHAVIOR_BRAVE)
 				{
 				// When the player is invisible the afraid roll is never made, and a player this
 				// monster cannot see turns it to CHAOS.

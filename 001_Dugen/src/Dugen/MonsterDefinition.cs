@@ -1,8 +1,4 @@
-using Android.Widget;
-using Dugen.PlayerClasses;
-using Dugen.Status;
 using Dugen.Items;
-using Dugen.Skills;
 
 namespace Dugen
 {
@@ -137,7 +133,7 @@ public class MonsterDefinition {
 		
 		if (afraidChance != 100)
 		{
-			monster.SetBehavior(isBossFlag ? MonsterBehavior.BEHAVIOR_BOSS : MonsterBehavior.BEHAVIOR_NORMAL);
+			monster.SetBehavior(isBossFlag ? MonsterBehavior.BEHAVIOR_BOSS : MonsterBehavior.BEHAVIOR_BRAVE);
 		}
 		else
 		{
@@ -201,7 +197,7 @@ public class MonsterDefinition {
 			isMiniBoss = monster.IsFlagSet(MonsterFlag.MONSTER_MINIBOSS),
 			normalOnly = monster.IsFlagSet(MonsterFlag.MONSTER_NORMAL_ONLY);
 
-		monster.SetBehavior(isBossFlag ? MonsterBehavior.BEHAVIOR_BOSS : MonsterBehavior.BEHAVIOR_NORMAL);
+		monster.SetBehavior(isBossFlag ? MonsterBehavior.BEHAVIOR_BOSS : MonsterBehavior.BEHAVIOR_BRAVE);
 	}
 	public void AddItems(EquippedMonster emonster, ItemFactory itemFactory)
 	{

@@ -629,7 +629,7 @@ namespace Dugen
 			processed = true;
 			return new Items.TraitChange(trait_n,
 									val,
-									isRelative ? StatsChangeType.CHANGE_RELATIVE_TO_BASE :
+									isRelative ? StatsChangeType.CHANGE_RELATIVE :
 																StatsChangeType.CHANGE_ABSOLUTE);
 		}
 

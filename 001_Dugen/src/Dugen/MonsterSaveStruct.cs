@@ -1,4 +1,3 @@
-using Android.Widget;
 using System.IO;
 using System.Runtime.InteropServices;
 

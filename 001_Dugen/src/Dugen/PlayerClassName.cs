@@ -1,8 +1,4 @@
-using Android.Widget;
-using Dugen.PlayerClasses;
-using Dugen.Status;
 using Dugen.Items;
-using Dugen.Skills;
 
 namespace Dugen
 {

@@ -400,7 +400,7 @@ namespace Dugen {
 		
 		public DungeonPos pos;
 
-		public SkillData( Monster user, Monster target, Skill skill, SkillData originalData ) {
+		public SkillData( Monster user, Monster target, Skill skill, SkillData originalData = null ) {
 			this.skill = skill;
 			flags = SkillFlags.NONE;
 			data = 0;

@@ -11,7 +11,7 @@ namespace Dugen {
       while ( ( m = monsters.Next() ) != null ) {
         if ( data.user.CanAttack( m ) ) {
           if ( m.IsBossOrMiniboss() || m.IsUndead() ) {
-            processor.QueueEvent( new EffectEvent( m.GetPos(), "blue_shield", true ) );
+            processor.QueueEvent( new EffectEvent( m.GetPos(), "blue_shield", true, false ) );
             continue;
           } // if
           Stats stats = m.GetStats();

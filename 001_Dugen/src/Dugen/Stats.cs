@@ -11,12 +11,12 @@ namespace Dugen {
 
         private Status status;
         private StatsSaveStruct inner;
-        private bool[] affectedTraits = new bool[(int)Trait.LAST];
+        private bool[] affectedTraits = new bool[(int)Trait.ALL];
 
-        private int[] calcTraitAbsolute = new int[(int)Trait.LAST];
-        private int[] calcTraitRelative = new int[(int)Trait.LAST];
-        private int[] calcTraitSet = new int[(int)Trait.LAST];
-        private int[] calcTrait = new int[(int)Trait.LAST];
+        private int[] calcTraitAbsolute = new int[(int)Trait.ALL];
+        private int[] calcTraitRelative = new int[(int)Trait.ALL];
+        private int[] calcTraitSet = new int[(int)Trait.ALL];
+        private int[] calcTrait = new int[(int)Trait.ALL];
 
         public static int MAX_RAGE = 20;
 
@@ -24,7 +24,7 @@ namespace Dugen {
 
         public Stats()
         {
-            this.inner.traits = new int[(int)Trait.LAST];
+            this.inner.traits = new int[(int)Trait.ALL];
             this.status = new Status();
         }
 
@@ -32,7 +32,7 @@ namespace Dugen {
         {
             this.status = statusToSet;
 
-            if (saveStruct.traits != null && saveStruct.traits.Length == (int)Trait.LAST)
+            if (saveStruct.traits != null && saveStruct.traits.Length == (int)Trait.ALL)
             {
                 this.inner = saveStruct;
             }
@@ -402,22 +402,22 @@ namespace Dugen {
 
         public int PotionBonusHP(int value)
         {
-            return (int) Math.Round(value * inner.traits[(int)Trait.BONUS_POTION_HP] / 100.0f);
+            return (int) Math.Round(value * inner.traits[(int)Trait.POTION_BONUS_HP] / 100.0f);
         }
 
         public int BallBonusMP(int value)
         {
-            return (int)Math.Round(value * inner.traits[(int)Trait.BONUS_BALL_MP] / 100.0f);
+            return (int)Math.Round(value * inner.traits[(int)Trait.BALL_BONUS_MP] / 100.0f);
         }
 
         public int PotionBonusMP(int value)
         {
-            return (int)Math.Round(value * inner.traits[(int)Trait.BONUS_POTION_MP] / 100.0f);
+            return (int)Math.Round(value * inner.traits[(int)Trait.POTION_BONUS_MP] / 100.0f);
         }
 
         public int BallBonusHP(int value)
         {
-            return (int)Math.Round(value * inner.traits[(int)Trait.BONUS_BALL_HP] / 100.0f);
+            return (int)Math.Round(value * inner.traits[(int)Trait.BALL_BONUS_HP] / 100.0f);
         }
 
         public int ModifyHP(int damage)
@@ -502,7 +502,7 @@ namespace Dugen {
 			int eqPlacesNumber = equipment.GetPlacesNumber();
 			for (int i = 0; i < eqPlacesNumber; i++)
 			{
-				if(i != (int)EquipmentPlace.BAG) {  //Bag doesn't count
+				if(i != (int)EquipmentPlace.SECOND_WEAPON) {  //Bag doesn't count
 					EquipmentItem item = equipment.GetItemAt((EquipmentPlace)i);
 					this.ApplyItem(item, statusToUse);
 				}
@@ -512,7 +512,7 @@ namespace Dugen {
 
         public void ClearAffected()
         {
-            for (int i = 0; i < (int)Trait.LAST; i++)
+            for (int i = 0; i < (int)Trait.ALL; i++)
             {
                 this.affectedTraits[i] = false;
             }
@@ -557,7 +557,7 @@ namespace Dugen {
         public void SetAffected(Trait trait)
         {
             int index = (int)trait;
-            if (index >= (int)Trait.LAST)
+            if (index >= (int)Trait.ALL)
             {
                 Logger.Log("SetAffected(): index {0} out of range", index);
                 return;
@@ -570,7 +570,7 @@ namespace Dugen {
          */
         public void SetAffected(int i)
         {
-            if (i >= (int)Trait.LAST)
+            if (i >= (int)Trait.ALL)
             {
                 Logger.Log("SetAffected(): index {0} out of range", i);
                 return;
@@ -682,7 +682,7 @@ namespace Dugen {
                 return;
             }
 
-            int oldvalue = inner.traits[(int)Trait.RAGE_BONUS_STEP];
+            int oldvalue = inner.traits[(int)Trait.RAGE_GROWTH];
             bool isNyash = monster.IsFlagSet(MonsterFlag.MONSTER_NYASH);
             this.ModifyCharacteristic(Trait.RAGE, isNyash ? -oldvalue : oldvalue);
         }
@@ -693,7 +693,7 @@ namespace Dugen {
             {
                 return;
             }
-            int oldvalue = inner.traits[(int)Trait.RAGE_BONUS_STEP];
+            int oldvalue = inner.traits[(int)Trait.RAGE_GROWTH];
             this.ModifyCharacteristic(Trait.RAGE, oldvalue);
         }
 
@@ -911,7 +911,7 @@ namespace Dugen {
 
         public void InitTraitsValues(int[] baseStats)
         {
-            for (int i = 0; i < (int)Trait.LAST; i++)
+            for (int i = 0; i < (int)Trait.ALL; i++)
             {
                 this.calcTraitAbsolute[i] = baseStats[i];
                 this.calcTraitRelative[i] = 0;
@@ -921,7 +921,7 @@ namespace Dugen {
 
         public void CommitTraitsChanges()
         {
-            for (int i = 0; i < (int)Trait.LAST; i++)
+            for (int i = 0; i < (int)Trait.ALL; i++)
             {
                 if (this.calcTraitSet[i] != -1)
                 {
@@ -947,7 +947,7 @@ namespace Dugen {
 
         public void CommitTraitsChangesIntermediate()
         {
-            for (int i = 0; i < (int) Trait.LAST; i++)
+            for (int i = 0; i < (int) Trait.ALL; i++)
             {
                 if (calcTraitSet[i] != -1)
                 {

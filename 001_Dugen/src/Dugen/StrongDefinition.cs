@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Android.Widget;
-using Dugen.Status;
 using Dugen.Items;
 
 namespace Dugen

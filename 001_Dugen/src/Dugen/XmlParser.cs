@@ -105,6 +105,11 @@ namespace Dugen
 			return result;
 		}
 
+		public static bool GetBoolValue(XElement elem, string attribute)
+		{
+			return GetBoolValue(elem, attribute, false);
+		}
+
 		public static bool GetBoolValue(XElement elem, string attribute, bool defaultValue)
 		{
 			var attr = elem.Attribute(attribute);

@@ -1,6 +1,6 @@
-using Qualezo.Items;
+using Dugen.Items;
 
-namespace Qualezo
+namespace Dugen
 {
 	public class AccelerationSkillImpl: SkillImpl
 	{

@@ -1,6 +1,6 @@
-using Qualezo.Items;
+using Dugen.Items;
 
-namespace Qualezo
+namespace Dugen
 {
 	/* This is a "side" skill - that is, it will be performed in "response" to a player attack and will hurt the enemy
 	 * that was doing the attack if successful */

@@ -1,8 +1,8 @@
 using System;
 
-using Qualezo.Items;
+using Dugen.Items;
 
-namespace Qualezo
+namespace Dugen
 {
 	public class CharmedArmorSkillImpl : SkillImpl
 	{
@@ -19,7 +19,7 @@ namespace Qualezo
 				
 			/* Go over all the items and search for absolute values that are passing the trait filter and should be applied */
 			ItemFactory itemFactory = ItemFactory.GetInstance();
-			SkillUsage skUsage = data.skill;
+			Skill skUsage = data.skill;
 			int percentage = (int) skUsage.param[0];
 			Equipment equipment = equippedPlayer.GetEquipment();
 			int placeNumber = equipment.GetPlacesNumber();

@@ -1,8 +1,8 @@
 using System.Xml.Linq;
 
-using Qualezo.Items;
+using Dugen.Items;
 
-namespace Qualezo
+namespace Dugen
 {
 	public class CharmerSkillImpl : SkillImpl
 	{

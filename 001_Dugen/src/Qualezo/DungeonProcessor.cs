@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using Qualezo.Items;
+using Dugen.Items;
 
-namespace Qualezo
+namespace Dugen
 {
 	public class DungeonProcessor
 	{
@@ -1040,7 +1040,7 @@ namespace Qualezo
 						Stats playerStats = player.GetStats();
 						hpball += playerStats.BallBonusHP(hpball);
 						hpball = playerStats.Heal(hpball);
-						BallEvent ballEvent = new BallEvent(player, ball, hpball);
+						BallEvent ballEvent = new BallEvent(player, ball, hpball, itemCont);
 						this.QueueEvent(ballEvent);
 						break;
 					case LootType.MPBALL:
@@ -1048,7 +1048,7 @@ namespace Qualezo
 						Stats playerStats2 = player.GetStats();
 						mpball += playerStats2.BallBonusMP(mpball);
 						playerStats2.AddMana(mpball);
-						BallEvent ballEvent2 = new BallEvent(player, ball, mpball);
+						BallEvent ballEvent2 = new BallEvent(player, ball, mpball, itemCont);
 						this.QueueEvent(ballEvent2);
 						break;
 					}
@@ -1370,7 +1370,7 @@ namespace Qualezo
 			DungeonObjectEnumerator<Monster> monstersEnumerator = dungeon.GetMonstersEnumerator();
 			Monster monster = monstersEnumerator.Reset();
 			while((monster = monstersEnumerator.Next()) != null){
-				monster.GetMovingPos().MakeInvalid();
+				monster.Stop();
 			}
 		}
 		

@@ -1,8 +1,8 @@
 using System.Xml.Linq;
 
-using Qualezo.Items;
+using Dugen.Items;
 
-namespace Qualezo
+namespace Dugen
 {
 	/* Skill modifying the next attack of its user, increasing its damage */
 	public class FireBoostSkillImpl: SkillImpl

@@ -1,9 +1,9 @@
 using System.Collections;
 using System.Collections.Generic;
 
-using Qualezo.Items;
+using Dugen.Items;
 
-namespace Qualezo
+namespace Dugen
 {
 	public class NecromancySkillImpl : SkillImpl
 	{

@@ -1,6 +1,6 @@
-using Qualezo.Items;
+using Dugen.Items;
 
-namespace Qualezo
+namespace Dugen
 {
 	public class ShadowSkillImpl: SkillImpl
 	{
@@ -23,7 +23,7 @@ namespace Qualezo
 			LastAction lastAction = data.user.GetLastAction();
 			
 			/* Shadow grant stealth always - except if unit is attacking or activating a skill */
-			if ((lastAction == LastAction.NONE) || (lastAction == LastAction.MOVE)) {
+			if ((lastAction == LastAction.IDLE) || (lastAction == LastAction.MOVE)) {
 				/* No, can use passive skills */
 				data.userStats.SetInvisible();
 				if (skilllist != null) {

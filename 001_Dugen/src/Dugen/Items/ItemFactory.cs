@@ -10,9 +10,9 @@ namespace Dugen.Items
 	{
 		Dictionary<string, ItemBaseDefinition> definitionsDictionary = new Dictionary<string, ItemBaseDefinition>();
 
-		DropTable<ItemDefinition>[] itemDropTables = new DropTable<ItemDefinition>[(int) ItemType.MAX_ITEM_TYPE];
-		DropTable<WeaponItemDefinition>[] weaponDropTables = new DropTable<WeaponItemDefinition>[(int) WeaponType.MAX_WEAPON_TYPE];
-		DropTable<EquipmentSet>[] setDropTables = new DropTable<EquipmentSet>[(int) ArmorType.MAX_ARMOR_TYPE];
+		DropTable<ItemDefinition>[] itemDropTables = new DropTable<ItemDefinition>[(int) ItemType.ALL];
+		DropTable<WeaponItemDefinition>[] weaponDropTables = new DropTable<WeaponItemDefinition>[(int) WeaponType.NONE];
+		DropTable<EquipmentSet>[] setDropTables = new DropTable<EquipmentSet>[(int) ArmorType.NONE];
 		Dictionary<string, EquipmentSet> setDict = new Dictionary<string, EquipmentSet>();
 
 		DropTable<ItemTypeInfo> chestDropTable;
@@ -29,20 +29,20 @@ namespace Dugen.Items
 		// Suffix and prefix DropTables
 		Dictionary<string, NameTraitDefinition> suffixDictionary = new Dictionary<string, NameTraitDefinition>();
 		Dictionary<string, NameTraitDefinition> prefixDictionary = new Dictionary<string, NameTraitDefinition>();
-		DropTable<NameTraitDefinition>[] suffixDropTables = new DropTable<NameTraitDefinition>[(int) ItemType.MAX_ITEM_TYPE];
-		DropTable<NameTraitDefinition>[] weaponSuffixDropTables = new DropTable<NameTraitDefinition>[(int) WeaponType.MAX_WEAPON_TYPE];
-		DropTable<NameTraitDefinition>[] prefixDropTables = new DropTable<NameTraitDefinition>[(int) ItemType.MAX_ITEM_TYPE];
-		DropTable<NameTraitDefinition>[] weaponPrefixDropTables = new DropTable<NameTraitDefinition>[(int) WeaponType.MAX_WEAPON_TYPE];
+		DropTable<NameTraitDefinition>[] suffixDropTables = new DropTable<NameTraitDefinition>[(int) ItemType.ALL];
+		DropTable<NameTraitDefinition>[] weaponSuffixDropTables = new DropTable<NameTraitDefinition>[(int) WeaponType.NONE];
+		DropTable<NameTraitDefinition>[] prefixDropTables = new DropTable<NameTraitDefinition>[(int) ItemType.ALL];
+		DropTable<NameTraitDefinition>[] weaponPrefixDropTables = new DropTable<NameTraitDefinition>[(int) WeaponType.NONE];
 
 		// Level drop tables
-		DropTable<NameTraitDefinition>[] levelSuffixDropTables = new DropTable<NameTraitDefinition>[(int) ItemType.MAX_ITEM_TYPE];
-		DropTable<NameTraitDefinition>[] levelWeaponSuffixDropTables = new DropTable<NameTraitDefinition>[(int) WeaponType.MAX_WEAPON_TYPE];
-		DropTable<NameTraitDefinition>[] levelPrefixDropTables = new DropTable<NameTraitDefinition>[(int) ItemType.MAX_ITEM_TYPE];
-		DropTable<NameTraitDefinition>[] levelWeaponPrefixDropTables = new DropTable<NameTraitDefinition>[(int) WeaponType.MAX_WEAPON_TYPE];
+		DropTable<NameTraitDefinition>[] levelSuffixDropTables = new DropTable<NameTraitDefinition>[(int) ItemType.ALL];
+		DropTable<NameTraitDefinition>[] levelWeaponSuffixDropTables = new DropTable<NameTraitDefinition>[(int) WeaponType.NONE];
+		DropTable<NameTraitDefinition>[] levelPrefixDropTables = new DropTable<NameTraitDefinition>[(int) ItemType.ALL];
+		DropTable<NameTraitDefinition>[] levelWeaponPrefixDropTables = new DropTable<NameTraitDefinition>[(int) WeaponType.NONE];
 
 		// Temporary changes storage
-		TraitChangeDef[] tmpChangesAbsolute = new TraitChangeDef[(int) Trait.MAX_TRAIT];
-		TraitChangeDef[] tmpChangesRelative = new TraitChangeDef[(int) Trait.MAX_TRAIT];
+		TraitChangeDef[] tmpChangesAbsolute = new TraitChangeDef[(int) Trait.ALL];
+		TraitChangeDef[] tmpChangesRelative = new TraitChangeDef[(int) Trait.ALL];
 
 
 		// Total item drop
@@ -63,7 +63,7 @@ namespace Dugen.Items
 			this.locale = locale;
 			this.skillFactory = skillFactory;
 
-			for (int i = 0; i < (int) ItemType.MAX_ITEM_TYPE; i++) {
+			for (int i = 0; i < (int) ItemType.ALL; i++) {
 				itemDropTables [i] = new DropTable<ItemDefinition> ();
 				suffixDropTables [i] = new DropTable<NameTraitDefinition> ();
 				prefixDropTables [i] = new DropTable<NameTraitDefinition> ();
@@ -71,7 +71,7 @@ namespace Dugen.Items
 				levelPrefixDropTables [i] = new DropTable<NameTraitDefinition> ();
 			}
 
-			for (int i = 0; i < (int) Trait.MAX_TRAIT; i++) {
+			for (int i = 0; i < (int) Trait.ALL; i++) {
 				tmpChangesAbsolute [i].trait = (Trait) i;
 				tmpChangesAbsolute [i].type = StatsChangeType.CHANGE_ABSOLUTE;
 
@@ -79,11 +79,11 @@ namespace Dugen.Items
 				tmpChangesRelative [i].type = StatsChangeType.CHANGE_RELATIVE;
 			}
 
-			for (int i = 0; i < (int) ArmorType.MAX_ARMOR_TYPE; i++) {
+			for (int i = 0; i < (int) ArmorType.NONE; i++) {
 				setDropTables [i] = new DropTable<EquipmentSet > ();
 			}
 
-			for (int i = 0; i < (int) WeaponType.MAX_WEAPON_TYPE; i++) {
+			for (int i = 0; i < (int) WeaponType.NONE; i++) {
 				weaponDropTables [i] = new DropTable<WeaponItemDefinition> ();
 				weaponSuffixDropTables [i] = new DropTable<NameTraitDefinition> ();
 				weaponPrefixDropTables [i] = new DropTable<NameTraitDefinition> ();
@@ -124,12 +124,12 @@ namespace Dugen.Items
 
 		public void SetLevel (int level)
 		{
-			for (int i = 0; i < (int) ItemType.MAX_ITEM_TYPE; i++) {
+			for (int i = 0; i < (int) ItemType.ALL; i++) {
 				GetNameTraitsForLevel (levelSuffixDropTables [i], suffixDropTables [i], level);		
 				GetNameTraitsForLevel (levelPrefixDropTables [i], prefixDropTables [i], level);		
 			}
 
-			for (int i = 0; i < (int) WeaponType.MAX_WEAPON_TYPE; i++) {
+			for (int i = 0; i < (int) WeaponType.NONE; i++) {
 				GetNameTraitsForLevel (levelWeaponSuffixDropTables [i], weaponSuffixDropTables [i], level);		
 				GetNameTraitsForLevel (levelWeaponPrefixDropTables [i], weaponPrefixDropTables [i], level);		
 			}
@@ -1239,18 +1239,18 @@ namespace Dugen.Items
 
 		public void BuildDropTables ()
 		{
-			for (int i = 0; i < (int) ItemType.MAX_ITEM_TYPE; i++) {
+			for (int i = 0; i < (int) ItemType.ALL; i++) {
 				itemDropTables [i].Build();
 
 				suffixDropTables [i].Build ();
 				prefixDropTables [i].Build ();
 			}
 
-			for (int i = 0; i < (int) ArmorType.MAX_ARMOR_TYPE; i++) {
+			for (int i = 0; i < (int) ArmorType.NONE; i++) {
 				setDropTables [i].Build ();
 			}
 			
-			for (int i = 0; i < (int) WeaponType.MAX_WEAPON_TYPE; i++) {
+			for (int i = 0; i < (int) WeaponType.NONE; i++) {
 				weaponDropTables [i].Build ();
 				weaponSuffixDropTables [i].Build ();
 				weaponPrefixDropTables [i].Build ();

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using Android.OS;
-using Android.Content;
 
 namespace Dugen.Items {
 	#region Loot

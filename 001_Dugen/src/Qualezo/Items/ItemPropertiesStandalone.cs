@@ -1,6 +1,6 @@
 using System;
 
-namespace Qualezo.Items
+namespace Dugen.Items
 {
     public enum EquipmentPlace
     {

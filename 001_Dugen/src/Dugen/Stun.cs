@@ -1,0 +1,7 @@
+namespace Dugen
+{
+	public static class Stun
+	{
+		public const int STUN = 0;
+	}
+}
