@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
 
 using Dugen;
-using DunSpace;
 
 
 namespace TellaNor

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Dugen;
-using DunSpace;
 
 namespace TellaNor {
 	public class TileDescriptor {

@@ -178,7 +178,7 @@ namespace TellaNor
             GUIEvent e;
 
             while( (e = guiProcessor.NextEvent()) != null) {
-                if (e.type == GUIEvent.TYPE.BUTTON_CLICK) {
+                if (e.type == GUIEventType.EVENT_TAP) {
                     if (okButton == e.source) {
                         OkPressed();
                         return;

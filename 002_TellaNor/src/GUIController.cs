@@ -192,7 +192,7 @@ public class GUIController {
     }
 
 	public void SetDungeon( Dungeon dungeon) {
-		gameRender.SetDungeon(dungeon);
+		gameRender.SetDungeon(dungeon, null);
 	}
 	public void CenterByPlayer() {
 		gameRender.CenterByPlayer();

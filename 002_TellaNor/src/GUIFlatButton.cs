@@ -2,6 +2,7 @@ using TellaNor;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using Dugen;
 
 namespace TellaNor {
 public class GUIFlatButton : GUIElement {

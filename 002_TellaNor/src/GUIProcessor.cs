@@ -382,7 +382,7 @@ namespace TellaNor
 			lastState = state;
 		}
 
-		public void UpdateStringLocale(Qualezo.Localisation locale)
+		public void UpdateStringLocale(Dugen.Localisation locale)
 		{
 			foreach (GUIElement el in elements) {
 				el.UpdateLocale (locale);

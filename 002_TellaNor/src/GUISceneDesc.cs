@@ -70,18 +70,4 @@ namespace TellaNor
 			return null;
 		}
 	}
-	
-	public struct GUISceneElementDelegateBind
-	{
-		public SceneElementLoader loader;
-		public string name;
-		public GUIElementType etype;
-		
-		public GUISceneElementDelegateBind(string name, GUIElementType etype, SceneElementLoader loader)
-		{
-			this.name = name;
-			this.loader = loader;
-			this.etype = etype;
-		}
-	}
 }

@@ -924,7 +924,7 @@ namespace TellaNor
                 controller.SwitchRenderTurn(dir);
 
                 Item item = null;
-                ItemContainer container = dungeonProcessor.PlayerTakeLootMoving(ref item);
+                ItemContainer container = dungeonProcessor.PlayerTakeLootMoving(out item);
                 if (item != null && item.GetItemType() == ItemType.ITEM_SPHERE)
                 {
                     MakeTakeLootEffect(item);
@@ -1933,15 +1933,15 @@ namespace TellaNor
 			{
 				return;
 			}
-			DungeonPos 		pos = target.GetValidPos();
+			DungeonPos 		targetPos = target.GetValidPos();
 			
 			switch (type)
 			{
 				case LootType.LOOT_TYPE_HEALTH:
-					ProcessHealEffect(pos, be.GetValue(), StaticData.healColor);
+					ProcessHealEffect(targetPos, be.GetValue(), StaticData.healColor);
 					break;
 				case LootType.LOOT_TYPE_MANA:
-					ProcessHealEffect(pos, be.GetValue(), StaticData.manaColor);
+					ProcessHealEffect(targetPos, be.GetValue(), StaticData.manaColor);
 					break;
 			}
 			dungeonProcessor.RemoveEvent(ge);

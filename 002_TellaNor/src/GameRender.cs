@@ -342,7 +342,7 @@ namespace TellaNor {
 					break;
 
 				case CachedObjectType.TELEPORT_POS:
-					DungeonPos tpos = (cos.obj as DungeonPos);
+					DungeonPos tpos = (DungeonPos)cos.obj;
 
 					mapDrawer.RenderTeleport (batch, renderState, tpos);
 					break;

@@ -8,7 +8,7 @@ namespace TellaNor
         public InputAction action;
         public bool shift;
         public bool single;
-        public KeyActionMapping(Keys key, InputAction action, bool shift, bool single)
+        public KeyActionMapping(Keys key, InputAction action, bool shift = true, bool single = false)
         {
             this.key = key;
             this.action = action;

@@ -135,7 +135,7 @@ namespace TellaNor
 			int num2 = -1;
 			SkillInfo prevSkillInfo = new SkillInfo();
 			if ( index != -1 ) {
-				if ( !selectedSkill.GetSkillInfo( index, ref prevSkillInfo ) ) {
+				if ( !selectedSkill.GetSkillInfo( index, out prevSkillInfo ) ) {
 					return;
 				}
 				monsterSkills.RemoveSkill( prevSkillInfo.skill );
@@ -147,7 +147,7 @@ namespace TellaNor
 			instance.UpdateDependent( selectedSkill );
 
 			SkillInfo info1 = new SkillInfo();
-			if ( !selectedSkill.GetCurrentSkillInfo( ref info1 ) ) {
+			if ( !selectedSkill.GetCurrentSkillInfo( out info1 ) ) {
 				return;
 			}
 

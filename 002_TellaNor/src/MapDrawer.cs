@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework.Graphics;
 
 using Dugen;
 using Dugen.Items;
-using Dugen.Decorations;
 
 namespace TellaNor
 {

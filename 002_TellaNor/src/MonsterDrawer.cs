@@ -42,10 +42,10 @@ namespace TellaNor
 			if (this.monster == null)
 				return;
 			Status statuses = this.monster.GetStatus ();
-			int sts= statuses.GetStatusWord()&(Status.STATUS_CANNOT_MOVE
-				|Status.STATUS_CONFUSED
-				|Status.STATUS_PARALYZED
-				|Status.STATUS_BAD_LUCK);
+			int sts= statuses.GetStatusWord()&((int)StateFlagMask.SHACKLED
+				|(int)StateFlagMask.MADNESS
+				|(int)StateFlagMask.HORROR
+				|(int)StateFlagMask.WEAKNESS);
 			this.allStatuses = 0;
 
 			if(this.monster.IsFlagSet(MonsterFlag.MFLAG_INVISIBLE)){
@@ -53,16 +53,16 @@ namespace TellaNor
 			}
 			if (sts == 0)
 				return;
-			if((sts & Status.STATUS_BAD_LUCK) == Status.STATUS_BAD_LUCK){
+			if((sts & (int)StateFlagMask.WEAKNESS) == (int)StateFlagMask.WEAKNESS){
 				this.statuses[this.allStatuses++] = StateFlag.STATE_BAD_LUCK;
 			}
-			if((sts &  Status.STATUS_CONFUSED) == Status.STATUS_CONFUSED){
+			if((sts &  (int)StateFlagMask.MADNESS) == (int)StateFlagMask.MADNESS){
 				this.statuses[this.allStatuses++] = StateFlag.STATE_CONFUSED;
 			}
-			if((sts & Status.STATUS_CANNOT_MOVE) == Status.STATUS_CANNOT_MOVE){
+			if((sts & (int)StateFlagMask.SHACKLED) == (int)StateFlagMask.SHACKLED){
 				this.statuses[this.allStatuses++] = StateFlag.STATE_NOT_MOVING;
 			}
-			if((sts &Status.STATUS_PARALYZED) == Status.STATUS_PARALYZED){
+			if((sts &(int)StateFlagMask.HORROR) == (int)StateFlagMask.HORROR){
 				this.statuses[this.allStatuses++] = StateFlag.STATE_PARALYZED;
 			}
 		}

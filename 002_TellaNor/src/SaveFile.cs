@@ -3,6 +3,7 @@ using System.IO;
 using System.IO.Compression;
 using Dugen;
 using Dugen.Items;
+using EventHandler = Dugen.EventHandler;
 
 namespace TellaNor
 {
@@ -1066,7 +1067,7 @@ namespace TellaNor
 			TraitChangeSaveStruct[] tc = LoadTraitChanges();
 			int statsSize = version <= 2 ? 24 : 28;
 			StatsSaveStruct statsLoaded = StatsSaveStruct.Load(reader, statsSize);
-			Stats baseStats = new Stats(statsLoaded);
+			Stats baseStats = new Stats(statsLoaded, null);
 			// we have to create equipped monster with stats, to properly
 			// calculate x2 traits    
 

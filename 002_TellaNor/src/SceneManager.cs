@@ -439,7 +439,7 @@ public class SceneManager {
 	/// Adds the event to the list currently collecting; nothing runs until the next
 	/// ProcessSceneEvents.
 	/// </summary>
-	public void PushSceneEvent(SceneType sType, SceneEventType eType, object obj) {
+	public void PushSceneEvent(SceneType sType, SceneEventType eType, object obj = null) {
 		try {
 			if(curEventList == 0) {
 				sceneEventList1.Add(new SceneEvent(sType, eType, obj));

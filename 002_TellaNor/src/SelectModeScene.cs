@@ -197,7 +197,7 @@ namespace TellaNor
 
             while( ( genericEvent = guiProcessor.NextEvent() ) != null )
             {
-                if( genericEvent.type != GUIElement.GUIEventType.EVENT_TYPE_CLICK ) continue;
+                if( genericEvent.type != GUIEventType.EVENT_TAP ) continue;
 
                 if( genericEvent.source == cancelButton )
                 {

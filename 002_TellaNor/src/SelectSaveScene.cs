@@ -337,7 +337,7 @@ namespace TellaNor
 
             while( ( genericEvent = guiProcessor.NextEvent() ) != null )
             {
-                if( genericEvent.type != GUIElement.GUIEventType.EVENT_TYPE_CLICK ) continue;
+                if( genericEvent.type != GUIEventType.EVENT_TAP ) continue;
 
                 for( int i = 0; i < 3; i++ )
                 {

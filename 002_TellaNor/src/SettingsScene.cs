@@ -43,8 +43,8 @@ namespace TellaNor
 
 		public static void RequestRequiredAssets()
 		{
-			Dugen.ContentProxy.RequireAsset("gui/base_gui", AssetType.ASSET_TEXTURE2D);
-			Dugen.ContentProxy.RequireAsset("BaseFont", AssetType.ASSET_SPRITEFONT);
+			ContentProxy.RequireAsset("gui/base_gui", AssetType.ASSET_TEXTURE2D);
+			ContentProxy.RequireAsset("BaseFont", AssetType.ASSET_SPRITEFONT);
 		}
 
 		public override void Init()
@@ -140,7 +140,7 @@ namespace TellaNor
 			GUIEvent e = null;
 			while ((e = guiProcessor.NextEvent()) != null)
 			{
-				if (e.type == GUIEvent.EventType.EVT_BUTTON_CLICK)
+				if (e.type == GUIEventType.EVENT_TAP)
 				{
 					if (okButton == e.source)
 					{

@@ -113,7 +113,7 @@ namespace TellaNor
 			GUIEvent e = null;
 			while ((e = guiProcessor.NextEvent()) != null)
 			{
-				if (e.type == GUIEvent.EventType.EVT_BUTTON_CLICK)
+				if (e.type == GUIEventType.EVENT_TAP)
 				{
 					if (okButton == e.source)
 					{
@@ -175,7 +175,7 @@ namespace TellaNor
 			int index = uskill.GetCurrentIndex();
 			SkillInfo info = new SkillInfo();
 
-			if (!uskill.GetCurrentSkillInfo(ref info))
+			if (!uskill.GetCurrentSkillInfo(out info))
 			{
 				return;
 			}

@@ -161,7 +161,7 @@ namespace TellaNor
       GUIEvent guiEvent = null;
       while( ( guiEvent = guiProcessor.NextEvent() ) != null )
       {
-        if( guiEvent.type != GUIEvent.Type.GUIEventActionFinished )
+        if( guiEvent.type != GUIEventType.EVENT_TAP )
           continue;
         
         if( guiEvent.source == cancelButton )

@@ -131,7 +131,7 @@ namespace TellaNor
 						UpgradeableSkill upgradeableSkill = skillsBranch.GetUpgradeableSkill( j );
 						if ( upgradeableSkill != null ) {
 							SkillInfo info = new SkillInfo();
-							if ( upgradeableSkill.unlockCost == 0 && upgradeableSkill.GetCurrentSkillInfo( ref info ) ) {
+							if ( upgradeableSkill.unlockCost == 0 && upgradeableSkill.GetCurrentSkillInfo( out info ) ) {
 								string skillname = upgradeableSkill.name;
 								SkillGraphics skillGraphics = skillGraphicsFactory.GetGraphicsFor( skillname );
 								if ( skillGraphics != null ) {
@@ -191,7 +191,7 @@ namespace TellaNor
 				}
 
 				SkillInfo info = new SkillInfo();
-				skillLong.GetCurrentSkillInfo( ref info );
+				skillLong.GetCurrentSkillInfo( out info );
 				Skill skill = info.skill;
 				if ( skill == null ) {
 					return;

@@ -390,7 +390,7 @@ namespace TellaNor
             SoundData data = default(SoundData);
             for(int i = 0; i < effectsSize; ++i)
             {
-                if(effectsInstances.GetIfValid(i, ref data) && data.instance != null && (data.instance.State == SoundState.Stopped))
+                if(effectsInstances.GetIfValid(i, out data) && data.instance != null && (data.instance.State == SoundState.Stopped))
                 {
                     if(data.atFinish != null)
                     {

@@ -62,9 +62,9 @@ namespace TellaNor
 		}
 
 		public static void RequestRequiredAssets() {
-			TellaNor.ContentProxy.RequireAsset("Middle",AssetType.ASSET_SPRITEFONT);
+			ContentProxy.RequireAsset("Middle",AssetType.ASSET_SPRITEFONT);
 			
-			TellaNor.ContentProxy.RequireAsset("gui/base_gui",AssetType.ASSET_TEXTURE2D);
+			ContentProxy.RequireAsset("gui/base_gui",AssetType.ASSET_TEXTURE2D);
 		}
 		
 		PlayerStatsForDrawing playerStats = new PlayerStatsForDrawing();

@@ -161,12 +161,12 @@ namespace TellaNor
             Stats stats = monster.GetStats();
             ObjectPool<TraitChangeStruct> pool = stats.GetTraitPool();
             int maxTraits = pool.Count();
-            TraitChangeStruct cStruct = new TraitChangeStruct();
+            TraitChangeStruct cStruct = null;
             bool isBadPotion = false;
 
             for (int i = 0; i < maxTraits; i++)
             {
-                if (pool.GetIfValid(i, ref cStruct))
+                if (pool.GetIfValid(i, out cStruct))
                 {
                     if (cStruct.source == StatsChangeSource.STATS_SKILL)
                     {

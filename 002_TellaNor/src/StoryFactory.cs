@@ -66,7 +66,7 @@ namespace TellaNor
 				}
 
 				phrases [index].pad = XMLParser.GetIntValue (el, "pad", 0);
-				phrases [index].header = XMLParser.GetBoolValue (el, "head");
+				phrases [index].header = XMLParser.GetBoolValue (el, "head", false);
 				phrases [index].text = XMLParser.GetStringValue (el, "text");
 
 				// A phrase without text is overwritten by the next one; with three phrases and the

@@ -77,6 +77,8 @@ namespace TellaNor
     private float inches = 4.0f;
     
     static private bool haveReadyToShowAd = false;
+    // Game.Activity of MonoGame Android, which DesktopGL lacks
+    public static AndroidGameActivity Activity { get { return AndroidGameActivity.Current; } }
 
     public TellaNor()
     {
@@ -765,6 +767,7 @@ namespace TellaNor
   	}
     private void InitAndroid()
     {
+      this.Services.AddService( typeof( View ), new View( Activity ) ); // MonoGame Android registers its game view
       View view = (View)this.Services.GetService( typeof( View ) );
       IOHelper.Init( view.Context, Activity);
 

@@ -17,10 +17,6 @@ using Microsoft.Xna.Framework.Graphics;
 
 using Dugen;
 
-using Dugen.Controls;
-
-using Dugen.Dialogs;
-
 
 
 

@@ -302,11 +302,6 @@ namespace TellaNor
 		Rated = 3,
 	}
 
-	/// <summary>
-	/// Maps one XML element to a scene description element.
-	/// </summary>
-	public delegate GUISceneDescElement SceneElementLoader(XElement elem);
-
 	public struct SceneNode
 	{
 		public bool removeAfterProcessing;
