@@ -16,7 +16,7 @@ namespace TellaNor
 
 		public override SceneType GetSceneType()
 		{
-			return SceneType.SCENE_ASSIGN_SKILL;
+			return SceneType.SCENE_ASSIGNSKILL;
 		}
 
 		static public void RequestRequiredAssets()
@@ -84,7 +84,7 @@ namespace TellaNor
 			
 			skillSet.SelectActiveSkill(i, selectedSkill);
 
-			GameScreenScene gss = sceneManager.GetScene(SceneType.SCENE_GAMESCREEN) as GameScreenScene;
+			GameScreenScene gss = sceneManager.GetScene(SceneType.SCENE_MAIN) as GameScreenScene;
 
 			if(gss == null) {
 				return;
@@ -103,7 +103,7 @@ namespace TellaNor
 			GUIEvent evt;
 
 			while((evt = guiProcessor.NextEvent()) != null) {
-				if(evt.type == GUIEventType.EVT_BUTTON_CLICKED) {
+				if(evt.type == GUIEventType.EVENT_TAP) {
 					if(cancelButton == evt.source) {
 						CancelPressed();
 
@@ -163,19 +163,19 @@ namespace TellaNor
 					}
 					
 					switch(skill.rage) {
-						case RageType.RAGE_ENABLE_ONLY:
-						case RageType.RAGE_NEED_ACTIVE:
+						case RageType.HALF:
+						case RageType.FULL:
 							skillButtons[i].SetAvailable(caster.HaveRage());
 							
 							break;
 							
-						case RageType.RAGE_NEED_ACTIVE_MP:
+						case RageType.KEEP_RAGE:
 							skillButtons[i].SetAvailable(caster.HaveRage() == true
 							                          && !(caster.GetMP() < skill.need_mp));
 							
 							break;
 							
-						case RageType.RAGE_NONE:
+						case RageType.NONE:
 							skillButtons[i].SetAvailable((caster.GetMP() >= skill.need_mp));
 							
 							break;

@@ -20,7 +20,7 @@ namespace TellaNor
 
 		public override SceneType GetSceneType()
 		{
-			return SceneType.SCENE_CLASS_INFO;
+			return SceneType.SCENE_CLASSINFO;
 		}
 
 		private void InitGUI()
@@ -98,7 +98,7 @@ namespace TellaNor
 			GUIEvent evt;
 
 			while((evt = guiProcessor.NextEvent()) != null) {
-				if(evt.type == GUIEventType.EVT_BUTTON_CLICKED) {
+				if(evt.type == GUIEventType.EVENT_TAP) {
 					if(evt.source == okButton) {
 						OkPressed();
 					}

@@ -100,7 +100,7 @@ namespace TellaNor
 			GUIEvent evt;
 
 			while((evt = guiProcessor.NextEvent()) != null) {
-				if(evt.type == GUIEventType.EVT_BUTTON_CLICKED) {
+				if(evt.type == GUIEventType.EVENT_TAP) {
 					if(evt.source == okButton) {
 						OkPressed();
 					}

@@ -130,7 +130,7 @@ namespace TellaNor
         {
             finished = true;
             sceneManager.ResetScenes( true );
-            sceneManager.PushSceneEvent( SceneType.SCENE_MENU, SceneEventType.SWITCH_TO,
+            sceneManager.PushSceneEvent( SceneType.SCENE_MAINMENU, SceneEventType.SCENE_CMD_START,
                                     true );
             return true;
         }

@@ -140,7 +140,7 @@ namespace TellaNor
 		private void CheckReset(){
 			if (reset){
 				sceneManager.ResetScenes(false);
-				sceneManager.PushSceneEvent(SceneType.SCENE_MENU_MAIN, SceneEventType.SCENE_EVENT_START, null);
+				sceneManager.PushSceneEvent(SceneType.SCENE_MAINMENU, SceneEventType.SCENE_CMD_START, null);
 			}
 		} 
 
@@ -159,7 +159,7 @@ namespace TellaNor
 			GUIEvent guiEvent = null;
 			while((guiEvent = guiProcessor.NextEvent()) != null){
 				switch(guiEvent.type){
-				case GUIEventType.EVENT_TOUCH: 
+				case GUIEventType.EVENT_TAP: 
 					ScreenTouched();
 					break;
 				}

@@ -201,7 +201,7 @@ namespace TellaNor
 					DecorationObjectType decorationType = 
 						DecorationTypeName.GetDecorationType(decorationName);
 					// Groups that map to DECORATION_ALL are never filled directly.
-					if (decorationType != DecorationObjectType.DECORATION_ALL)
+					if (decorationType != DecorationObjectType.ALL)
 						ProcessDecorationDefinition(tset, decorationType, decorationElem);
 				}
 			}

@@ -29,17 +29,17 @@ namespace TellaNor
 
             switch (decoration.GetDecorationType())
             {
-                case DecorationObjectType.DECORATION_WALL:
+                case DecorationObjectType.DECOR_2x2:
                     center = new Vector2(
                                                 (pos.X + 1) * DrawingSettings.spriteWidth,
                                                 (pos.Y + 1) * DrawingSettings.spriteHeight);
                     break;
-                case DecorationObjectType.DECORATION_WALLEDGE:
+                case DecorationObjectType.DECOR_1x2:
                     center = new Vector2(
                                                 pos.X * DrawingSettings.spriteWidth + DrawingSettings.spriteWidth / 2,
                                                 (pos.Y + 1) * DrawingSettings.spriteHeight);
                     break;
-                case DecorationObjectType.DECORATION_UNTYPED:
+                case DecorationObjectType.DECOR_1x1:
                 default:
                     center = new Vector2(
                                                 pos.X * DrawingSettings.spriteWidth + DrawingSettings.spriteWidth / 2,

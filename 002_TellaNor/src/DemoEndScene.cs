@@ -23,7 +23,7 @@ namespace TellaNor {
 		}
 
 		public override SceneType GetSceneType(){
-			return SceneType.SCENE_TRIAL_END;
+			return SceneType.SCENE_DEMOEND;
 		}
 
 		private void InitGUI(){
@@ -78,7 +78,7 @@ namespace TellaNor {
 			GUIEvent guiEvent = null;
 			while((guiEvent = guiProcessor.NextEvent()) != null){
 				switch(guiEvent.type){
-				case GUIEventType.EVENT_TOUCH: 
+				case GUIEventType.EVENT_TAP: 
 					if (guiEvent.source == okButton){
 						OkPressed();
 					}

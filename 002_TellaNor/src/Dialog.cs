@@ -10,9 +10,9 @@ namespace TellaNor
 		private DungeonPos endActionPos;
 		private string endActionParam;
 		private List<DialogPhrase> phrases = new List<DialogPhrase>(4);
-		private DungeonAction endAction = DungeonAction.ACTION_NONE;
+		private DungeonAction endAction = DungeonAction.NONE;
 		private bool canSkip = true;
-		private static DialogPhrase noPhrase = new DialogPhrase("dlg:no-such-phrase", null, null, PlayerCharacter.ANY);
+		private static DialogPhrase noPhrase = new DialogPhrase("dlg:no-such-phrase", null, null, PlayerCharacter.CHARACTER_NONE);
 
 		public Dialog(bool removeElements, bool canSkip) {
 			this.removeElements = removeElements;
@@ -64,7 +64,7 @@ namespace TellaNor
 						continue;
 					}
 				}
-				if (current.playerCharacter == PlayerCharacter.ANY || playerCharacter == PlayerCharacter.ANY || current.playerCharacter == playerCharacter) {
+				if (current.playerCharacter == PlayerCharacter.CHARACTER_NONE || playerCharacter == PlayerCharacter.CHARACTER_NONE || current.playerCharacter == playerCharacter) {
 					outPhrase = current;
 					return i + 1;
 				}
@@ -73,7 +73,7 @@ namespace TellaNor
 		}
 
 		public void ProcessEndAction(DungeonProcessor processor) {
-			if (endAction == DungeonAction.ACTION_NONE) {
+			if (endAction == DungeonAction.NONE) {
 				return;
 			}
 			processor.ProcessDungeonAction(DungeonPos.Invalid, endAction, endActionPos, endActionParam);

@@ -65,7 +65,7 @@ namespace TellaNor
 					string iconName = XMLParser.GetStringValue(phraseDef, "icon", null);
 
 					Sprite icon = (iconName != null) ? SpriteFactory.GetSprite(iconName) : null;
-					PlayerCharacter speaker = (charStr != null) ? PlayerCharacterName.GetCharacter(charStr) : PlayerCharacter.None;
+					PlayerCharacter speaker = (charStr != null) ? PlayerCharacterName.GetCharacter(charStr) : PlayerCharacter.CHARACTER_NONE;
 
 					DialogPhrase phrase = new DialogPhrase(phraseText, icon, sound, speaker);
 					phrase.questFlags = XMLParser.GetIntValue(phraseDef, "flags", 0);
@@ -78,7 +78,7 @@ namespace TellaNor
 						bool atstart = XMLParser.GetBoolValue(phraseDef, "atstart", true);
 						// An END_ENC action on a phrase is read and then thrown away, so the
 						// phrase gets no action.
-						if (dialogAction != DungeonAction.END_ENC) {
+						if (dialogAction != DungeonAction.NONE) {
 							phrase.SetAction(dialogAction, new DungeonPos(axx, axy), actionParam, atstart);
 						}
 					}

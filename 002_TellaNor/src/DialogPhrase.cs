@@ -27,7 +27,7 @@ namespace TellaNor
 			this.text = text;
 			this.sprite = sprite;
 			this.sound = sound;
-			this.action = DungeonAction.DUNGEON_ACTION_NONE;
+			this.action = DungeonAction.NONE;
 			this.actionPos = DungeonPos.Invalid;
 			this.param = null;
 			this.atStart = true;

@@ -14,7 +14,7 @@ namespace TellaNor
 		private GUISpriteImage face;
 		private GUIImageButton okButton;
 		private GUIPanelElement panel;
-		PlayerCharacter playerCharacter = PlayerCharacter.ANY;
+		PlayerCharacter playerCharacter = PlayerCharacter.CHARACTER_NONE;
 		Dialog dialog;
 		int currentPhrase;
 		int waitFrames;
@@ -23,7 +23,7 @@ namespace TellaNor
 		GameLogics gameLogics;
 		public override SceneType GetSceneType()
 		{
-			return SceneType.DIALOG_SCREEN;
+			return SceneType.SCENE_DIALOG;
 		}
 
 
@@ -78,15 +78,15 @@ namespace TellaNor
 			if (phrase.atStart != start) {
 				return;
 			}
-			if (phrase.action == DungeonAction.ACTION_DIALOG_TRACE) {
-				sceneManager.PushSceneEvent(SceneType.INFO_SCREEN, SceneEventType.EVENT_ACTION, phrase.param);
+			if (phrase.action == DungeonAction.START_CREDITS) {
+				sceneManager.PushSceneEvent(SceneType.SCENE_CREDITS, SceneEventType.SCENE_CMD_START, phrase.param);
 				return;
 			}
-			if (phrase.action == DungeonAction.START_DEMO_TUTORIAL) {
-				sceneManager.PushSceneEvent(SceneType.PLAY_SCREEN, SceneEventType.EVENT_START_TUTORIAL, phrase.param);
+			if (phrase.action == DungeonAction.SET_HELPER) {
+				sceneManager.PushSceneEvent(SceneType.SCENE_ALL, SceneEventType.SCENE_SET_HELPER, phrase.param);
 				return;
 			}
-			if (phrase.action != DungeonAction.ACTION_NONE) {
+			if (phrase.action != DungeonAction.NONE) {
 				DungeonProcessor processor = sceneManager.GetDungeonProcessor();
 				processor.ProcessDungeonAction(DungeonPos.Invalid, phrase.action, phrase.actionPos, phrase.param);
 			}
@@ -126,7 +126,7 @@ namespace TellaNor
 			}
 			GUIEvent guiEvent = null;
 			while ((guiEvent = guiProcessor.NextEvent()) != null) {
-				if (guiEvent.type == GUIEventType.EVENT_BUTTON) {
+				if (guiEvent.type == GUIEventType.EVENT_TAP) {
 					OkPressed();
 				}
 			}
@@ -139,8 +139,8 @@ namespace TellaNor
 
 		public override void Leave(SceneType nextScene)
 		{
-			if (nextScene == SceneType.GAME_SCREEN) {
-				GameScreenScene pScene = SceneManager.StaticGetScene(SceneType.GAME_SCREEN) as GameScreenScene;
+			if (nextScene == SceneType.SCENE_MAIN) {
+				GameScreenScene pScene = SceneManager.StaticGetScene(SceneType.SCENE_MAIN) as GameScreenScene;
 				if(pScene != null)
 				pScene.MoveUIToScreen();
 			}

@@ -298,7 +298,7 @@ namespace TellaNor
 
 	public class RenderState
 	{
-		public Direction moveDirection = Direction.CENTER;
+		public Direction moveDirection = Direction.NONE;
 		public int turnFrame = -1;
 		public int turnFinishFrame = -1;
 		public int orgX = 0;
@@ -388,22 +388,22 @@ namespace TellaNor
 				turnFrame += ms;
 				if (turnFrame >= DrawingSettings.maxTurnFrameMs) {
 					switch (moveDirection) {
-					case Direction.CENTER:
+					case Direction.NONE:
 						break;
-					case Direction.UP:
+					case Direction.NORTH:
 						orgY--;
 						break;
-					case Direction.DOWN:
+					case Direction.SOUTH:
 						orgY++;
 						break;
-					case Direction.LEFT:
+					case Direction.WEST:
 						orgX--;
 						break;
-					case Direction.RIGHT:
+					case Direction.EAST:
 						orgX++;
 						break;
 					}
-					moveDirection = Direction.CENTER;
+					moveDirection = Direction.NONE;
 					moving = false;
 					turnFinish = true;
 					turnFinishFrame = -1;
@@ -416,16 +416,16 @@ namespace TellaNor
 				offX = DrawingSettings.spriteWidth * turnFrame / (DrawingSettings.maxTurnFrameMs);
 
 				switch (moveDirection) {
-				case Direction.UP:
+				case Direction.NORTH:
 					moveOffsetY = startOffsetY + offY;
 					break;
-				case Direction.DOWN:
+				case Direction.SOUTH:
 					moveOffsetY = startOffsetY - offY;
 					break;
-				case Direction.LEFT:
+				case Direction.WEST:
 					moveOffsetX = startOffsetX + offX;
 					break;
-				case Direction.RIGHT:
+				case Direction.EAST:
 					moveOffsetX = startOffsetX - offX;
 					break;
 				default:
@@ -473,7 +473,7 @@ namespace TellaNor
 		public bool StartHandling(Direction dir)
 		{
 			if (moving) {
-				if (dir != Direction.CENTER) {
+				if (dir != Direction.NONE) {
 					return false;
 				}
 			}
@@ -487,7 +487,7 @@ namespace TellaNor
 		public void StopHandling()
 		{
 			this.turnFrame = 0;
-			this.moveDirection = Direction.CENTER;
+			this.moveDirection = Direction.NONE;
 			this.moving = false;
 		}
 

@@ -29,7 +29,7 @@ namespace TellaNor
 
 		public override SceneType GetSceneType()
 		{
-			return SceneType.ENDING_SCREEN;
+			return SceneType.SCENE_SELECT_ENDING;
 		}
 		
 
@@ -81,7 +81,7 @@ namespace TellaNor
 		public bool IsPrincessFound() {
 			Dungeon pDungeon = gameLogics.GetDungeon();
 			int questFlags = pDungeon.GetQuestFlags();
-			return (questFlags & (int)DungeonQuestFlag.FLAG_PRINCESS_LOVE) != 0;
+			return (questFlags & (int)DungeonQuestFlag.QUEST_PRINCESS_FOUND) != 0;
 		}
 
 		public bool ProcessGameEnding() {
@@ -89,7 +89,7 @@ namespace TellaNor
 			EquippedMonster player = pDungeon.GetPlayer();
 			string name = player.GetName();
 			PlayerClass playerClass = PlayerClassName.GetClass(name);
-			pDungeon.SetQuestFlag(DungeonQuestFlag.FLAG_FINISHED);
+			pDungeon.SetQuestFlag(DungeonQuestFlag.QUEST_FINISHED);
 			gameLogics.Save();
 			Settings pSettings = gameLogics.GetSettings();
 			PlayerClass[] classes = pSettings.UnlockClasses(playerClass, pDungeon.GetGameMode());
@@ -177,15 +177,15 @@ namespace TellaNor
 				return;
 			}
 			finished = true;
-			sceneManager.PushSceneEvent(SceneType.ENDING_SCREEN, SceneEventType.EVENT_FINISHED, null);
-			sceneManager.PushSceneEvent(SceneType.INFO_SCREEN, SceneEventType.EVENT_ACTION, "ending");
+			sceneManager.PushSceneEvent(SceneType.SCENE_SELECT_ENDING, SceneEventType.SCENE_CMD_FINISH, null);
+			sceneManager.PushSceneEvent(SceneType.SCENE_CREDITS, SceneEventType.SCENE_CMD_START, "ending");
 			SoundPlayer.PlayBGM("ending", false);
 		}
 
 		public override void ProcessInput() {
 			GUIEvent guiEvent = null;
 			while ((guiEvent = guiProcessor.NextEvent()) != null) {
-				if (guiEvent.type == GUIEventType.EVENT_BUTTON) {
+				if (guiEvent.type == GUIEventType.EVENT_TAP) {
 					if (guiEvent.source == ending1) {
 						Ending1Pressed();
 						return;

@@ -168,7 +168,7 @@ namespace TellaNor
 
         public Dugen.Items.EquipmentPlace GetDropppedItem() {
             if ( currentPlaceIndex == -1) {
-                return Dugen.Items.EquipmentPlace.PLACE_FINGER;
+                return Dugen.Items.EquipmentPlace.ALL;
             }
             return StaticData.equipmentOrder[ currentPlaceIndex ];
         }
@@ -347,24 +347,24 @@ namespace TellaNor
                 int value = tc.value;
 
                 switch(tc.trait) {
-                    case Trait.TRAIT_STRENGTH:
-                    case Trait.TRAIT_AGILITY:
-                    case Trait.TRAIT_INTELIGENCE:
-                    case Trait.TRAIT_LUCK:
-                    case Trait.TRAIT_SIGHT:
-                    case Trait.TRAIT_HASTE:
-                    case Trait.TRAIT_BLOODTHIRST:
-                    case Trait.TRAIT_HITRATE:
+                    case Trait.REGENERATION_HP:
+                    case Trait.REGENERATION_MP:
+                    case Trait.RAGE:
+                    case Trait.RAGE_GROWTH:
+                    case Trait.POTION_BONUS_HP:
+                    case Trait.BALL_BONUS_MP:
+                    case Trait.POTION_BONUS_MP:
+                    case Trait.BALL_BONUS_HP:
                         continue;
-                    case Trait.TRAIT_HP:
+                    case Trait.MAX_HP:
                         value = value / 6;
                         break;
-                    case Trait.TRAIT_RESIST_BLUDGEONING:
-                    case Trait.TRAIT_RESIST_COLD:
-                    case Trait.TRAIT_RESIST_EDGED:
-                    case Trait.TRAIT_RESIST_FIRE:
-                    case Trait.TRAIT_RESIST_MAGIC:
-                    case Trait.TRAIT_RESIST_POISON:
+                    case Trait.RESISTANCE_PHYSICAL:
+                    case Trait.RESISTANCE_FREEZE:
+                    case Trait.RESISTANCE_LIGHTNING:
+                    case Trait.RESISTANCE_FIRE:
+                    case Trait.RESISTANCE_CHARM:
+                    case Trait.RESISTANCE_POISON:
                         break;
                 }
                 traitInfos[showedChanges].SetTrait( tc.trait, value, tc.type );
@@ -375,7 +375,7 @@ namespace TellaNor
             }
             allTraits = allChanges;
 
-            if (eqItem.IsFlagSet(ItemFlags.FLAG_CURSED)) {
+            if (eqItem.IsFlagSet(ItemFlags.ITEM_CURSED)) {
                 cursedLabel.Show();
             } else {
                 cursedLabel.Hide();
@@ -387,7 +387,7 @@ namespace TellaNor
                 setLabel.Hide();
             }
 
-            if ( eqItem.IsFlagSet( ItemFlags.FLAG_CURSED ) ) {
+            if ( eqItem.IsFlagSet( ItemFlags.ITEM_CURSED ) ) {
                 dropButton.Disable();
                 dropButton.Hide();
             } else {
@@ -442,9 +442,9 @@ namespace TellaNor
 
         public override void Leave(SceneType nextScene)
         {
-            if (nextScene == SceneType.SCENE_GAME)
+            if (nextScene == SceneType.SCENE_MAIN)
             {
-                GameScreenScene gss = SceneManager.StaticGetScene(SceneType.SCENE_GAME) as GameScreenScene;
+                GameScreenScene gss = SceneManager.StaticGetScene(SceneType.SCENE_MAIN) as GameScreenScene;
 
                 if (gss != null)
                 {

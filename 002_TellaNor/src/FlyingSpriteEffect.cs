@@ -24,22 +24,22 @@ namespace TellaNor
 			origin.Y += DrawingSettings.spriteHeightFull/2;
 			switch (dir)
 			{
-				case Direction.Right:
+				case Direction.EAST:
 				origin.X += DrawingSettings.spriteWidth/2;
 				rotate = (float)(Math.PI/2);
 				break;
 				
-				case Direction.Left:
+				case Direction.WEST:
 				rotate = -(float)(Math.PI/2);
 				origin.X -= DrawingSettings.spriteWidth/2;
 				break;
 				
-				case Direction.Up:
+				case Direction.NORTH:
 				origin.Y -= DrawingSettings.spriteHeight/2;
 				rotate = 0;
 				break;
 				
-				case Direction.Down:
+				case Direction.SOUTH:
 				rotate = (float)(Math.PI);
 				origin.Y += DrawingSettings.spriteHeight/2;
 				break;

@@ -103,7 +103,7 @@ public class GUIController {
 	};
 
 	public bool CheckOldAction(InputAction action) {
-		if(action == InputAction.NULL) {
+		if(action == InputAction.NONE) {
 			return false;
 		}
 		for(int i = 0; i < keyBindings.Length; i++) {
@@ -168,14 +168,14 @@ public class GUIController {
 	}
 
 	public void UpdateItem(Dugen.Items.Item item) {
-		GameScreenScene world = SceneManager.StaticGetScene(SceneType.WORLD) as GameScreenScene;
+		GameScreenScene world = SceneManager.StaticGetScene(SceneType.SCENE_MAIN) as GameScreenScene;
 		if(world != null) {
 			world.UpdateItemPanel(item);
 		}
 	}
 
 	public void UpdatePlayerStats() {
-		GameScreenScene world = SceneManager.StaticGetScene(SceneType.WORLD) as GameScreenScene;
+		GameScreenScene world = SceneManager.StaticGetScene(SceneType.SCENE_MAIN) as GameScreenScene;
 		if(world != null) {
 			world.UpdatePlayerStats();
 		}

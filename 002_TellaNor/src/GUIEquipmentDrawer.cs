@@ -27,7 +27,7 @@ namespace TellaNor
 
             equippedMonster = new Dugen.EquippedMonster();
             equippedMonster.SetSize(scale);
-            equippedMonster.StareTo(Dugen.Direction.DOWN);
+            equippedMonster.StareTo(Dugen.Direction.SOUTH);
           
             drawer = new MonsterDrawer(equippedMonster,
                 graphics);

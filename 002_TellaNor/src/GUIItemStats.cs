@@ -58,7 +58,7 @@ namespace TellaNor
 
         private SpriteDrawer dotDrawer;
 
-        private SpriteDrawer[] icons = new SpriteDrawer[(int)Dugen.Trait.TOTAL_TRAITS];
+        private SpriteDrawer[] icons = new SpriteDrawer[(int)Dugen.Trait.ALL];
 
         private Stats itemStats;
         private Equipment equipment;
@@ -93,7 +93,7 @@ namespace TellaNor
             statsPanel = new GUIPanel(statsPanelDst, "gui/base_gui",
                                        PanelType.WINDOW);
 
-            for (int i = 0; i < ((int)Dugen.Trait.TOTAL_TRAITS); i++ )
+            for (int i = 0; i < ((int)Dugen.Trait.ALL); i++ )
             {
                 if (traitSpriteNames[i] != null)
                 {
@@ -502,24 +502,24 @@ namespace TellaNor
             {
                 switch (TraitName.traitNames[i].type)
                 {
-                    case Dugen.Trait.TOTAL_EQUIPMENT:
-                    case Dugen.Trait.CARRY_CAPACITY:
-                    case Dugen.Trait.HIT_POINTS:
-                    case Dugen.Trait.MANA_POINTS:
-                    case Dugen.Trait.ACTIVATE:
-                    case Dugen.Trait.SLEEPING:
+                    case Dugen.Trait.REGENERATION_HP:
+                    case Dugen.Trait.REGENERATION_MP:
+                    case Dugen.Trait.HP:
+                    case Dugen.Trait.MP:
+                    case Dugen.Trait.RAGE:
+                    case Dugen.Trait.RAGE_GROWTH:
                     case Dugen.Trait.VIEW_RANGE:
-                    case Dugen.Trait.POISON_POWER:
-                    case Dugen.Trait.COLD_POWER:
-                    case Dugen.Trait.FIRE_POWER:
-                    case Dugen.Trait.LIGHTNING_POWER:
-                    case Dugen.Trait.MENTAL_POWER:
-                    case Dugen.Trait.ACID_POWER:
-                    case Dugen.Trait.WEAK_COUNTER:
-                    case Dugen.Trait.UNCURSE:
-                    case Dugen.Trait.VISION_COUNTER:
-                    case Dugen.Trait.IDENTIFY:
-                    case Dugen.Trait.RESURRECT:
+                    case Dugen.Trait.RESISTANCE_POISON:
+                    case Dugen.Trait.RESISTANCE_FREEZE:
+                    case Dugen.Trait.RESISTANCE_FIRE:
+                    case Dugen.Trait.RESISTANCE_LIGHTNING:
+                    case Dugen.Trait.RESISTANCE_CHARM:
+                    case Dugen.Trait.RESISTANCE_PHYSICAL:
+                    case Dugen.Trait.POTION_BONUS_HP:
+                    case Dugen.Trait.BALL_BONUS_MP:
+                    case Dugen.Trait.RESISTANCE_STUN:
+                    case Dugen.Trait.POTION_BONUS_MP:
+                    case Dugen.Trait.BALL_BONUS_HP:
                         continue;
                 }
 
@@ -535,7 +535,7 @@ namespace TellaNor
                                                                 preValue;
                     drawableStrings[totalStrings].value = 0;
                     drawableStrings[totalStrings].type =
-                                             StatsChangeType.STATS_CHANGE_OVERWRITE;
+                                             StatsChangeType.CHANGE_SET;
                     drawableStrings[totalStrings].trait =
                                                 TraitName.traitNames[i].type;
                     drawableStrings[totalStrings].pos.X =
@@ -598,7 +598,7 @@ namespace TellaNor
         {
             for (int i = 0; i < ResistanceName.resistanceNames.Length; i++)
             {
-                if (ResistanceName.resistanceNames[i].type == Dugen.Trait.VISION_COUNTER)
+                if (ResistanceName.resistanceNames[i].type == Dugen.Trait.RESISTANCE_STUN)
                 {
                     continue;
                 }
@@ -620,9 +620,9 @@ namespace TellaNor
                             ? " ▲" : " ▼";
                     drawableStrings[totalStrings].value = 0;
                     drawableStrings[totalStrings].type =
-                                               StatsChangeType.STATS_CHANGE_ADD;
+                                               StatsChangeType.CHANGE_ABSOLUTE;
                     drawableStrings[totalStrings].trait =
-                           Dugen.Trait.TOTAL_TRAITS;
+                           Dugen.Trait.ALL;
                     drawableStrings[totalStrings].pos.X =
                         DrawingSettings.targetWidth + TEXT_OFFSET;
                     drawableStrings[totalStrings].affected = false;

@@ -34,17 +34,17 @@ namespace TellaNor
 			string strTrait = null;
 
 			switch (trait) {
-			case Trait.INNATE_FREE_FALL_RESISTANCE:
-			case Trait.INNATE_CRIPPLE_RESISTANCE:
-			case Trait.INNATE_CORROSIVE_RESISTANCE:
-			case Trait.INNATE_FIRE_RESISTANCE:
-			case Trait.INNATE_ELECTRIC_RESISTANCE:
-			case Trait.INNATE_POISON_RESISTANCE:
+			case Trait.RESISTANCE_FREEZE:
+			case Trait.RESISTANCE_CHARM:
+			case Trait.RESISTANCE_PHYSICAL:
+			case Trait.RESISTANCE_FIRE:
+			case Trait.RESISTANCE_LIGHTNING:
+			case Trait.RESISTANCE_POISON:
 				strTrait = traitValue > 0 ? "▲" : "▼";
 				break;
 			default:
 				strTrait = traitValue.ToString();
-				if (changeType == StatsChangeType.PERCENTS) {
+				if (changeType == StatsChangeType.CHANGE_RELATIVE) {
 					strTrait += "%";
 				}
 				break;

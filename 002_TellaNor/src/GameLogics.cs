@@ -112,7 +112,7 @@ namespace TellaNor
 		{
 			sceneManager.ResetScenes(false);
             SetDungeon(null);
-			sceneManager.PushSceneEvent(SceneType.SCENE_TYPE_MAINMENU, SceneEventType.RESET_START, null);
+			sceneManager.PushSceneEvent(SceneType.SCENE_MAINMENU, SceneEventType.SCENE_CMD_START, null);
 		}
 
         public void CheckStartDialog(Dungeon newDungeon)
@@ -137,7 +137,7 @@ namespace TellaNor
                     Dialog dialog = inst.GetDialog(levelDefinition.onStartDialog);
                     if (dialog != null)
                     {
-                        sceneManager.PushSceneEvent(SceneType.SCENE_TYPE_DIALOG, SceneEventType.RESET_START, dialog);
+                        sceneManager.PushSceneEvent(SceneType.SCENE_DIALOG, SceneEventType.SCENE_CMD_START, dialog);
                     }
                 }
             }
@@ -146,11 +146,11 @@ namespace TellaNor
             TellaNor.ShowAdsIfNeeded();
             if (currentLevel >= 13)
             {
-                sceneManager.PushSceneEvent(SceneType.SCENE_ACHIVEMENTS_UNLOCKED, SceneEventType.RESET_START, null);
+                sceneManager.PushSceneEvent(SceneType.SCENE_ALL, SceneEventType.SCENE_CMD_START, null);
             }
             if (currentLevel >= 5 && settings != null && settings.CanShowRateUs())
             {
-                sceneManager.PushSceneEvent(SceneType.SCENE_RATE_US, SceneEventType.RESET_START, null);
+                sceneManager.PushSceneEvent(SceneType.SCENE_RATE_US, SceneEventType.SCENE_CMD_START, null);
             }
         }
 
@@ -213,8 +213,8 @@ namespace TellaNor
             {
                 return;
             }
-            sceneManager.PushSceneEvent(SceneType.SCENE_TYPE_GAMESCREEN, SceneEventType.RESET_END, null);
-            sceneManager.PushSceneEvent(SceneType.SCENE_TYPE_LOADING, SceneEventType.RESET_START, null);
+            sceneManager.PushSceneEvent(SceneType.SCENE_MAIN, SceneEventType.SCENE_CMD_FINISH, null);
+            sceneManager.PushSceneEvent(SceneType.SCENE_LOADING, SceneEventType.SCENE_CMD_START, null);
         }
 
         public void FromLoadingScene()
@@ -223,8 +223,8 @@ namespace TellaNor
             {
                 return;
             }
-            sceneManager.PushSceneEvent(SceneType.SCENE_TYPE_LOADING, SceneEventType.RESET_END, null);
-            sceneManager.PushSceneEvent(SceneType.SCENE_TYPE_GAMESCREEN, SceneEventType.RESET_START, null);
+            sceneManager.PushSceneEvent(SceneType.SCENE_LOADING, SceneEventType.SCENE_CMD_FINISH, null);
+            sceneManager.PushSceneEvent(SceneType.SCENE_MAIN, SceneEventType.SCENE_CMD_START, null);
         }
 
 		public void LoadLevelDoWork_android()
@@ -273,7 +273,7 @@ namespace TellaNor
 		
 		public void StartApplySettings()
 		{
-			sceneManager.PushSceneEvent(SceneType.SCENE_TYPE_LOADING, SceneEventType.RESET_START, null);
+			sceneManager.PushSceneEvent(SceneType.SCENE_LOADING, SceneEventType.SCENE_CMD_START, null);
 			ThreadPool.QueueUserWorkItem(o =>{
 				 ApplySettingsDoWork_android();
 			});
@@ -288,7 +288,7 @@ namespace TellaNor
 				if (sceneManager != null)
 				{
 					sceneManager.UpdateLocalizedResources();
-					sceneManager.PushSceneEvent(SceneType.SCENE_TYPE_LOADING, SceneEventType.RESET_END, null);
+					sceneManager.PushSceneEvent(SceneType.SCENE_LOADING, SceneEventType.SCENE_CMD_FINISH, null);
 				}
 			}
 			catch (System.Exception e)
@@ -583,7 +583,7 @@ namespace TellaNor
 			dungeon = newDungeon;
 			player = (newDungeon != null) ? newDungeon.GetPlayer() : null;
 			dungeonProcessor.SetDungeon(newDungeon);
-            GameScreenScene gameScreen = sceneManager.GetScene(SceneType.SCENE_TYPE_GAMESCREEN) as GameScreenScene;
+            GameScreenScene gameScreen = sceneManager.GetScene(SceneType.SCENE_MAIN) as GameScreenScene;
             if (gameScreen != null)
             {
                 gameScreen.SetDungeon(newDungeon, mapLayer);
@@ -601,7 +601,7 @@ namespace TellaNor
 
                 newDungeon.AddPlayerItems();
                 dungeonProcessor.SetDungeon(newDungeon);
-                GameScreenScene gameScreen = sceneManager.GetScene(SceneType.SCENE_TYPE_GAMESCREEN) as GameScreenScene;
+                GameScreenScene gameScreen = sceneManager.GetScene(SceneType.SCENE_MAIN) as GameScreenScene;
                 if (gameScreen != null)
                 {
                     gameScreen.Init();
@@ -756,16 +756,16 @@ namespace TellaNor
 			TurnPhase phase = dungeonProcessor.GetTurnPhase();
 			switch (phase)
 			{
-				case TurnPhase.TURN_PHASE_PLAYER:
+				case TurnPhase.PHASE_PLAYER:
 					EndPlayerTurn();
 					break;
-				case TurnPhase.TURN_PHASE_MONSTERS:
+				case TurnPhase.PHASE_AI:
 					CheckEndOfMonsterTurn();
 					break;
-				case TurnPhase.TURN_PHASE_MINIONS:
+				case TurnPhase.PHASE_AI_STEP1:
 					CheckEndOfMonsterTurn();
 					break;
-				case TurnPhase.TURN_PHASE_ENEMY_MINIONS:
+				case TurnPhase.PHASE_AI_STEP2:
 					CheckEndOfMonsterTurn();
 					break;
 			}
@@ -785,7 +785,7 @@ namespace TellaNor
 			{
 				if (!ProcessNonPlayerAction(action))
 				{
-					if (phase == TurnPhase.TURN_PHASE_WAIT_PLAYER)
+					if (phase == TurnPhase.PHASE_NONE)
 					{
 						if (player.IsDead())
 						{
@@ -803,16 +803,16 @@ namespace TellaNor
 			
 			switch (phase)
 			{
-				case TurnPhase.TURN_PHASE_PLAYER:
+				case TurnPhase.PHASE_PLAYER:
 					EndPlayerTurn();
 					break;
-				case TurnPhase.TURN_PHASE_MONSTERS:
+				case TurnPhase.PHASE_AI:
 					CheckEndOfMonsterTurn();
 					break;
-				case TurnPhase.TURN_PHASE_MINIONS:
+				case TurnPhase.PHASE_AI_STEP1:
 					CheckEndOfMonsterTurn();
 					break;
-				case TurnPhase.TURN_PHASE_ENEMY_MINIONS:
+				case TurnPhase.PHASE_AI_STEP2:
 					CheckEndOfMonsterTurn();
 					break;
 			}
@@ -874,7 +874,7 @@ namespace TellaNor
 		public void HandleAfterTeleport()
 		{
 			controller.CenterByPlayer();
-			controller.SwitchRenderTurn(Dugen.Direction.None);
+			controller.SwitchRenderTurn(Dugen.Direction.NONE);
 			
 			Vector2			vp = DungeonToViewPositionCentered(dungeon.GetPlayerPos());
 			
@@ -894,7 +894,7 @@ namespace TellaNor
 			Vector2 vp = new Vector2(pos.X * DrawingSettings.spriteWidth + DrawingSettings.spriteWidth/2, pos.Y * DrawingSettings.spriteHeight + DrawingSettings.spriteHeight/2);
 			switch (b.GetLootType())
 			{
-                case LootType.LOOT_TYPE_TAKEN:
+                case LootType.EXPBALL:
                     GraphicsEffectFactory.GetCrystalTakeEffect(vp);
                     SoundPlayer.Play("take_crystall");
                     if (player.GetCrystalls() >= 100)
@@ -902,10 +902,10 @@ namespace TellaNor
                         AchievementProxy.SphereCollector();
                     }
                     break;
-				case LootType.LOOT_TYPE_HEALTH:
+				case LootType.HPBALL:
 					SoundPlayer.Play("heal");
 					break;
-				case LootType.LOOT_TYPE_MANA:
+				case LootType.MPBALL:
 					SoundPlayer.Play("heal");
 					break;
 			}
@@ -913,7 +913,7 @@ namespace TellaNor
 
         public void HandleMovePlayer(Direction dir)
 		{
-            if (dir == Direction.None)
+            if (dir == Direction.NONE)
             {
                 return;
             }
@@ -925,7 +925,7 @@ namespace TellaNor
 
                 Item item = null;
                 ItemContainer container = dungeonProcessor.PlayerTakeLootMoving(out item);
-                if (item != null && item.GetItemType() == ItemType.ITEM_SPHERE)
+                if (item != null && item.GetItemType() == ItemType.LOOT)
                 {
                     MakeTakeLootEffect(item);
                     controller.RemoveItemFromCache(container);
@@ -938,7 +938,7 @@ namespace TellaNor
             }
             else
             {
-                controller.SwitchRenderTurn(Direction.None);
+                controller.SwitchRenderTurn(Direction.NONE);
             }
         }
 		
@@ -952,13 +952,13 @@ namespace TellaNor
 
             switch (ad.subtype)
             {
-                case ArmorType.ARMOR_TYPE_CLOTHES:
+                case ArmorType.CLOTH:
                     SoundPlayer.Play("take_cloth");
                     break;
-                case ArmorType.ARMOR_TYPE_LIGHT_ARMOR:
+                case ArmorType.LIGHT:
                     SoundPlayer.Play("take_light_armor");
                     break;
-                case ArmorType.ARMOR_TYPE_HEAVY_ARMOR:
+                case ArmorType.HEAVY:
                     SoundPlayer.Play("take_heavy_armor");
                     break;
             }
@@ -973,22 +973,22 @@ namespace TellaNor
             }
             switch (weapon.GetWeaponType())
             {
-                case WeaponType.WEAPON_TYPE02_BOW:
+                case WeaponType.BOW:
                     SoundPlayer.Play("take_bow");
                     break;
-                case WeaponType.WEAPON_TYPE_CLAVE:
+                case WeaponType.CLAVE:
                     SoundPlayer.Play("take_clave");
                     break;
-                case WeaponType.WEAPON_TYPE_STAFF:
+                case WeaponType.STAFF:
                     SoundPlayer.Play("take_staff");
                     break;
-                case WeaponType.WEAPON_TYPE_AXE:
+                case WeaponType.AXE:
                     SoundPlayer.Play("take_axe");
                     break;
-                case WeaponType.WEAPON_TYPE_SWORD:
+                case WeaponType.SWORD:
                     SoundPlayer.Play("take_sword");
                     break;
-                case WeaponType.WEAPON_TYPE_DAGGER:
+                case WeaponType.DAGGER:
                     SoundPlayer.Play("take_dagger");
                     break;
             }
@@ -997,15 +997,15 @@ namespace TellaNor
 		public bool HandleTakeEquipmentItem(Item item, EquippedMonster monster, out EquipmentItem oldItem)
 		{
 			EquipmentPlace place = dungeonProcessor.TakeEquipmentItem(monster, item, out oldItem);
-			if (place == EquipmentPlace.EQUIPMENT_PLACE_NONE)
+			if (place == EquipmentPlace.ALL)
 			{
 				return false;
 			}
-			controller.SwitchRenderTurn(Direction.None);
+			controller.SwitchRenderTurn(Direction.NONE);
 			controller.UpdateItem(oldItem);
 			controller.UpdatePlayerEquipment(place);
-            monster.SetLastAction(LastAction.LAST_ACTION_TAKE_ITEM);
-            if (item.IsFlagSet(ItemFlags.ITEM_FLAG_CURSED))
+            monster.SetLastAction(LastAction.TAKE_ITEM);
+            if (item.IsFlagSet(ItemFlags.ITEM_CURSED))
             {
                 SoundPlayer.Play("curse");
                 return true;
@@ -1013,21 +1013,21 @@ namespace TellaNor
 
 			switch (item.GetItemType())
 			{
-				case ItemType.ITEM_CLOTHES:
-				case ItemType.ITEM_LIGHT:
-				case ItemType.ITEM_HEAVY:
+				case ItemType.ARMOR:
+				case ItemType.HELMET:
+				case ItemType.BOOTS:
 					PlayTakeArmorSound(item);
 					break;
-                case ItemType.ITEM_WEAPON:
+                case ItemType.WEAPON:
                     PlayTakeWeaponSound(item);
                     break;
-                case ItemType.ITEM_SHIELD:
+                case ItemType.SHIELD:
 					SoundPlayer.Play("take_shield");
 					break;
-				case ItemType.ITEM_RING:
+				case ItemType.RING:
                     SoundPlayer.Play("take_ring");
 					break;
-				case ItemType.ITEM_AMULET:
+				case ItemType.AMULET:
 					SoundPlayer.Play("take_amulet");
 					break;
 			}
@@ -1045,7 +1045,7 @@ namespace TellaNor
             {
                 return;
             }
-            sceneManager.PushSceneEvent(SceneType.SCENE_TYPE_DIALOG, SceneEventType.RESET_START, dialog);
+            sceneManager.PushSceneEvent(SceneType.SCENE_DIALOG, SceneEventType.SCENE_CMD_START, dialog);
         }
 		public bool HandleTakePotion(EquippedMonster monster, Potion potion)
 		{
@@ -1054,26 +1054,26 @@ namespace TellaNor
 				return false;
 			}
             PotionTable potionTable = PotionTable.GetInstance();
-            controller.SwitchRenderTurn(Direction.None);
+            controller.SwitchRenderTurn(Direction.NONE);
             PotionType  potionType = potion.GetPotionType();
             bool isKnown = potionTable.IsKnown(potionType);
             bool takeResult = dungeonProcessor.TakePotion(monster, potion);
             switch (potionType)
             {
-                case PotionType.POTION_TYPE_SUMMON_MINOR_DEMON:
-                case PotionType.POTION_TYPE_AMNESIA:
-                case PotionType.POTION_TYPE_HASTE_SELF_GROUP:
-                case PotionType.POTION_TYPE_LOWER_RESISTANCE_GROUP:
-                case PotionType.POTION_TYPE_WEAKNESS_GROUP:
-                case PotionType.POTION_TYPE_INSANITY_GROUP:
-                case PotionType.POTION_TYPE_HORROR_GROUP:
-                case PotionType.POTION_TYPE_CHARM_GROUP:
-                case PotionType.POTION_TYPE_POISON:
+                case PotionType.PAIN:
+                case PotionType.OBLIVION:
+                case PotionType.SLOW:
+                case PotionType.VULNERABILITY:
+                case PotionType.WEAKNESS:
+                case PotionType.MADNESS:
+                case PotionType.BLIND:
+                case PotionType.WEAKMIND:
+                case PotionType.SICKNESS:
                     SoundPlayer.Play("potion_drink", "curse");
                     break;
-                case PotionType.POTION_TYPE_ACID:
+                case PotionType.BIGHEAD:
                     SoundPlayer.Play("potion_drink", "curse");
-                    this.controller.UpdatePlayerEquipment(EquipmentPlace.EQUIPMENT_PLACE_ARMOR);
+                    this.controller.UpdatePlayerEquipment(EquipmentPlace.HEAD);
                     break;
                 default:
                     SoundPlayer.Play("potion_drink");
@@ -1089,13 +1089,13 @@ namespace TellaNor
 		
 		public bool HandleDropItem()
 		{
-			EquipmentScene equipmentScene = sceneManager.GetScene(SceneType.SCENE_TYPE_EQUIPMENT) as EquipmentScene;
+			EquipmentScene equipmentScene = sceneManager.GetScene(SceneType.SCENE_EQUIPMENT) as EquipmentScene;
 			if (equipmentScene == null)
 			{
 				return false;
 			}
 			EquipmentPlace droppedPlace = equipmentScene.GetDropppedItem();
-			if (droppedPlace == EquipmentPlace.EQUIPMENT_PLACE_NONE)
+			if (droppedPlace == EquipmentPlace.ALL)
 			{
 				return false;
 			}
@@ -1114,18 +1114,18 @@ namespace TellaNor
 		public bool HandleChangeWeapon()
 		{
 			Equipment	equipment = player.GetEquipment();
-			EquipmentItem mainWeapon = equipment.GetItemAt(EquipmentPlace.EQUIPMENT_PLACE_WEAPON);
-			EquipmentItem	secondaryWeapon = equipment.GetItemAt(EquipmentPlace.EQUIPMENT_PLACE_SECONDARY_WEAPON);
-            if (mainWeapon != null && mainWeapon.IsFlagSet(ItemFlags.ITEM_FLAG_CURSED))
+			EquipmentItem mainWeapon = equipment.GetItemAt(EquipmentPlace.ARM1);
+			EquipmentItem	secondaryWeapon = equipment.GetItemAt(EquipmentPlace.SECOND_WEAPON);
+            if (mainWeapon != null && mainWeapon.IsFlagSet(ItemFlags.ITEM_CURSED))
             {
                 this.dungeonProcessor.QueueDialogEvent("dlg:item_cursed");
                 return false;
             }
 			
 			dungeonProcessor.ChangeWeapons(player, mainWeapon, secondaryWeapon);
-			controller.SwitchRenderTurn(Direction.None);
-			controller.UpdatePlayerEquipment(EquipmentPlace.EQUIPMENT_PLACE_WEAPON);
-            player.SetLastAction(LastAction.LAST_ACTION_TAKE_WEAPON);
+			controller.SwitchRenderTurn(Direction.NONE);
+			controller.UpdatePlayerEquipment(EquipmentPlace.ARM1);
+            player.SetLastAction(LastAction.CHANGED_WEAPONS);
 			if (secondaryWeapon != null)
 			{
 				PlayTakeWeaponSound(secondaryWeapon);
@@ -1136,7 +1136,7 @@ namespace TellaNor
 			{
 				return true;
 			}
-			if (newWeapon.GetItemType() == ItemType.ITEM_SPHERE)
+			if (newWeapon.GetItemType() == ItemType.LOOT)
 			{
 				MakeTakeLootEffect(newWeapon);
 				controller.UpdateItem(null);
@@ -1151,7 +1151,7 @@ namespace TellaNor
 		
 		public void SwitchRenderTurn()
 		{
-			controller.SwitchRenderTurn(Direction.None);
+			controller.SwitchRenderTurn(Direction.NONE);
 		}
 		
 		public bool HandleTakeItem(bool handlingPotion)
@@ -1168,7 +1168,7 @@ namespace TellaNor
 			ItemContainer container = dungeonProcessor.TakeItemFromContainer(playerTile, playerPos);
 			switch (item.GetItemType())
 			{
-				case ItemType.ITEM_POTION:
+				case ItemType.POTION:
 					if (handlingPotion)
 					{
 						if (HandleTakePotion(player, item as Potion))
@@ -1183,13 +1183,13 @@ namespace TellaNor
 						return HandleKeepPotion(item);
 					}
 					break;
-                case ItemType.ITEM_CLOTHES:
-                case ItemType.ITEM_LIGHT:
-                case ItemType.ITEM_HEAVY:
-                case ItemType.ITEM_WEAPON:
-                case ItemType.ITEM_RING:
-                case ItemType.ITEM_AMULET:
-                case ItemType.ITEM_SHIELD:
+                case ItemType.ARMOR:
+                case ItemType.HELMET:
+                case ItemType.BOOTS:
+                case ItemType.WEAPON:
+                case ItemType.RING:
+                case ItemType.AMULET:
+                case ItemType.SHIELD:
 					{
 						EquipmentItem oldItem = null;
 						if (HandleTakeEquipmentItem(item, player, out oldItem))
@@ -1222,7 +1222,7 @@ namespace TellaNor
 			{
 				return false;
 			}
-			if (item.GetItemType() != ItemType.ITEM_POTION)
+			if (item.GetItemType() != ItemType.POTION)
 			{
 				return false;
 			}
@@ -1237,8 +1237,8 @@ namespace TellaNor
 			
 			dungeon.RemoveItemContainer(container);
 			this.player.TakePotion(potion.GetPotionType());
-            this.player.SetLastAction(LastAction.LAST_ACTION_TAKE_ITEM);
-			controller.SwitchRenderTurn(Direction.None);
+            this.player.SetLastAction(LastAction.TAKE_ITEM);
+			controller.SwitchRenderTurn(Direction.NONE);
 			
 			return true;
 		}		
@@ -1252,7 +1252,7 @@ namespace TellaNor
 			{
 				return false;
 			}
-			if (item.GetItemType() != ItemType.ITEM_POTION)
+			if (item.GetItemType() != ItemType.POTION)
 			{
 				return false;
 			}
@@ -1275,8 +1275,8 @@ namespace TellaNor
                 this.HandleTakePotion(this.player, potion);
             }
 			controller.UpdateItem(null);
-            this.player.SetLastAction(LastAction.LAST_ACTION_TAKE_ITEM);
-			controller.SwitchRenderTurn(Direction.None);
+            this.player.SetLastAction(LastAction.TAKE_ITEM);
+			controller.SwitchRenderTurn(Direction.NONE);
 			return true;
 		}
 
@@ -1302,7 +1302,7 @@ namespace TellaNor
             if (dungeonProcessor.ProcessPlayerActiveSkill(skillIdx))
             {
                 SceneManager sceneManager = SceneManager.GetInstance();
-                GameScreenScene gameScreen = sceneManager.GetScene(SceneType.SCENE_TYPE_GAMESCREEN) as GameScreenScene;
+                GameScreenScene gameScreen = sceneManager.GetScene(SceneType.SCENE_MAIN) as GameScreenScene;
                 if (gameScreen != null)
                 {
                     gameScreen.UpdateButtonStatus(skillIdx, dungeon);
@@ -1313,13 +1313,13 @@ namespace TellaNor
                 status.SetRecalc(false);
                 controller.UpdatePlayerStats();
             }
-            controller.SwitchRenderTurn(Direction.None);
+            controller.SwitchRenderTurn(Direction.NONE);
         }
 
         public void HandleSelectSkill(InputAction action)
         {
             SceneManager sceneManager = SceneManager.GetInstance();
-            SkillSelection selectionScene = sceneManager.GetScene(SceneType.SCENE_TYPE_SKILL_SELECTION) as SkillSelection;
+            SkillSelection selectionScene = sceneManager.GetScene(SceneType.SCENE_SELECT_SKILL) as SkillSelection;
             if (selectionScene == null)
             {
                 return;
@@ -1348,14 +1348,14 @@ namespace TellaNor
             }
             if (idx != -1)
             {
-                sceneManager.PushSceneEvent(SceneType.SCENE_TYPE_SKILL_SELECTION, SceneEventType.RESET_START, idx);
+                sceneManager.PushSceneEvent(SceneType.SCENE_SELECT_SKILL, SceneEventType.SCENE_CMD_START, idx);
             }
         }
 
         public void HandlePlayerAttack()
         {
             dungeonProcessor.PlayerAttacks();
-            controller.SwitchRenderTurn(Direction.None);
+            controller.SwitchRenderTurn(Direction.NONE);
         }
 
         public void HandleLookPlayer(Direction dir)
@@ -1413,7 +1413,7 @@ namespace TellaNor
         {
             // skip turn
             dungeonProcessor.StartPlayerTurn();
-            controller.SwitchRenderTurn(Direction.None);
+            controller.SwitchRenderTurn(Direction.NONE);
             dungeonProcessor.EndPlayerTurn();
             CheckForDungeonEvents();
             dungeonProcessor.StartMonstersTurn();
@@ -1425,18 +1425,18 @@ namespace TellaNor
             {
                 case InputAction.MOVE_NORTH:
                 case InputAction.LOOK_NORTH:
-                    return Direction.North;
+                    return Direction.NORTH;
                 case InputAction.MOVE_SOUTH:
                 case InputAction.LOOK_SOUTH:
-                    return Direction.South;
+                    return Direction.SOUTH;
                 case InputAction.MOVE_EAST:
                 case InputAction.LOOK_EAST:
-                    return Direction.East;
+                    return Direction.EAST;
                 case InputAction.MOVE_WEST:
                 case InputAction.LOOK_WEST:
-                    return Direction.West;
+                    return Direction.WEST;
             }
-            return Direction.None;
+            return Direction.NONE;
         }
 
         private void ShowRageEffect(Monster monster)
@@ -1446,7 +1446,7 @@ namespace TellaNor
                 return;
             }
 
-            int rage = (player != null) ? player.GetTrait(Trait.TRAIT_RAGE) : 0;
+            int rage = (player != null) ? player.GetTrait(Trait.RAGE) : 0;
             if ((rage == Stats.MAX_RAGE) && (previousRage < Stats.MAX_RAGE))
             {
                 Vector2 vp = DungeonToViewPositionCentered(monster.GetValidPos());
@@ -1462,8 +1462,8 @@ namespace TellaNor
                 return;
             }
 
-            int hp = (player != null) ? player.GetTrait(Trait.TRAIT_HEALTH) : 0;
-            int low_hp = (player != null) ? player.GetTrait(Trait.TRAIT_MAX_HEALTH) / 4 : 0;
+            int hp = (player != null) ? player.GetTrait(Trait.HP) : 0;
+            int low_hp = (player != null) ? player.GetTrait(Trait.MAX_HP) / 4 : 0;
             if ((hp < low_hp) && (previousHP >= low_hp))
             {
                 Vector2 vp = DungeonToViewPositionCentered(monster.GetValidPos());
@@ -1491,18 +1491,18 @@ namespace TellaNor
 		
 		private void DrinkPotionIfHave(InputAction action)
         {
-            PotionType potionType = PotionType.POTION_TYPE_NONE;
+            PotionType potionType = PotionType.NONE;
             switch (action)
             {
                 case InputAction.DRINK_HP_POTION:
-                    potionType = PotionType.POTION_TYPE_HEALTH;
+                    potionType = PotionType.HEALTH;
 					break;
 				case InputAction.DRINK_MP_POTION:
-                    potionType = PotionType.POTION_TYPE_MANA;
+                    potionType = PotionType.MANA;
 					break;
             }
 
-            if (potionType == PotionType.POTION_TYPE_NONE)
+            if (potionType == PotionType.NONE)
             {
                 return;
             }
@@ -1513,14 +1513,14 @@ namespace TellaNor
                 SoundPlayer.Play("potion_drink");
                 dungeonProcessor.TakePotion(player, potionType);
                 dungeonProcessor.StartPlayerTurn();
-                controller.SwitchRenderTurn(Direction.None);
-                player.SetLastAction(LastAction.LAST_ACTION_TAKE_ITEM);
+                controller.SwitchRenderTurn(Direction.NONE);
+                player.SetLastAction(LastAction.TAKE_ITEM);
             }
 			else
             {
                 dungeonProcessor.StartPlayerTurn();
-                controller.SwitchRenderTurn(Direction.None);
-                player.SetLastAction(LastAction.LAST_ACTION_NOTHING);
+                controller.SwitchRenderTurn(Direction.NONE);
+                player.SetLastAction(LastAction.IDLE);
             }
 		}
 		
@@ -1604,7 +1604,7 @@ namespace TellaNor
 					else
 					{
 						dungeonProcessor.StartPlayerTurn();
-						controller.SwitchRenderTurn(Direction.None); // player is shackled
+						controller.SwitchRenderTurn(Direction.NONE); // player is shackled
 					}
 					break;
 				case InputAction.LOOK_NORTH:
@@ -1616,7 +1616,7 @@ namespace TellaNor
 				case InputAction.ROTATE:
                     Direction playerDir = player.LookingTo();
 					HandleLookPlayer(DirectionDescriptor.RotateClockwise(playerDir));
-					controller.SwitchRenderTurn(Direction.None);
+					controller.SwitchRenderTurn(Direction.NONE);
 					return true;
 				case InputAction.CHANGE_WEAPON:
 					dungeonProcessor.StartPlayerTurn();
@@ -1700,7 +1700,7 @@ namespace TellaNor
             for (int idx = 0; idx < count; ++idx)
             {
                 GameEvent e = ge[idx];
-                if (e.IsProcessed() || (e.GetID() != GameEventID.GAME_EVENT_ID_SCENE))
+                if (e.IsProcessed() || (e.GetID() != GameEventID.SCENE))
                 {
                     continue;
                 }
@@ -1728,58 +1728,58 @@ namespace TellaNor
 				}
 				switch (e.GetID())
 				{
-					case GameEventID.GAME_EVENT_ID_SKILL:
+					case GameEventID.SKILL:
 						ProcessSkillEvent(e);
 						break;
-					case GameEventID.GAME_EVENT_ID_EVADE:
+					case GameEventID.EVADE:
 						ProcessEvadeEvent(e);
 						break;
-					case GameEventID.GAME_EVENT_ID_HEAL_TURN:
+					case GameEventID.HEAL_TURN:
 						ProcessHealTurnEvent(e);
 						break;
-					case GameEventID.GAME_EVENT_ID_HEAL:
+					case GameEventID.HEAL:
 						ProcessHealEvent(e);
 						break;
-					case GameEventID.GAME_EVENT_ID_HIT:
+					case GameEventID.HIT:
 						ProcessHitEvent(e);
 						break;
-					case GameEventID.GAME_EVENT_ID_POISON:
+					case GameEventID.POISON:
 						ProcessPoisonEvent(e);
 						break;
-					case GameEventID.GAME_EVENT_ID_BURNING:
+					case GameEventID.BURNING:
 						ProcessBurningEvent(e);
 						break;
-					case GameEventID.GAME_EVENT_ID_TRAP:
+					case GameEventID.TRAP:
 						ProcessTrapEvent(e);
 						break;
-					case GameEventID.GAME_EVENT_ID_DEATH:
+					case GameEventID.DEATH:
 						ProcessDeathEvent(e);
 						break;
-					case GameEventID.GAME_EVENT_ID_TAKE_POTION:
+					case GameEventID.POTION:
 						ProcessTakePotion(e);
 						break;
-					case GameEventID.GAME_EVENT_ID_TAKE_BALL:
+					case GameEventID.BALL:
 						ProcessTakeBall(e);
 						break;
-					case GameEventID.GAME_EVENT_ID_TELEPORT:
+					case GameEventID.TELEPORT:
 						ProcessTeleportEvent(e);
 						break;
-					case GameEventID.GAME_EVENT_ID_EFFECT: //it is all about graphics
+					case GameEventID.EFFECT: //it is all about graphics
 						ProcessEffectEvent(e);
 						break;
-					case GameEventID.GAME_EVENT_ID_DIALOG:
+					case GameEventID.DIALOG:
 						ProcessDialogEvent(e);
 						break;
-					case GameEventID.GAME_EVENT_ID_SCENE:
+					case GameEventID.SCENE:
 						ProcessSceneEvent(e);
 						break;
-                    case GameEventID.GAME_EVENT_ID_DUNGEON:
+                    case GameEventID.ACTION:
                         ProcessDungeonEvent(e);
                         break;
-					case GameEventID.GAME_EVENT_ID_SOUND:
+					case GameEventID.SOUND:
 						ProcessSoundEvent(e);
 						break;
-					case GameEventID.GAME_EVENT_ID_ACHIEVEMENT:
+					case GameEventID.ACHIEVEMENT:
 						ProcessAchievementEvent(e);
 						break;
 				}
@@ -1796,10 +1796,10 @@ namespace TellaNor
 			}
 			switch (evt.GetAchievement())
 			{
-				case Achievement.ACHIEVEMENT_MINOTAUR:
+				case Achievement.MinotaurDefeat:
 					AchievementProxy.UnlockMinotaur();
 					break;
-				case Achievement.ACHIEVEMENT_HYDRA:
+				case Achievement.HydraDefeat:
 					AchievementProxy.UnlockHydra();
 					break;
 			}
@@ -1828,7 +1828,7 @@ namespace TellaNor
 			{
 				return;
 			}
-			sceneManager.PushSceneEvent(SceneType.SCENE_TYPE_DIALOG, SceneEventType.RESET_START, dialog);
+			sceneManager.PushSceneEvent(SceneType.SCENE_DIALOG, SceneEventType.SCENE_CMD_START, dialog);
 		}
 		
 		private void	ProcessHealPotion(PotionType potionType, PotionEvent pe, Color color)
@@ -1869,12 +1869,12 @@ namespace TellaNor
             PotionType potionType = pe.GetPotionType();
             switch (potionType)
             {
-                case PotionType.POTION_TYPE_HEALTH:
-                case PotionType.POTION_TYPE_AN_UNDEAD_BLESSING:
+                case PotionType.HEALTH:
+                case PotionType.RECOVERY_HP:
                     ProcessHealPotion(potionType, pe, StaticData.healColor);
 					break;
-                case PotionType.POTION_TYPE_MANA:
-                case PotionType.POTION_TYPE_AN_UNDEAD_HEAL:
+                case PotionType.MANA:
+                case PotionType.RECOVERY_MP:
                     ProcessHealPotion(potionType, pe, StaticData.manaColor);
 				break;
 			}
@@ -1912,12 +1912,12 @@ namespace TellaNor
                     }
 					switch (type)
 					{
-						case LootType.LOOT_TYPE_MANA:
+						case LootType.MPBALL:
 							{
 								ProcessManaBallEndEffect(pos, StaticData.manaColor);
                                 break;
 							}
-						case LootType.LOOT_TYPE_HEALTH:
+						case LootType.HPBALL:
 							{
 								ProcessManaBallEndEffect(pos, StaticData.healColor);
 								break;
@@ -1937,10 +1937,10 @@ namespace TellaNor
 			
 			switch (type)
 			{
-				case LootType.LOOT_TYPE_HEALTH:
+				case LootType.HPBALL:
 					ProcessHealEffect(targetPos, be.GetValue(), StaticData.healColor);
 					break;
-				case LootType.LOOT_TYPE_MANA:
+				case LootType.MPBALL:
 					ProcessHealEffect(targetPos, be.GetValue(), StaticData.manaColor);
 					break;
 			}
@@ -1979,7 +1979,7 @@ namespace TellaNor
                 return;
             }
             DungeonEventType detype = de.GetDungeonEventType();
-            if (detype == DungeonEventType.DUNGEON_EVENT_TYPE_TILE)
+            if (detype == DungeonEventType.DOOR_OPENED)
             {
                 this.ProcessDoorEvent((Door)de.GetObjectData());
             }
@@ -2031,23 +2031,23 @@ namespace TellaNor
 			{
 				switch (trap.GetTrapType())
 				{
-                    case TrapEventType.TRAP_EVENT_TYPE_FIREPILLAR:
+                    case TrapEventType.TRAP_DAMAGE:
 						GraphicsEffectFactory.GetParticleEffect(vp, "firepillar");
 						SoundPlayer.Play("fireball");
 						break;
-                    case TrapEventType.TRAP_EVENT_TYPE_POISON:
+                    case TrapEventType.TRAP_POISON:
 						vp.Y += DrawingSettings.spriteHeight;
 						GraphicsEffectFactory.GetParticleEffect(vp, "poisonpillar");
 						break;
-                    case TrapEventType.TRAP_EVENT_TYPE_FROST:
+                    case TrapEventType.TRAP_FROZE:
 						ProcessStaticSpriteEffect(trap.GetPos(), "attached_froze", 0, 25);
 						SoundPlayer.Play("freeze");
 						break;
-                    case TrapEventType.TRAP_EVENT_TYPE_EXPLODING:
+                    case TrapEventType.TRAP_SUMMON:
 						this.controller.UpdateMonsterDrawers();
 						GraphicsEffectFactory.GetParticleEffect(vp, "explosion.smoke");
 						break;
-                    case TrapEventType.TRAP_EVENT_TYPE_CURSE:
+                    case TrapEventType.TRAP_CURSE:
 					{
 						int effects = trap.GetParam(0);
 						if ((effects & 1) == 1) // weakness
@@ -2069,18 +2069,18 @@ namespace TellaNor
 						SoundPlayer.Play("magic");
 						break;
 					}
-                    case TrapEventType.TRAP_EVENT_TYPE_RUNIC_CIRCLE:
+                    case TrapEventType.TRAP_MPSTEAL:
 						SoundPlayer.Play("magic");
 						GraphicsEffectFactory.GetSparksToCenterEffect(vp, StaticData.manaColor);
 						break;
-                    case TrapEventType.TRAP_EVENT_TYPE_HELLFIRE:
+                    case TrapEventType.TRAP_FIRE:
 						for	(int i = 0; i < 10; ++i)
 						{
 							ProcessStaticSpriteEffect(pos, (Dice.Occurs(70)) ? "attached_fire" : "attached_fire2", 25);
 						}
 						SoundPlayer.Play("fireball");
 						break;
-                    case TrapEventType.TRAP_EVENT_TYPE_CHAIN_LIGHTNING:
+                    case TrapEventType.TRAP_LIGHTNING:
 						GraphicsEffectFactory.GetShockEfffect(Color.White, vp, 4);
 						SoundPlayer.Play("lightning");
 						break;
@@ -2134,51 +2134,51 @@ namespace TellaNor
             Skill skill = se.GetSkill();
 			switch (skill.skillType)
 			{
-                case SkillType.SKILL_TYPE_POWER_ATTACK:
+                case SkillType.POWER_ATTACK:
                     this.ProcessPowerAttackSkill(se);
                     break;
-                case SkillType.SKILL_TYPE_BASIC_ROUND_ATTACK:
+                case SkillType.ROUND_ATTACK:
                     this.ProcessRoundAttackSkill(se);
                     break;
-                case SkillType.SKILL_TYPE_BLESSING:
-                case SkillType.SKILL_TYPE_NEUTRALIZE_POISON:
+                case SkillType.HEAL:
+                case SkillType.HEALING:
                     this.ProcessHealSkill(se);
                     SoundPlayer.Play("heal");
                     break;
-                case SkillType.SKILL_TYPE_MANA_BLESSING:
+                case SkillType.MEDITATION:
                     this.ProcessManaHealSkill(se);
                     SoundPlayer.Play("recovery");
                     break;
-                case SkillType.SKILL_TYPE_RECOVERY:
+                case SkillType.RECOVERY:
                     SoundPlayer.Play("recovery");
                     break;
-				case SkillType.SKILL_TYPE_DARKNESS:
+				case SkillType.DARKNESS:
 					ProcessDarknessSkill(se);
 					SoundPlayer.Play("bad_spell");
 					break;
-                case SkillType.SKILL_TYPE_COMPANION_SUMMON:
-                case SkillType.SKILL_TYPE_DEMON_SUMMON:
-                case SkillType.SKILL_TYPE_POSSESS_MINION:
+                case SkillType.SUMMON_SLIME:
+                case SkillType.SUMMON:
+                case SkillType.SUMMON_GOLD:
                     this.ProcessSummonSkill(se);
 					break;
-                case SkillType.SKILL_TYPE_FIREBALL:
+                case SkillType.FIREBALL:
                     this.ProcessFireball(se);
 					break;
-                case SkillType.SKILL_TYPE_FIRE_STORM:
+                case SkillType.FIRESTORM:
                     ProcessFirestorm(se);
                     break;
-                case SkillType.SKILL_TYPE_ICICLE:
+                case SkillType.FROZENBALL:
                     this.ProcessMovingSpriteEffect(se, "effects/icicle_small");
 					Vector2 vp2 = DungeonToViewPositionCentered(se.GetTargetPos());
 					vp2.Y += DrawingSettings.spriteHeight/2;
 					GraphicsEffectFactory.GetCircleParticlesEffect(vp2, "effects/small_icy_cloud", 16, Color.Snow, 15, 10);
 					SoundPlayer.Play("freeze");
 					break;
-                case SkillType.SKILL_TYPE_FROST_NOVA:
+                case SkillType.FROST_NOVA:
 					this.ProcessFrostNova(se);
 					SoundPlayer.Play("freeze");
 					break;
-                case SkillType.SKILL_TYPE_LIGHTNING:
+                case SkillType.LIGHTNINGBALL:
                     if (se.GetTargetMonster() == null)
                     {
                         Monster shooter = se.GetUser();
@@ -2191,113 +2191,113 @@ namespace TellaNor
                     }
 					SoundPlayer.Play("lightning");
 					break;
-				case SkillType.SKILL_TYPE_CORPSE_EXPLOSION:
+				case SkillType.NECROMANCY:
 					ProcessNecromancySkill(se);
 					break;
-				case SkillType.SKILL_TYPE_CHAIN_LIGHTNING:
+				case SkillType.ATTACHED_LIGHTNING:
 					SoundPlayer.Play("lightning");
 					ProcessShockEffect(se);
 					break;
-                case SkillType.SKILL_TYPE_FAR_ATTACK:
+                case SkillType.FAR_ATTACK:
 					this.ProcessFarAttack(se);
 					break;
-                case SkillType.SKILL_TYPE_NEAR_ATTACK:
+                case SkillType.NEAR_ATTACK:
 					this.ProcessNearAttack(se);
 					break;
-                case SkillType.SKILL_TYPE_MAGIC_MISSILE:
+                case SkillType.STAFF_ATTACK:
 					this.ProcessMovingSpriteEffect(se, "effects/staff_attack");
 					SoundPlayer.Play("staff");
 					break;
-				case SkillType.SKILL_TYPE_THROW_AXE:
+				case SkillType.STINGER_ATTACK:
 					this.ProcessNearAttack(se);
 					break;
-                case SkillType.SKILL_TYPE_ACTIVE_DEFENSE:
+                case SkillType.ACTIVE_DEFENSE:
 					ProcessActiveDefense(se);
 					break;
-                case SkillType.SKILL_TYPE_BACKSTAB:
+                case SkillType.BACKSTAB:
 					ProcessStaticSpriteEffect(se, "effects/backstab");
 					SoundPlayer.Play("sword");
 					break;
-                case SkillType.SKILL_TYPE_HELLFIRE:
+                case SkillType.ATTACHED_FIRE_FAR:
 					SoundPlayer.Play("fireball");
 					for	(int i = 0; i < 10; ++i)
 					{
 						ProcessStaticSpriteEffect(se, (Dice.Occurs(70)) ? "attached_fire" : "attached_fire2", 25);
 					}
 					break;
-                case SkillType.SKILL_TYPE_FIRESTORM:
+                case SkillType.ATTACHED_FIRE:
 					for	(int i = 0; i < 3; ++i)
 					{
 						ProcessStaticSpriteEffect(se, (Dice.Occurs(70)) ? "attached_fire" : "attached_fire2", 25);
 					}
 					break;
-                case SkillType.SKILL_TYPE_TORNADO:
-                case SkillType.SKILL_TYPE_ARCANE_FLAME:
+                case SkillType.TORNADO:
+                case SkillType.HOLY_BEAM:
 					ProcessTornado(se);
 					SoundPlayer.Play("fireball");
 					break;
-                case SkillType.SKILL_TYPE_BURNING_HANDS:
-                case SkillType.SKILL_TYPE_LINE_OF_FIRE:
+                case SkillType.FIERY:
+                case SkillType.FLAME:
 					SoundPlayer.Play("fireball");
 					for	(int i = 0; i < 3; ++i)
 					{
 						ProcessStaticSpriteEffect(se, "attached_fire", 25);
 					}
 					break;
-                case SkillType.SKILL_TYPE_QUAKE:
+                case SkillType.QUAKE:
 					ProcessQuake(se);
 					break;
-                case SkillType.SKILL_TYPE_ICE_STORM:
+                case SkillType.ICE_STORM:
 					ProcessIceStorm(se);
 					SoundPlayer.Play("freeze");
 					break;
-                case SkillType.SKILL_TYPE_FROST_PATH:
+                case SkillType.ATTACHED_FROST:
 					ProcessStaticSpriteEffect(se, "attached_froze");
 					SoundPlayer.Play("freeze");
 					break;
-                case SkillType.SKILL_TYPE_VAMPIRIC_STAFF:
-                case SkillType.SKILL_TYPE_ICICLE_STORM:
+                case SkillType.HP_STEAL:
+                case SkillType.CHARMER:
 					SoundPlayer.Play("bad_spell");
 					ProcessHPSteal(se);
 					break;
-                case SkillType.SKILL_TYPE_MANA_STEAL:
+                case SkillType.MP_STEAL:
 					SoundPlayer.Play("bad_spell");
 					ProcessMPSteal(se);
 					break;
-                case SkillType.SKILL_TYPE_WEAKNESS:
-                case SkillType.SKILL_TYPE_AMNESIA:
-                case SkillType.SKILL_TYPE_INSANITY:
-                case SkillType.SKILL_TYPE_POISON:
-                case SkillType.SKILL_TYPE_COMMAND:
-                case SkillType.SKILL_TYPE_MINDBLAST:
-                case SkillType.SKILL_TYPE_LOWER_RESISTANCE:
-                case SkillType.SKILL_TYPE_DEMONIC_POSSESS:
+                case SkillType.WEAKNESS:
+                case SkillType.MIND_CONTROL:
+                case SkillType.MADNESS:
+                case SkillType.PLAGUE:
+                case SkillType.SHACKLE:
+                case SkillType.DEFENSE_BREAK:
+                case SkillType.WEAKNESS_ALL:
+                case SkillType.MADNESS_ALL:
 					SoundPlayer.Play("magic");
 					ProcessCurse(se, skill.skillType);
 					break;
-                case SkillType.SKILL_TYPE_DESINTEGRATE:
+                case SkillType.DESINTEGRATION:
 					ProcessDesintegrationSkill(se);
 					break;
-                case SkillType.SKILL_TYPE_SHACKLE:
-                case SkillType.SKILL_TYPE_COWARDISE:
-                case SkillType.SKILL_TYPE_FEEBLEMIND:
-                case SkillType.SKILL_TYPE_HORROR:
-                case SkillType.SKILL_TYPE_DEFENSE_BREAK:
-                case SkillType.SKILL_TYPE_PRAY_BAD:
-                case SkillType.SKILL_TYPE_WEAKNESS_BAD:
+                case SkillType.ATTACHED_SHACKLE:
+                case SkillType.ATTACHED_HORROR:
+                case SkillType.ATTACHED_MADNESS:
+                case SkillType.HORROR:
+                case SkillType.ATTACHED_DEFENSE_BREAK:
+                case SkillType.PRAY:
+                case SkillType.ATTACHED_WEAKNESS:
 					ProcessCurse(se, skill.skillType);
 					break;
-				case SkillType.SKILL_TYPE_VAMPIRIC_BITE:
+				case SkillType.VAMPIRISM:
 					SoundPlayer.Play("bad_spell");
 					ProcessVampirism(se);
 					break;
 
-                case SkillType.SKILL_TYPE_KILL_CHANCE:
-                case SkillType.SKILL_TYPE_PUNISH_NON_BELIEVER:
+                case SkillType.KILL_CHANCE:
+                case SkillType.DEATH_BLOW:
 					ProcessKillChance(se);
 					break;
-                case SkillType.SKILL_TYPE_RAISE_DEAD_PEASANT:
-                case SkillType.SKILL_TYPE_RAISE_DEAD_GRAVE_GUARD:
+                case SkillType.DEAD_RISING:
+                case SkillType.RESSURECT_AREA:
 				ProcessRaiseDeadSkill(se);
 				break;
 			}
@@ -2311,36 +2311,36 @@ namespace TellaNor
 
 			switch (skillType)
 			{
-				case SkillType.SKILL_TYPE_WEAKNESS:
-				case SkillType.SKILL_TYPE_WEAKNESS_BAD:
-				case SkillType.SKILL_TYPE_LOWER_RESISTANCE:
+				case SkillType.WEAKNESS:
+				case SkillType.ATTACHED_WEAKNESS:
+				case SkillType.WEAKNESS_ALL:
 					spriteIcon = "skill/weakness";
 					break;
-				case SkillType.SKILL_TYPE_COMMAND:
-				case SkillType.SKILL_TYPE_SHACKLE:
+				case SkillType.SHACKLE:
+				case SkillType.ATTACHED_SHACKLE:
 					spriteIcon = "skill/shackle";
 					break;
-				case SkillType.SKILL_TYPE_INSANITY:
-				case SkillType.SKILL_TYPE_FEEBLEMIND:
-				case SkillType.SKILL_TYPE_DEMONIC_POSSESS:
+				case SkillType.MADNESS:
+				case SkillType.ATTACHED_MADNESS:
+				case SkillType.MADNESS_ALL:
 					spriteIcon = "skill/madness";
 					break;
-				case SkillType.SKILL_TYPE_POISON:
+				case SkillType.PLAGUE:
 					spriteIcon = "skill/plague";
 					break;
-                case SkillType.SKILL_TYPE_PRAY_BAD:
+                case SkillType.PRAY:
 					spriteIcon = "skill/pray";
 					break;
-				case SkillType.SKILL_TYPE_HORROR:
-				case SkillType.SKILL_TYPE_COWARDISE:
+				case SkillType.HORROR:
+				case SkillType.ATTACHED_HORROR:
 					spriteIcon = "skill/horror";
 					break;
-				case SkillType.SKILL_TYPE_DEFENSE_BREAK:
-				case SkillType.SKILL_TYPE_MINDBLAST:
+				case SkillType.ATTACHED_DEFENSE_BREAK:
+				case SkillType.DEFENSE_BREAK:
 					spriteIcon = "skill/defense_break";
 					break;
 					
-                case SkillType.SKILL_TYPE_AMNESIA:
+                case SkillType.MIND_CONTROL:
 					spriteIcon = "skill/mind_control";
 					break;
 			}
@@ -2428,16 +2428,16 @@ namespace TellaNor
 			Direction dir = (victim != null) ? user.ValidDirectionTo(victim) : user.LookingTo();
 			switch (dir)
 			{
-				case Direction.East:
+				case Direction.EAST:
 					vp.X += 20;
 					break;
-				case Direction.West:
+				case Direction.WEST:
 					vp.X -= 20;
 					break;
-				case Direction.North:
+				case Direction.NORTH:
 					vp.X += 10;
 					break;
-				case Direction.South:
+				case Direction.SOUTH:
 					vp.X -= 10;
 					break;
 			}
@@ -2594,7 +2594,7 @@ namespace TellaNor
 				Vector2 vp = DungeonToViewPositionCentered(to);
 				DungeonPos fakePos = new DungeonPos(to.X+5, to.Y-5);
 				Vector2 vpFake = DungeonToViewPositionCentered(fakePos);
-				FireballAttackEffect2 effect = GraphicsEffectFactory.GetFireballAttack(Direction.None, vpFake, vp);
+				FireballAttackEffect2 effect = GraphicsEffectFactory.GetFireballAttack(Direction.NONE, vpFake, vp);
 				effect.SetBoom();
 				effect.SetScale(2);
 			}
@@ -2624,16 +2624,16 @@ namespace TellaNor
 			vp.Y += 40;
 			switch (dir)
 			{
-				case Direction.North:
+				case Direction.NORTH:
 					vp.Y -= 40;
 					break;
-				case Direction.South:
+				case Direction.SOUTH:
 					vp.Y += 40;
 					break;
-				case Direction.West:
+				case Direction.WEST:
 					vp.X -= 40;
 					break;
-				case Direction.East:
+				case Direction.EAST:
 					vp.X += 40;
 					break;
 			}
@@ -2757,16 +2757,16 @@ namespace TellaNor
 			{
 				switch (direction)
 				{
-					case (int)Direction.North:
+					case (int)Direction.NORTH:
 						vpTo.Y -= offset;
 						break;
-					case (int)Direction.South:
+					case (int)Direction.SOUTH:
 						vpTo.Y += offset;
 						break;
-					case (int)Direction.West:
+					case (int)Direction.WEST:
 						vpTo.X -= offset;
 						break;
-					case (int)Direction.East:
+					case (int)Direction.EAST:
 						vpTo.X += offset;
 						break;
 				}
@@ -2825,7 +2825,7 @@ namespace TellaNor
 				SkillData	skillData = se.GetSkillData();
 				if (skillData.damage > 0)
 				{
-					if (skillData.IsFlagSet(SkillFlags.SKILL_DATA_FLAG_CRITICAL))
+					if (skillData.IsFlagSet(SkillFlags.CRITICAL))
 					{
 						GraphicsEffectFactory.GetStaticSpriteEffect(vp, "effects/boom2");
 						successSound = "critical_hit";
@@ -2857,21 +2857,21 @@ namespace TellaNor
 				vp.Y += 20;
 				
 				SkillData skillData = se.GetSkillData();
-				bool isCritical = skillData.IsFlagSet(SkillFlags.SKILL_DATA_FLAG_CRITICAL);
+				bool isCritical = skillData.IsFlagSet(SkillFlags.CRITICAL);
 				if (isPlayer)
 				{
 					switch (dir)
 					{
-						case Direction.East:
+						case Direction.EAST:
 							vpFrom.X += 20;
 							break;
-						case Direction.West:
+						case Direction.WEST:
 							vpFrom.X -= 20;
 							break;
-						case Direction.North:
+						case Direction.NORTH:
 							vpFrom.X += 10;
 							break;
-						case Direction.South:
+						case Direction.SOUTH:
 							vpFrom.X -= 10;
 							break;
 					}
@@ -2910,16 +2910,16 @@ namespace TellaNor
 				vpFrom.Y += 20;
 				switch (dir)
 				{
-					case Direction.East:
+					case Direction.EAST:
 						vpFrom.X += 20;
 						break;
-					case Direction.West:
+					case Direction.WEST:
 						vpFrom.X -= 20;
 						break;
-					case Direction.North:
+					case Direction.NORTH:
 						vpFrom.X += 10;
 						break;
-					case Direction.South:
+					case Direction.SOUTH:
 						vpFrom.X -= 10;
 						break;
 				}
@@ -2997,7 +2997,7 @@ namespace TellaNor
 				for (int i = 0; i < 5; ++i)
 				{
 					Vector2 delta = new Vector2(vp.X + Dice.RandomValue(20)-10, vp.Y + Dice.RandomValue(20)-10);
-					GraphicsEffectFactory.GetBloodSpill(new Color(victim.color[0], victim.color[1], victim.color[2]), delta, Direction.None);
+					GraphicsEffectFactory.GetBloodSpill(new Color(victim.color[0], victim.color[1], victim.color[2]), delta, Direction.NONE);
 				}
 			}
 		}
@@ -3027,7 +3027,7 @@ namespace TellaNor
 
         private void UpdateGameScreen()
         {
-            GameScreenScene gameScreenScene = SceneManager.StaticGetScene(SceneType.SCENE_TYPE_GAMESCREEN) as GameScreenScene;
+            GameScreenScene gameScreenScene = SceneManager.StaticGetScene(SceneType.SCENE_MAIN) as GameScreenScene;
             if (gameScreenScene == null)
             {
                 return;
@@ -3055,7 +3055,7 @@ namespace TellaNor
             this.Save();
             this.SetDungeon(null);
             sceneManager.ResetScenes(false);
-            sceneManager.PushSceneEvent(SceneType.SCENE_TYPE_MAINMENU, SceneEventType.RESET_START, null);
+            sceneManager.PushSceneEvent(SceneType.SCENE_MAINMENU, SceneEventType.SCENE_CMD_START, null);
         }
     }
 }

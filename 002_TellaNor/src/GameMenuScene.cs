@@ -25,7 +25,7 @@ namespace TellaNor
 
 		public override SceneType GetSceneType ()
 		{
-			return SceneType.GAMEMENU;
+			return SceneType.SCENE_GAMEMENU;
 		}
 			
 		public static void RequestRequiredAssets()
@@ -87,7 +87,7 @@ namespace TellaNor
 				guiProcessor.Animate ("onscreen", "outscreen", 10);			
 			}
 
-			GameScreenScene scene = SceneManager.StaticGetScene (SceneType.GAMESCREEN) as GameScreenScene;
+			GameScreenScene scene = SceneManager.StaticGetScene (SceneType.SCENE_MAIN) as GameScreenScene;
 
 			if (scene != null) {
 				scene.MoveUIToScreen ();
@@ -154,7 +154,7 @@ namespace TellaNor
 			GUIEvent ev = null;
 
 			while ((ev = guiProcessor.NextEvent()) != null) {
-				if (ev.type == GUIEventType.BUTTON_PRESSED) {
+				if (ev.type == GUIEventType.EVENT_TAP) {
 					if (cancelButton == ev.source) {
 						CancelPressed();
 						break;
@@ -190,7 +190,7 @@ namespace TellaNor
 		public override void Leave (SceneType nextScene)
 		{
 			switch (nextScene) {
-			case SceneType.MINIMAP:
+			case SceneType.SCENE_MINIMAP:
 				break;
 			default:
 				if (guiProcessor != null) {

@@ -21,11 +21,11 @@ namespace TellaNor
 		private int frame;
 
 		private Vector2 pos = new Vector2 (400.0f, 200.0f);
-		private Direction direction = Direction.DOWN;
+		private Direction direction = Direction.SOUTH;
 
 		public override SceneType GetSceneType ()
 		{
-			return SceneType.GAMEOVER;
+			return SceneType.SCENE_GAME_OVER;
 		}
 
 		public GameOverScene (GameLogics gameLogics)
@@ -59,7 +59,7 @@ namespace TellaNor
 			while((ev = guiProcessor.NextEvent()) != null)
 			{
 				switch (ev.type) {
-				case GUIEventType.BUTTON_PRESSED:
+				case GUIEventType.EVENT_TAP:
 					if (ev.source == continueButton) {
 						ContinuePressed ();
 						return;
@@ -90,7 +90,7 @@ namespace TellaNor
 
 			this.heroDrawer = heroDrawer;
 			this.pos = DrawingSettings.playerScreenPos;
-			this.direction = Direction.DOWN;
+			this.direction = Direction.SOUTH;
 
 			Dungeon curDungeon = gameLogics.GetDungeon ();
 			int oldSlotID = curDungeon.GetContinues();
@@ -133,8 +133,8 @@ namespace TellaNor
 			Logger.Log("GameOverScene.ContinuePressed");
 
 			finished = true;
-			sceneManager.PushSceneEvent (SceneType.GAMESCREEN, SceneEventType.POP, null);
-			sceneManager.PushSceneEvent (SceneType.GAMEOVER, SceneEventType.POP, null);
+			sceneManager.PushSceneEvent (SceneType.SCENE_MAIN, SceneEventType.SCENE_CMD_FINISH, null);
+			sceneManager.PushSceneEvent (SceneType.SCENE_GAME_OVER, SceneEventType.SCENE_CMD_FINISH, null);
 			gameLogics.ContinueGame ();
 		}
 
@@ -143,7 +143,7 @@ namespace TellaNor
 			Logger.Log("GameOverScene.GameOverPressed");
 
 			finished = true;
-			sceneManager.PushSceneEvent (SceneType.GAMEOVER, SceneEventType.POP, null);
+			sceneManager.PushSceneEvent (SceneType.SCENE_GAME_OVER, SceneEventType.SCENE_CMD_FINISH, null);
 
 			if (!haveContinue) {
 				String file = gameLogics.GetSaveSlot ().ToString () + ".save";
@@ -168,7 +168,7 @@ namespace TellaNor
 			Logger.Log("GameOverScene.Exit");
 
 			finished = true;
-			sceneManager.PushSceneEvent (SceneType.GAMEOVER, SceneEventType.POP, null);
+			sceneManager.PushSceneEvent (SceneType.SCENE_GAME_OVER, SceneEventType.SCENE_CMD_FINISH, null);
 			gameLogics.GameOver ();
 			return true;
 		}

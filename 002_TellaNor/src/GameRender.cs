@@ -114,7 +114,7 @@ namespace TellaNor {
 			ReloadResources ();
 
 			if (sm != null) {
-				sm.SetScene (SceneType.MINIMAP, minimapScene);
+				sm.SetScene (SceneType.SCENE_MINIMAP, minimapScene);
 			}
 		}
 
@@ -194,10 +194,10 @@ namespace TellaNor {
 					continue;
 
 				switch (cos.objType) {
-				case CachedObjectType.LADDER_OBJ:
+				case CachedObjectType.LADDER:
 					continue;
 					
-				case CachedObjectType.MONSTER_OBJ:
+				case CachedObjectType.MONSTER:
 					if (!updateLight) {
 						continue;
 					}
@@ -218,7 +218,7 @@ namespace TellaNor {
 						
 					break;
 
-				case CachedObjectType.ITEM_OBJ:
+				case CachedObjectType.ITEM:
 					if (!updateLight) {
 						continue;
 					}
@@ -238,7 +238,7 @@ namespace TellaNor {
 						
 						
 					break;
-				case CachedObjectType.DECORATION_OBJECT_OBJ:
+				case CachedObjectType.DECORATION_OBJECT:
 
 						
 					DecorationObjectBind dob = (cos.obj as DecorationObjectBind);
@@ -250,7 +250,7 @@ namespace TellaNor {
 						
 						
 					break;
-				case CachedObjectType.PLAYER_OBJ:
+				case CachedObjectType.PLAYER:
 					monsterLayer.UpdatePlayer (ms);
 					break;
 				}
@@ -268,11 +268,11 @@ namespace TellaNor {
 				
 
 				switch (cos.objType) {
-				case CachedObjectType.LADDER_OBJ:
+				case CachedObjectType.LADDER:
 					RenderLadder (batch, cos.obj as LadderBind);
 					break;
 				
-				case CachedObjectType.MONSTER_OBJ:
+				case CachedObjectType.MONSTER:
 					MonsterDrawerBind mdb = (cos.obj as MonsterDrawerBind);
 
 					Monster m = mdb.monster;
@@ -283,7 +283,7 @@ namespace TellaNor {
 					
 					break;
 
-				case CachedObjectType.MONSTER_DEAD_OBJ:
+				case CachedObjectType.DEAD_MONSTER:
 					MonsterDrawerBind mdb2 = (cos.obj as MonsterDrawerBind);
 
 					Monster m2 = mdb2.monster;
@@ -296,7 +296,7 @@ namespace TellaNor {
 					
 					break;
 
-				case CachedObjectType.ITEM_OBJ:
+				case CachedObjectType.ITEM:
 					ItemContainerBind idb = (cos.obj as ItemContainerBind);
 
 					if (!idb.isHidden) {
@@ -305,14 +305,14 @@ namespace TellaNor {
 						mapDrawer.RenderHiddenItem (batch, renderState, idb);
 					}
 					break;
-				case CachedObjectType.CLOSED_DOOR_OBJ:
+				case CachedObjectType.DOOR:
 					Door d = (cos.obj as Door);
 					if (d == null) {
 						continue;
 					}
 					mapDrawer.RenderClosedDoor (batch, renderState, d);
 					break;
-				case CachedObjectType.OPENED_DOOR_OBJ:
+				case CachedObjectType.OPENED_DOOR:
 
 					Door od = (cos.obj as Door);
 					if (od == null) {
@@ -320,20 +320,20 @@ namespace TellaNor {
 					}
 					mapDrawer.RenderOpenedDoor (batch, renderState, od);
 					break;
-				case CachedObjectType.DECORATION_OBJECT_OBJ:
+				case CachedObjectType.DECORATION_OBJECT:
 
 					DecorationObjectBind dob = (cos.obj as DecorationObjectBind);
 
 					mapDrawer.RenderDungeonDecoration (batch, renderState, dob);
 
 					break;
-				case CachedObjectType.PLAYER_OBJ:
+				case CachedObjectType.PLAYER:
 					monsterLayer.RenderPlayer (batch, renderState);
 					break;
-				case CachedObjectType.PLAYER_DEAD_OBJ:
+				case CachedObjectType.DEAD_PLAYER:
 					monsterLayer.RenderDeadPlayer (batch, renderState);
 					break;
-				case CachedObjectType.LEVELCHANGE_TRAP_OBJ:
+				case CachedObjectType.TRAP:
 					Trap t = (cos.obj as Trap);
 					if (t == null) {
 						continue;
@@ -341,7 +341,7 @@ namespace TellaNor {
 					mapDrawer.RenderTrap (batch, renderState, t);
 					break;
 
-				case CachedObjectType.TELEPORT_POS:
+				case CachedObjectType.TELEPORT:
 					DungeonPos tpos = (DungeonPos)cos.obj;
 
 					mapDrawer.RenderTeleport (batch, renderState, tpos);
@@ -352,7 +352,7 @@ namespace TellaNor {
 
 
 		public void RenderLadder(SpriteBatch sb, LadderBind bind) {
-			if (bind.ladder.IsFlagSet (LadderFlags.WALKABLE) == false)
+			if (bind.ladder.IsFlagSet (LadderFlags.LADDER_VISBLE) == false)
 				return;
 
 			bind.drawer.Draw (sb, bind.visualPos);

@@ -113,7 +113,7 @@ namespace TellaNor
 		
 		public override SceneType GetSceneType()
 		{
-			return SceneType.GAME_SCENE;
+			return SceneType.SCENE_MAIN;
 		}
 		
 		public void SetDungeon(Dungeon newDungeon, DungeonDrawTile[,] mapLayer)
@@ -280,12 +280,12 @@ namespace TellaNor
 				
 				switch (sk.rage)
 				{
-					case RageType.SPECIAL:
-					case RageType.BUTTON:
+					case RageType.HALF:
+					case RageType.FULL:
 						skillButtons[i].SetAvailable(stats.HaveRage());
 						break;
 						
-					case RageType.INCREASE:
+					case RageType.KEEP_RAGE:
 						skillButtons[i].SetAvailable(stats.HaveRage() && stats.GetMP() >= sk.need_mp);
 						break;
 						
@@ -313,8 +313,8 @@ namespace TellaNor
 				return;
 			}
 			
-			Items.EquipmentItem leftHand = equipment.GetItemAt(Items.EquipmentPlace.LEFT_HAND);
-			Items.EquipmentItem rightHand = equipment.GetItemAt(Items.EquipmentPlace.RIGHT_HAND);
+			Items.EquipmentItem leftHand = equipment.GetItemAt(Items.EquipmentPlace.ARM1);
+			Items.EquipmentItem rightHand = equipment.GetItemAt(Items.EquipmentPlace.SECOND_WEAPON);
 			
 			if (rightHand == null)
 			{
@@ -322,7 +322,7 @@ namespace TellaNor
 				return;
 			}
 			
-			if (leftHand != null && leftHand.IsFlagSet(Items.ItemFlags.CURSED))
+			if (leftHand != null && leftHand.IsFlagSet(Items.ItemFlags.ITEM_CURSED))
 			{
 				weaponChangeButton.SetColor(StaticData.cursedColor);
 			}
@@ -369,9 +369,9 @@ namespace TellaNor
 			GUIEvent ev = null;
 			while ((ev = guiProcessor.NextEvent()) != null)
 			{
-				if (ev.type == GUIEventType.EVENT_TOUCH || ev.type == GUIEventType.EVENT_LONG_TAP)
+				if (ev.type == GUIEventType.EVENT_TAP || ev.type == GUIEventType.EVENT_LONG_TAP)
 				{
-					if (ev.source == takeButton && ev.type == GUIEventType.EVENT_TOUCH)
+					if (ev.source == takeButton && ev.type == GUIEventType.EVENT_TAP)
 					{
 						if (!takeButton.IsButtonsShown())
 						{
@@ -380,23 +380,23 @@ namespace TellaNor
 					}
 					else if (ev.source == face)
 					{
-						if (ev.type == GUIEventType.EVENT_TOUCH)
+						if (ev.type == GUIEventType.EVENT_TAP)
 						{
-							sceneManager.PushSceneEvent(SceneType.HANDLER_SCENE, 
-										    SceneEventType.SCENE_TARGET, 
+							sceneManager.PushSceneEvent(SceneType.SCENE_MAIN, 
+										    SceneEventType.SCENE_INPUT_ACTION, 
 										    InputAction.TOGGLE_GAME_MENU);
 						}
 						else
 						{
-							sceneManager.PushSceneEvent(SceneType.HANDLER_SCENE, 
-										    SceneEventType.SCENE_TARGET, 
+							sceneManager.PushSceneEvent(SceneType.SCENE_MAIN, 
+										    SceneEventType.SCENE_INPUT_ACTION, 
 										    InputAction.TOGGLE_MAP);
 						}
 					}
 					else if (ev.source == weaponChangeButton)
 					{
-						sceneManager.PushSceneEvent(SceneType.HANDLER_SCENE, 
-								    SceneEventType.SCENE_TARGET, 
+						sceneManager.PushSceneEvent(SceneType.SCENE_MAIN, 
+								    SceneEventType.SCENE_INPUT_ACTION, 
 								    InputAction.CHANGE_WEAPON);
 					}
 					else if (ev.source == manaButton)
@@ -419,15 +419,15 @@ namespace TellaNor
 							{
 								if (ev.type == GUIEventType.EVENT_LONG_TAP && dungeon != null)
 								{
-									sceneManager.PushSceneEvent(SceneType.ITEM_CHANGE_SCENE,
-												    SceneEventType.OPEN_ITEM_CHANGE_SCENE,
+									sceneManager.PushSceneEvent(SceneType.SCENE_SELECT_SKILL,
+												    SceneEventType.SCENE_CMD_START,
 												    i);
 									break;
 								}
 								else
 								{
-									sceneManager.PushSceneEvent(SceneType.HANDLER_SCENE, 
-												    SceneEventType.SCENE_TARGET, 
+									sceneManager.PushSceneEvent(SceneType.SCENE_MAIN, 
+												    SceneEventType.SCENE_INPUT_ACTION, 
 												    skillButtonsActions[i]);
 									break;
 								}
@@ -599,8 +599,8 @@ namespace TellaNor
 			
 			if (miAction != InputAction.NONE)
 			{
-				sceneManager.PushSceneEvent(SceneType.HANDLER_SCENE, 
-					    SceneEventType.SCENE_TARGET, 
+				sceneManager.PushSceneEvent(SceneType.SCENE_MAIN, 
+					    SceneEventType.SCENE_INPUT_ACTION, 
 					    miAction);
 				return true;
 			}
@@ -621,8 +621,8 @@ namespace TellaNor
 				takeButton.Disable();
 			}
 
-			if (nextScene != SceneType.GAME_MENU_SCENE &&
-				nextScene != SceneType.FILES_SCENE)
+			if (nextScene != SceneType.SCENE_GAMEMENU &&
+				nextScene != SceneType.SCENE_CONFIRM)
 			{
 				MoveUIOutScreen();
 			}
@@ -641,14 +641,14 @@ namespace TellaNor
 		
 		public override void Resume(SceneType fromScene)
 		{
-			if (fromScene != SceneType.CONFIRM_SCENE)
+			if (fromScene != SceneType.SCENE_CONFIRM)
 			{
 				guiProcessor.ClearAll();
 				ResumeUI();
 			}
 			else
 			{
-				ConfirmScene scene = sceneManager.GetScene(SceneType.CONFIRM_SCENE) as ConfirmScene;
+				ConfirmScene scene = sceneManager.GetScene(SceneType.SCENE_CONFIRM) as ConfirmScene;
 				if (scene == null) return;
 				
 				if (scene.IsConfirmed())
@@ -836,13 +836,13 @@ namespace TellaNor
 			
 			if (desktopVersion)
 			{
-				((DrinkButton)healthButton).SetAvailable(player.HavePotion(Items.PotionType.HP));
-				((DrinkButton)manaButton).SetAvailable(player.HavePotion(Items.PotionType.MP));	
+				((DrinkButton)healthButton).SetAvailable(player.HavePotion(Items.PotionType.HEALTH));
+				((DrinkButton)manaButton).SetAvailable(player.HavePotion(Items.PotionType.MANA));	
 			}
 			else
 			{
-				((SkillButton)healthButton).SetAvailable(player.HavePotion(Items.PotionType.HP));
-				((SkillButton)manaButton).SetAvailable(player.HavePotion(Items.PotionType.MP));
+				((SkillButton)healthButton).SetAvailable(player.HavePotion(Items.PotionType.HEALTH));
+				((SkillButton)manaButton).SetAvailable(player.HavePotion(Items.PotionType.MANA));
 			}
 		}
 		

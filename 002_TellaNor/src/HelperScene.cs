@@ -19,7 +19,7 @@ namespace TellaNor
 		
 		public override SceneType GetSceneType ()
 		{
-			return SceneType.HELPER;
+			return SceneType.SCENE_HELPER;
 		}
 		
 		private void InitGUI()

@@ -108,7 +108,7 @@ namespace TellaNor
 					textColor = StaticData.hitColor;
 				}
 
-				if ( potionType == PotionType.STRENGTH || potionType == PotionType.HEALTH ) {
+				if ( potionType == PotionType.MANA || potionType == PotionType.HEALTH ) {
 					if ( !player.CanTakePotion( potionType ) ) {
 						instantTake = true;
 					}
@@ -150,14 +150,14 @@ namespace TellaNor
 		public void ShowButtons()
 		{
 			if ( instantTake ) {
-				sceneManager.PushSceneEvent( SceneType.GAME, SceneEventType.GAME_DO_ACTION, InputAction.TAKE_ITEM );
+				sceneManager.PushSceneEvent( SceneType.SCENE_MAIN, SceneEventType.SCENE_INPUT_ACTION, InputAction.TAKE_ITEM );
 				return;
 			}
 
 			colorSelector = 32;
 			UpdateColor();
 			frame = -1;
-			sceneManager.PushSceneEvent( SceneType.GAME, SceneEventType.GAME_DO_ACTION, InputAction.HELPER_TAKE_ITEM_PRESSED );
+			sceneManager.PushSceneEvent( SceneType.SCENE_MAIN, SceneEventType.SCENE_INPUT_ACTION, InputAction.HELPER_TAKE_ITEM_PRESSED );
 
 			showButtons = true;
 
@@ -175,7 +175,7 @@ namespace TellaNor
 
 			UpdateBounds( bounds );
 
-			if ( potionType == PotionType.STRENGTH || potionType == PotionType.HEALTH ) {
+			if ( potionType == PotionType.MANA || potionType == PotionType.HEALTH ) {
 				cancelButton.UpdateRectangle( new Rectangle( 256, 0, 128, 64 ) );
 			} else {
 				cancelButton.UpdateRectangle( new Rectangle( 0, 64, 128, 64 ) );
@@ -222,9 +222,9 @@ namespace TellaNor
 		{
 			HideButtons();
 			if ( potionType != PotionType.NONE ) {
-				sceneManager.PushSceneEvent( SceneType.GAME, SceneEventType.GAME_DO_ACTION, InputAction.DRINK_POTION );
+				sceneManager.PushSceneEvent( SceneType.SCENE_MAIN, SceneEventType.SCENE_INPUT_ACTION, InputAction.DRINK_POTION );
 			} else {
-				sceneManager.PushSceneEvent( SceneType.GAME, SceneEventType.GAME_DO_ACTION, InputAction.TAKE_ITEM );
+				sceneManager.PushSceneEvent( SceneType.SCENE_MAIN, SceneEventType.SCENE_INPUT_ACTION, InputAction.TAKE_ITEM );
 			}
 		}
 
@@ -233,8 +233,8 @@ namespace TellaNor
 			if ( sceneManager.GetEducation() != null ) {
 				return;
 			}
-			if ( potionType == PotionType.STRENGTH || potionType == PotionType.HEALTH ) {
-				sceneManager.PushSceneEvent( SceneType.GAME, SceneEventType.GAME_DO_ACTION, InputAction.KEEP_POTION );
+			if ( potionType == PotionType.MANA || potionType == PotionType.HEALTH ) {
+				sceneManager.PushSceneEvent( SceneType.SCENE_MAIN, SceneEventType.SCENE_INPUT_ACTION, InputAction.KEEP_POTION );
 			}
 			Clear();
 		}

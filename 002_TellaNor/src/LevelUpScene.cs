@@ -22,7 +22,7 @@ namespace TellaNor
 
 		public override SceneType GetSceneType()
 		{
-			return SceneType.LEVELUP;
+			return SceneType.SCENE_LEVELUP;
 		}
 
 		private void InitGUI()
@@ -99,12 +99,12 @@ namespace TellaNor
 		public void SkillButtonPressed( UpgradeableSkill uskill )
 		{
 			selectedSkill = uskill;
-			sceneManager.PushSceneEvent( SceneType.SKILLUPGRADE, SceneEventType.EVENT0, uskill );
+			sceneManager.PushSceneEvent( SceneType.SCENE_SKILLINFO, SceneEventType.SCENE_CMD_START, uskill );
 		}
 
 		public override void Resume( SceneType fromScene )
 		{
-			if ( fromScene == SceneType.SKILLINFO ) {
+			if ( fromScene == SceneType.SCENE_ASSIGNSKILL ) {
 				guiProcessor.Animate( "outscreen", "onscreen", 10 );
 				return;
 			}
@@ -115,7 +115,7 @@ namespace TellaNor
 
 			SceneManager sceneManager = SceneManager.GetInstance();
 
-			SkillInfoScene skillScene = sceneManager.GetScene( SceneType.SKILLUPGRADE ) as SkillInfoScene;
+			SkillInfoScene skillScene = sceneManager.GetScene( SceneType.SCENE_SKILLINFO ) as SkillInfoScene;
 
 			if ( skillScene == null ) {
 				return;
@@ -157,7 +157,7 @@ namespace TellaNor
 			}
 			tabWindow.UpdateTab();
 
-			GameScreenScene gameScene = sceneManager.GetScene( SceneType.GAME ) as GameScreenScene;
+			GameScreenScene gameScene = sceneManager.GetScene( SceneType.SCENE_MAIN ) as GameScreenScene;
 			if ( num2 != -1 ) {
 				monsterSkills.SelectActiveSkill( num2, skill );
 			}
@@ -169,18 +169,18 @@ namespace TellaNor
 
 		public override void Leave( SceneType nextScene )
 		{
-			if ( nextScene == SceneType.GAME ) {
-				GameScreenScene gameScene = SceneManager.StaticGetScene( SceneType.GAME ) as GameScreenScene;
+			if ( nextScene == SceneType.SCENE_MAIN ) {
+				GameScreenScene gameScene = SceneManager.StaticGetScene( SceneType.SCENE_MAIN ) as GameScreenScene;
 				if ( gameScene != null ) {
 					gameScene.MoveUIToScreen();
 				}
 			}
 
 			switch ( nextScene ) {
-				case SceneType.SKILLUPGRADE:
-				case SceneType.PONGGLES:
+				case SceneType.SCENE_SKILLINFO:
+				case SceneType.SCENE_DIALOG:
 					break;
-				case SceneType.SKILLINFO:
+				case SceneType.SCENE_ASSIGNSKILL:
 					guiProcessor.Animate( "onscreen", "outscreen", 10 );
 					break;
 				default:

@@ -91,7 +91,7 @@ namespace TellaNor
 
         public override SceneType GetSceneType()
         {
-            return SceneType.SCENE_TYPE_LOADING;
+            return SceneType.SCENE_LOADING;
         }
         public override void Init()
         {
@@ -134,9 +134,9 @@ namespace TellaNor
 
         public override void Leave(SceneType nextScene)
         {
-            if (nextScene == SceneType.SCENE_TYPE_GAMESCREEN)
+            if (nextScene == SceneType.SCENE_MAIN)
             {
-                GameScreenScene gs = SceneManager.StaticGetScene(SceneType.SCENE_TYPE_GAMESCREEN) as GameScreenScene;
+                GameScreenScene gs = SceneManager.StaticGetScene(SceneType.SCENE_MAIN) as GameScreenScene;
                 if (gs != null)
                 {
                     gs.MoveUIToScreenResetting();

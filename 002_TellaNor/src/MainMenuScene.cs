@@ -65,7 +65,7 @@ namespace TellaNor
 
         public override SceneType GetSceneType()
         {
-            return SceneType.SCENE_TYPE_MAINMENU;
+            return SceneType.SCENE_MAINMENU;
         }
 
         public override void ReloadResources()
@@ -259,8 +259,8 @@ namespace TellaNor
 
             guiProcessor.Animate("onscreen", "outscreen", 10);
 
-            sceneManager.PushSceneEvent(SceneType.SCENE_TYPE_MAINMENU, SceneEventType.SCENE_EVENT_FINISH);
-            sceneManager.PushSceneEvent(SceneType.SCENE_TYPE_TRANSITION, SceneEventType.SCENE_EVENT_START); 
+            sceneManager.PushSceneEvent(SceneType.SCENE_MAINMENU, SceneEventType.SCENE_CMD_FINISH);
+            sceneManager.PushSceneEvent(SceneType.SCENE_SELECT_SAVE, SceneEventType.SCENE_CMD_START); 
         }
         public override void Confirm()
         {
@@ -276,7 +276,7 @@ namespace TellaNor
             GUIEvent evt = null;
             while ((evt = guiProcessor.NextEvent()) != null)
             {
-                if (evt.type == GUIEventType.ACTIVATED)
+                if (evt.type == GUIEventType.EVENT_TAP)
                 {
                     timer = 0;
                     if (evt.source == startButton)
@@ -289,17 +289,17 @@ namespace TellaNor
                     }
                     else if (evt.source == settingsButton)
                     {
-                        sceneManager.PushSceneEvent(SceneType.SCENE_TYPE_SETTINGS, SceneEventType.SCENE_EVENT_START);
+                        sceneManager.PushSceneEvent(SceneType.SCENE_SETTINGS, SceneEventType.SCENE_CMD_START);
                     }
 
                     if (evt.source == logoButton)
                     {
-                        sceneManager.PushSceneEvent(SceneType.SCENE_TYPE_DORMEDEXLOGO, SceneEventType.SCENE_EVENT_START);
+                        sceneManager.PushSceneEvent(SceneType.SCENE_ABOUT, SceneEventType.SCENE_CMD_START);
                     }
 
                     if (evt.source == creditsButton)
                     {
-                        sceneManager.PushSceneEvent(SceneType.SCENE_TYPE_MOVIESCENE, SceneEventType.SCENE_EVENT_START, "ending"); 
+                        sceneManager.PushSceneEvent(SceneType.SCENE_CREDITS, SceneEventType.SCENE_CMD_START, "ending"); 
                     }
 
                     if (evt.source == gplayButton)
@@ -337,7 +337,7 @@ namespace TellaNor
                     if (timer > 30000 && !startedCredits)
                     {
                         startedCredits = true;
-                        sceneManager.PushSceneEvent(SceneType.SCENE_TYPE_MOVIESCENE, SceneEventType.SCENE_EVENT_START, "opening");
+                        sceneManager.PushSceneEvent(SceneType.SCENE_CREDITS, SceneEventType.SCENE_CMD_START, "opening");
                     }
                     else
                     {
@@ -355,7 +355,7 @@ namespace TellaNor
 
         public override void Leave(SceneType nextScene)
         {
-            if (nextScene == SceneType.SCENE_TYPE_LOADING)
+            if (nextScene == SceneType.SCENE_LOADING)
             {
                 return;
             }

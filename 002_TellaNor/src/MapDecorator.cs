@@ -40,35 +40,35 @@ namespace TellaNor
           if ( map [ x, y ].empty == true ) continue;
           switch ( map [ x, y ].inner.type )
           {
-            case DungeonTileType.TILE_INNER_FLOOR:
-            case DungeonTileType.TILE_INNER_TRAP:
+            case DungeonTileType.TILE_ROOM:
+            case DungeonTileType.TILE_SECRET_ROOM:
             mapLayer [ x, y ].drawType =
               tileSet.GetRandomIndexFor ( BasicTileType.BASIC_TILE_ROOM );
             break;
 
-            case DungeonTileType.TILE_INNER_CORRIDOR:
+            case DungeonTileType.TILE_CORRIDOR:
             mapLayer [ x, y ].drawType =
               tileSet.GetRandomIndexFor ( BasicTileType.BASIC_TILE_CORRIDOR );
             break;
 
-            case DungeonTileType.TILE_INNER_RIGHT_WALL:
-            case DungeonTileType.TILE_INNER_DOWN_WALL:
-            case DungeonTileType.TILE_INNER_LAYOUT_WALL:
+            case DungeonTileType.TILE_PERIMITER:
+            case DungeonTileType.TILE_SECRET_PERIMITER:
+            case DungeonTileType.TILE_SECRET_CORRIDOR:
             isRightVWall = false;
             isDownHWall = false;
             if (    ( y + 1 < finishY - 1 ) && 
                  ( map [ x, y + 1 ].empty == false ) &&
-                 ( map [ x, y + 1 ].inner.type != DungeonTileType.TILE_INNER_RIGHT_WALL ) &&
-                 ( map [ x, y + 1 ].inner.type != DungeonTileType.TILE_INNER_DOWN_WALL ) &&
-                 ( map [ x, y + 1 ].inner.type != DungeonTileType.TILE_INNER_LAYOUT_WALL )   )
+                 ( map [ x, y + 1 ].inner.type != DungeonTileType.TILE_PERIMITER ) &&
+                 ( map [ x, y + 1 ].inner.type != DungeonTileType.TILE_SECRET_PERIMITER ) &&
+                 ( map [ x, y + 1 ].inner.type != DungeonTileType.TILE_SECRET_CORRIDOR )   )
             {
               isDownHWall = true;
             }
             if ( ( x + 1 < finishX - 1 ) && 
                  ( map [ x + 1, y ].empty == false ) &&
-                 ( map [ x + 1, y ].inner.type != DungeonTileType.TILE_INNER_RIGHT_WALL ) &&
-                 ( map [ x + 1, y ].inner.type != DungeonTileType.TILE_INNER_DOWN_WALL ) &&
-                 ( map [ x + 1, y ].inner.type != DungeonTileType.TILE_INNER_LAYOUT_WALL )   )
+                 ( map [ x + 1, y ].inner.type != DungeonTileType.TILE_PERIMITER ) &&
+                 ( map [ x + 1, y ].inner.type != DungeonTileType.TILE_SECRET_PERIMITER ) &&
+                 ( map [ x + 1, y ].inner.type != DungeonTileType.TILE_SECRET_CORRIDOR )   )
             {
               isRightVWall = true;
             }
@@ -91,8 +91,8 @@ namespace TellaNor
             }
             break;
 
-            case DungeonTileType.TILE_INNER_UPSTAIRS_LEFT:
-            case DungeonTileType.TILE_INNER_DOWNSTAIRS_LEFT:
+            case DungeonTileType.TILE_LADDER_UP:
+            case DungeonTileType.TILE_LADDER_DOWN:
             mapLayer [ x, y ].drawType =
               tileSet.GetRandomIndexFor ( BasicTileType.BASIC_TILE_LADDER );
             break;
@@ -112,8 +112,8 @@ namespace TellaNor
           if ( map [ x, y ].empty == true ) continue;
           switch ( map [ x, y ].inner.type )
           {
-            case DungeonTileType.TILE_INNER_RIGHT_WALL:
-            case DungeonTileType.TILE_INNER_DOWN_WALL:
+            case DungeonTileType.TILE_PERIMITER:
+            case DungeonTileType.TILE_SECRET_PERIMITER:
             if ( mapLayer [ x, y ].drawType == unused )
             {
               mapLayer [ x, y ].drawType =
@@ -133,7 +133,7 @@ namespace TellaNor
         for ( int x = startX; x < finishX; ++x )
         {
           mapLayer [ x, y ].decorLayer = unused;
-          mapLayer [ x, y ].spriteLayer = DungeonSpriteDecorType.SPRITE_EMPTY;
+          mapLayer [ x, y ].spriteLayer = DungeonSpriteDecorType.SPRITE_DECOR_NONE;
         }
       }
     }
@@ -149,7 +149,7 @@ namespace TellaNor
         for ( int x = startX; x < finishX; ++x )
         {
           if  (   ( map [ x, y ].empty == false ) &&
-                  ( map [ x, y + 1 ].objectType != DungeonObjectType.OBJECT_WINDOW ) &&
+                  ( map [ x, y + 1 ].objectType != DungeonObjectType.OBJECT_DOOR ) &&
                   ( map [ x, y ].IsRoomArea () == false ) &&
                   ( tileHWall.ContainsIndex ( mapLayer [ x, y ].drawType ) == true ) &&
                   ( Dice.Occurs ( 20 ) == true ) )   // если "не стена окна" и "часть горизонтальной стены"
@@ -171,17 +171,17 @@ namespace TellaNor
         for ( int x = startX; x < finishX; ++x )
         {  
           if  (   ( map [ x, y ].empty == false ) &&
-                  ( map [ x, y ].inner.type == DungeonTileType.TILE_INNER_FLOOR ) &&
+                  ( map [ x, y ].inner.type == DungeonTileType.TILE_ROOM ) &&
                   ( mapLayer [ x, y ].decorLayer == unused ) &&
                   ( map [ x, y ].objectType == DungeonObjectType.OBJECT_NONE ) &&
                   ( map [ x, y ].partOf == null ) &&
                   ( Dice.Occurs ( 10 ) == true )   )  // если свободный тайл, не занятый декорацией, без предмета, без родителя, с вероятностью 10%
           {
             bool left, right, top, bottom;
-            left = map [ x - 1, y ].objectType == DungeonObjectType.OBJECT_WINDOW;
-            right = map [ x + 1, y ].objectType == DungeonObjectType.OBJECT_WINDOW;
-            top = map [ x, y - 1 ].objectType == DungeonObjectType.OBJECT_WINDOW;
-            bottom = map [ x, y + 1 ].objectType == DungeonObjectType.OBJECT_WINDOW;
+            left = map [ x - 1, y ].objectType == DungeonObjectType.OBJECT_DOOR;
+            right = map [ x + 1, y ].objectType == DungeonObjectType.OBJECT_DOOR;
+            top = map [ x, y - 1 ].objectType == DungeonObjectType.OBJECT_DOOR;
+            bottom = map [ x, y + 1 ].objectType == DungeonObjectType.OBJECT_DOOR;
             if ( ( left == false ) && ( top == false ) && ( right == false ) && ( bottom == false ) )
             {
               int decorIndex = -1;
@@ -254,7 +254,7 @@ namespace TellaNor
       DungeonPos pos = door.GetPos ();
 
       if ( map [ pos.X, pos.Y - 1 ].inner.type == 
-            DungeonTileType.TILE_INNER_RIGHT_WALL )
+            DungeonTileType.TILE_PERIMITER )
       {
         mapLayer [ pos.X, pos.Y - 1 ].drawType = downWallIndex;
       }

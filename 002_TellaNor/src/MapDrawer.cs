@@ -147,19 +147,19 @@ public class MapDrawer
 	{
 		switch(itemContainerBind.itemType)
 		{
-		case ItemType.ITEM_TYPE_BALL:
+		case ItemType.LOOT:
 		{
 			DungeonBall ball=(DungeonBall)itemContainerBind.item;
 			int value=ball.GetValue();
 			switch(itemContainerBind.lootType)
 			{
-			case LootType.LOOT_GOLD: crystalDrawer.SetColor(Color.White);break;
-			case LootType.LOOT_GREEN:crystalDrawer.SetColor(value>5?Color.Green:Color.LightGreen);break;
-			case LootType.LOOT_BLUE: crystalDrawer.SetColor(value>5?Color.Blue:Color.LightBlue);break;
+			case LootType.EXPBALL: crystalDrawer.SetColor(Color.White);break;
+			case LootType.HPBALL:crystalDrawer.SetColor(value>5?Color.Green:Color.LightGreen);break;
+			case LootType.MPBALL: crystalDrawer.SetColor(value>5?Color.Blue:Color.LightBlue);break;
 			}
 			crystalDrawer.Draw(batch,itemContainerBind.visualPos);
 		}break;
-			case ItemType.ITEM_TYPE_POTION:
+			case ItemType.POTION:
 			potionBack.Draw(batch,itemContainerBind.visualPos,StaticData.potionColors[itemContainerBind.colorIndex]);
 			potionFront.Draw(batch,itemContainerBind.visualPos);
 			break;
@@ -175,10 +175,10 @@ public class MapDrawer
 	{
 		switch(itemContainerBind.itemType)
 		{
-		case ItemType.ITEM_TYPE_BALL:
+		case ItemType.LOOT:
 			crystalDrawer.Draw(batch,itemContainerBind.visualPos,StaticData.invisibleColor);
 			break;
-		case ItemType.ITEM_TYPE_POTION:
+		case ItemType.POTION:
 			potionBack.Draw(batch,itemContainerBind.visualPos,StaticData.invisiblePotionColors[itemContainerBind.colorIndex]);
 			potionFront.Draw(batch,itemContainerBind.visualPos,StaticData.invisibleColor);
 			break;
@@ -425,15 +425,15 @@ public class MapDrawer
 
 		switch(decor.GetDecorationType())
 		{
-		case DecorationObjectType.DECORATION_OBJECT_1x1:
+		case DecorationObjectType.DECOR_1x1:
 			break;
-		case DecorationObjectType.DECORATION_OBJECT_1x2:
+		case DecorationObjectType.DECOR_1x2:
 			PlaceStaticLight(x,y+1,light,width,height);
 			break;
-		case DecorationObjectType.DECORATION_OBJECT_2x1:
+		case DecorationObjectType.DECOR_2x1:
 			PlaceStaticLight(x+1,y,light,width,height);
 			break;
-		case DecorationObjectType.DECORATION_OBJECT_2x2:
+		case DecorationObjectType.DECOR_2x2:
 			PlaceStaticLight(x+1,y,light,width,height);
 			PlaceStaticLight(x,y+1,light,width,height);
 			PlaceStaticLight(x+1,y+1,light,width,height);
@@ -473,7 +473,7 @@ public class MapDrawer
 		for(int y=0;y<height;y++) {
 			for(int x=0;x<width;x++) {
 				switch(map[x,y].objectType) {
-				case DungeonObjectType.DUNGEON_OBJECT_DECORATION:
+				case DungeonObjectType.OBJECT_DECOR:
 					{
 						DungeonDecoration decoration=map[x,y].GetDecoration();
 						if(decoration==null)
@@ -481,10 +481,10 @@ public class MapDrawer
 						AddDecorationLight(x,y,width,height,decoration);
 					}
 					break;
-				case DungeonObjectType.DUNGEON_OBJECT_JUMPER:
+				case DungeonObjectType.OBJECT_TELEPORT:
 					PlaceStaticLight(x,y,0.7f,width,height);
 					break;
-				case DungeonObjectType.DUNGEON_OBJECT_ITEM:
+				case DungeonObjectType.OBJECT_ITEM_CONTAINER:
 				{
 					ItemContainer container=map[x,y].GetItemContainer();
 					if(container==null)
@@ -496,7 +496,7 @@ public class MapDrawer
 						break;
 
 					ItemValueType vt=it.GetItemValueType();
-					if(vt==ItemValueType.ITEM_VALUE_GREEN)
+					if(vt==ItemValueType.ITEM_SKILL)
 						PlaceStaticLight(x,y,1.5f,width,height);
 				}
 					break;

@@ -110,7 +110,7 @@ namespace TellaNor
                             {
                                 case BasicTileType.BASIC_TILE_ROOM:
                                 case BasicTileType.BASIC_TILE_CORRIDOR:
-                                    if (map[i, j].inner.type == DungeonTileType.DUNGEON_TILE_SECRET)
+                                    if (map[i, j].inner.type == DungeonTileType.TILE_SECRET_ROOM)
                                     {
                                         spriteBatch.Draw(this.icons, src, srcWhite, this.secretRoomColor);
                                     }
@@ -133,20 +133,20 @@ namespace TellaNor
 
                             switch (map[i, j].objectType)
                             {
-                                case DungeonObjectType.DUNGEON_OBJECT_DOOR:
+                                case DungeonObjectType.OBJECT_DOOR:
                                     Door door = map[i, j].GetDoor();
                                     if (door == null || !door.IsSecret())
                                     {
                                         spriteBatch.Draw(this.icons, src, srcWhite, Color.Brown);
                                     }
                                     break;
-                                case DungeonObjectType.DUNGEON_OBJECT_TELEPORT:
+                                case DungeonObjectType.OBJECT_TELEPORT:
                                     spriteBatch.Draw(this.icons, src, srcWhite, Color.White);
                                     break;
-                                case DungeonObjectType.DUNGEON_OBJECT_LEVEL_EXIT:
+                                case DungeonObjectType.OBJECT_LADDER:
                                     spriteBatch.Draw(this.icons, src, srcWhite, Color.Blue);
                                     break;
-                                case DungeonObjectType.DUNGEON_OBJECT_DECORATION:
+                                case DungeonObjectType.OBJECT_DECOR:
                                     DungeonDecoration dec = map[i, j].GetDecoration();
                                     if (dec != null)
                                     {
@@ -163,7 +163,7 @@ namespace TellaNor
                                 spriteBatch.Draw(this.icons, src, srcWhite, Color.Gray);
                             }
 
-                            if (map[i, j].occupied != null && map[i, j].occupied.IsFlagSet(MonsterFlag.DEBUG_MONSTER))
+                            if (map[i, j].occupied != null && map[i, j].occupied.IsFlagSet(MonsterFlag.MONSTER_STAY))
                             {
                                 spriteBatch.Draw(this.icons, src, srcWhite, Color.Gray);
                             }
@@ -251,7 +251,7 @@ namespace TellaNor
                                 {
                                     case BasicTileType.BASIC_TILE_ROOM:
                                     case BasicTileType.BASIC_TILE_CORRIDOR:
-                                        if (map[i, j].inner.type == DungeonTileType.DUNGEON_TILE_SECRET)
+                                        if (map[i, j].inner.type == DungeonTileType.TILE_SECRET_ROOM)
                                         {
                                             this.smallMap.Add(new MapCell(srcUnknownArea, src, this.secretRoomColor));
                                         }
@@ -274,7 +274,7 @@ namespace TellaNor
 
                                 switch (map[i, j].objectType)
                                 {
-                                    case DungeonObjectType.DUNGEON_OBJECT_DOOR:
+                                    case DungeonObjectType.OBJECT_DOOR:
                                         Door door = map[i, j].GetDoor();
                                         if (door == null)
                                         {
@@ -301,13 +301,13 @@ namespace TellaNor
                                         }
 
                                         break;
-                                    case DungeonObjectType.DUNGEON_OBJECT_TELEPORT:
+                                    case DungeonObjectType.OBJECT_TELEPORT:
                                         this.smallMap.Add(new MapCell(srcUnknownArea, src, Color.White));
                                         break;
-                                    case DungeonObjectType.DUNGEON_OBJECT_LEVEL_EXIT:
+                                    case DungeonObjectType.OBJECT_LADDER:
                                         this.smallMap.Add(new MapCell(srcUnknownArea, src, Color.Blue));
                                         break;
-                                    case DungeonObjectType.DUNGEON_OBJECT_DECORATION:
+                                    case DungeonObjectType.OBJECT_DECOR:
                                         DungeonDecoration dec = map[i, j].GetDecoration();
                                         if (dec != null)
                                         {
@@ -324,7 +324,7 @@ namespace TellaNor
                                     this.smallMap.Add(new MapCell(srcUnknownArea, src, Color.Gray));
                                 }
 
-                                if (map[i, j].occupied != null && map[i, j].occupied.IsFlagSet(MonsterFlag.DEBUG_MONSTER))
+                                if (map[i, j].occupied != null && map[i, j].occupied.IsFlagSet(MonsterFlag.MONSTER_STAY))
                                 {
                                     this.smallMap.Add(new MapCell(srcUnknownArea, src, Color.Gray));
                                 }
@@ -396,7 +396,7 @@ namespace TellaNor
 
                                     switch (map[i, j].objectType)
                                     {
-                                        case DungeonObjectType.DUNGEON_OBJECT_DOOR:
+                                        case DungeonObjectType.OBJECT_DOOR:
                                             Door door = map[i, j].GetDoor();
                                             if (door != null)
                                             {
@@ -414,11 +414,11 @@ namespace TellaNor
                                                 }
                                             }
                                             break;
-                                        case DungeonObjectType.DUNGEON_OBJECT_TELEPORT:
+                                        case DungeonObjectType.OBJECT_TELEPORT:
                                             this.bigMap.Add(new MapCell(this.srcTeleport, this.dest, Color.White));
                                             break;
 
-                                        case DungeonObjectType.DUNGEON_OBJECT_ITEM_CONTAINER:
+                                        case DungeonObjectType.OBJECT_ITEM_CONTAINER:
                                             ItemContainer itemContainer = map[i, j].GetItemContainer();
                                             if (itemContainer != null)
                                             {
@@ -429,10 +429,10 @@ namespace TellaNor
                                                     {
                                                         switch (itm.GetItemType())
                                                         {
-                                                            case ItemType.ITEM_CRYSTALL:
+                                                            case ItemType.LOOT:
                                                                 bigMap.Add(new MapCell(this.srcCrystall, this.dest, this.mapElementColor));
                                                                 break;
-                                                            case ItemType.ITEM_POTION:
+                                                            case ItemType.POTION:
                                                                 bigMap.Add(new MapCell(this.srcPotion, this.dest, this.mapElementColor));
                                                                 break;
                                                             default:
@@ -444,7 +444,7 @@ namespace TellaNor
                                             }
                                             break;
 
-                                        case DungeonObjectType.DUNGEON_OBJECT_LEVEL_EXIT:
+                                        case DungeonObjectType.OBJECT_LADDER:
                                             {
                                                 Ladder ladder = map[i, j].GetLadder();
                                                 if (ladder.IsUp())
@@ -458,7 +458,7 @@ namespace TellaNor
                                                 break;
                                             }
 
-                                        case DungeonObjectType.DUNGEON_OBJECT_DECORATION:
+                                        case DungeonObjectType.OBJECT_DECOR:
                                             {
                                                 DungeonDecoration dec = map[i, j].GetDecoration();
                                                 if (dec != null)
@@ -477,7 +477,7 @@ namespace TellaNor
                                         this.bigMap.Add(new MapCell(this.srcWhite, this.dest, Color.Gray));
                                     }
 
-                                    if (map[i, j].occupied != null && map[i, j].occupied.IsFlagSet(MonsterFlag.DEBUG_MONSTER))
+                                    if (map[i, j].occupied != null && map[i, j].occupied.IsFlagSet(MonsterFlag.MONSTER_STAY))
                                     {
                                         this.bigMap.Add(new MapCell(this.srcWhite, this.dest, Color.Gray));
                                     }

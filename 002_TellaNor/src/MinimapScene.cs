@@ -74,7 +74,7 @@ namespace TellaNor
 
 		public override SceneType GetSceneType ()
 		{
-			return SceneType.SCENE_TYPE_MINIMAP;
+			return SceneType.SCENE_MINIMAP;
 		}
 
 		public override void Render()
@@ -100,14 +100,14 @@ namespace TellaNor
 			GUIEvent ev=null;
 			while ((ev = this.guiProcessor.NextEvent()) != null)
 			{
-				if(ev.type == GUIEventType.EV_BUTTON_PRESSED)
+				if(ev.type == GUIEventType.EVENT_TAP)
 				{
 					if( this.cancelButton == ev.source)
 					{
 						this.CancelPressed();
 						break;
 					}else if( this.smallMap == ev.source){
-						GameScreenScene gameScene = this.sceneManager.GetScene(SceneType.SCENE_TYPE_GAMESCREEN) as GameScreenScene;
+						GameScreenScene gameScene = this.sceneManager.GetScene(SceneType.SCENE_MAIN) as GameScreenScene;
 						if (gameScene != null) {
 							GameRender render = gameScene.GetRender ();
 							GameLogics logic = gameScene.GetGameLogics ();
@@ -133,8 +133,8 @@ namespace TellaNor
 
 		public override void Leave (SceneType nextScene)
 		{
-			if (nextScene == SceneType.SCENE_TYPE_GAMESCREEN) {
-				GameScreenScene scene = SceneManager.StaticGetScene(SceneType.SCENE_TYPE_GAMESCREEN) as GameScreenScene;
+			if (nextScene == SceneType.SCENE_MAIN) {
+				GameScreenScene scene = SceneManager.StaticGetScene(SceneType.SCENE_MAIN) as GameScreenScene;
 				if (scene != null) {
 					scene.MoveUIToScreen();
 				}

@@ -48,27 +48,27 @@ namespace TellaNor
 				|(int)StateFlagMask.WEAKNESS);
 			this.allStatuses = 0;
 
-			if(this.monster.IsFlagSet(MonsterFlag.MFLAG_INVISIBLE)){
-				this.statuses[this.allStatuses++] = StateFlag.STATE_INVISIBLE;
+			if(this.monster.IsFlagSet(MonsterFlag.MONSTER_INVISIBLE)){
+				this.statuses[this.allStatuses++] = StateFlag.INVISIBLE;
 			}
 			if (sts == 0)
 				return;
 			if((sts & (int)StateFlagMask.WEAKNESS) == (int)StateFlagMask.WEAKNESS){
-				this.statuses[this.allStatuses++] = StateFlag.STATE_BAD_LUCK;
+				this.statuses[this.allStatuses++] = StateFlag.WEAKNESS;
 			}
 			if((sts &  (int)StateFlagMask.MADNESS) == (int)StateFlagMask.MADNESS){
-				this.statuses[this.allStatuses++] = StateFlag.STATE_CONFUSED;
+				this.statuses[this.allStatuses++] = StateFlag.MADNESS;
 			}
 			if((sts & (int)StateFlagMask.SHACKLED) == (int)StateFlagMask.SHACKLED){
-				this.statuses[this.allStatuses++] = StateFlag.STATE_NOT_MOVING;
+				this.statuses[this.allStatuses++] = StateFlag.SHACKLED;
 			}
 			if((sts &(int)StateFlagMask.HORROR) == (int)StateFlagMask.HORROR){
-				this.statuses[this.allStatuses++] = StateFlag.STATE_PARALYZED;
+				this.statuses[this.allStatuses++] = StateFlag.HORROR;
 			}
 		}
 		public StateFlag GetCurrentStatus(){
 			if(this.allStatuses == 0){
-				return StateFlag.STATE_NONE;
+				return StateFlag.ALL;
 			}
 			return this.statuses [this.currentStatus];
 		}

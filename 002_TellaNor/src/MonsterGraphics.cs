@@ -60,7 +60,7 @@ namespace TellaNor
 		}
 		public void SetSpriteDrawer (MonsterActionState state, Direction dir, SpriteDrawer drawer)
 		{
-			if (state == MonsterActionState.ACT_STATE_DEAD) {
+			if (state == MonsterActionState.ACTION_ALL) {
 				this.spriteDrawer [0,(int)dir] = drawer;
 			} else {
 				this.spriteDrawer [(int)state, (int)dir] = drawer;
@@ -126,7 +126,7 @@ namespace TellaNor
 
 		public SpriteDrawer GetSpriteDrawersFor (MonsterActionState aState)
 		{
-			if (aState == MonsterActionState.ACT_STATE_DEAD) {
+			if (aState == MonsterActionState.ACTION_ALL) {
 				return null;
 			}
 			return this.spriteDrawer [(int)aState, 0];

@@ -155,7 +155,7 @@ namespace TellaNor
 							g.SetSpriteDrawer(state, dir, drawer);
 						}else
 						{
-							g.SetSpriteDrawer(MonsterActionState.none, dir, drawer);
+							g.SetSpriteDrawer(MonsterActionState.ACTION_IDLE, dir, drawer);
 						}
 						drawer.SetScale(DrawingSettings.zoom);
 					}

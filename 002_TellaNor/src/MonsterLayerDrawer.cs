@@ -241,7 +241,7 @@ namespace TellaNor
 			healthBar.SetPosXY( to.X + DrawingSettings.spriteWidth / 4, to.Y + DrawingSettings.spriteHeight + 20 );
 			healthBar.SetValueAndMaxValue( stats.GetHP(), stats.GetMaxHP() );
 			
-			bool isProtected = monster.IsFlagSet( MonsterFlag.Protected );
+			bool isProtected = monster.IsFlagSet( MonsterFlag.MONSTER_STRONG );
 			
 			healthBar.Draw( batch, isProtected ? Color.OrangeRed : Color.Green );
 			
@@ -387,7 +387,7 @@ namespace TellaNor
 
 			StateFlag flag = bind.drawer.GetCurrentStatus();
 			
-			if( flag != StateFlag.Idle )
+			if( flag != StateFlag.ALL )
 			{
 				SpriteDrawer drawer = statusDrawer[ (int) flag ];
 				darkCloud.Draw( batch, position );

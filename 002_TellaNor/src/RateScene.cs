@@ -32,7 +32,7 @@ namespace TellaNor
 
 		public override Dugen.SceneType GetSceneType ()
 		{
-			return Dugen.SceneType.SCENE_SUBDIALOG;
+			return Dugen.SceneType.SCENE_RATE_US;
 		}
 
 		private void InitGUI()

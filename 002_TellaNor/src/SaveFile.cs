@@ -287,7 +287,7 @@ namespace TellaNor
 				li.flags |= 1; // skip next level
 			}
 
-			if (dungeon.IsQuestFlagSet(DungeonQuestFlag.QUEST_FINISH_ECMONTOUK)) {
+			if (dungeon.IsQuestFlagSet(DungeonQuestFlag.QUEST_FINISHED)) {
 				li.flags |= 2; // skip current level
 			}
 
@@ -296,16 +296,16 @@ namespace TellaNor
 			li.gameMode = dungeon.GetGameMode();
 
 			Equipment eq = player.GetEquipment();
-			EquipmentItem item = eq.GetItemAt(EquipmentPlace.WEAPON1);
+			EquipmentItem item = eq.GetItemAt(EquipmentPlace.ARM1);
 			li.arm1_item = item != null ? item.GetBaseItem().name : "";
 
-			item = eq.GetItemAt(EquipmentPlace.WEAPON2);
+			item = eq.GetItemAt(EquipmentPlace.ARM2);
 			li.arm2_item = item != null ? item.GetBaseItem().name : "";
 
-			item = eq.GetItemAt(EquipmentPlace.HELM);
+			item = eq.GetItemAt(EquipmentPlace.HEAD);
 			li.head_item = item != null ? item.GetBaseItem().name : "";
 
-			item = eq.GetItemAt(EquipmentPlace.ARMOUR);
+			item = eq.GetItemAt(EquipmentPlace.BODY);
 			li.body_item = item != null ? item.GetBaseItem().name : "";
 
 			SaveChunkInfo(ChunkCode.CHUNK_LEVEL, SAVE_SIZE_LEVELINFO);
@@ -337,9 +337,9 @@ namespace TellaNor
 			for (int t = 0; t < max; t++) {
 				if (traitChanges[t] != null) {
 					switch (traitChanges[t].source) {
-					case StatsChangeSource.SPELL_EFFECT:
-					case StatsChangeSource.SPELL_EFFECT_EXPIRE:
-					case StatsChangeSource.MONSTER:
+					case StatsChangeSource.SOURCE_ITEM:
+					case StatsChangeSource.SOURCE_EQUIPMENT_SET:
+					case StatsChangeSource.SOURCE_PASSIVE_SKILL:
 						continue;
 					default:
 						info.count++;
@@ -354,9 +354,9 @@ namespace TellaNor
 			for (int t = 0; t < max; t++) {
 				if (traitChanges[t] != null) {
 					switch (traitChanges[t].source) {
-					case StatsChangeSource.SPELL_EFFECT:
-					case StatsChangeSource.SPELL_EFFECT_EXPIRE:
-					case StatsChangeSource.MONSTER:
+					case StatsChangeSource.SOURCE_ITEM:
+					case StatsChangeSource.SOURCE_EQUIPMENT_SET:
+					case StatsChangeSource.SOURCE_PASSIVE_SKILL:
 						continue;
 					default:
 						saveTrait.trait = traitChanges[t].trait;
@@ -365,19 +365,19 @@ namespace TellaNor
 						saveTrait.value = traitChanges[t].value;
 						saveTrait.type = traitChanges[t].type;
 						switch(traitChanges[t].source) {
-						case StatsChangeSource.SKILL:
+						case StatsChangeSource.SOURCE_SKILL:
 							saveTrait.objIndex = SkillFactory.SkillIndex(skillTable, (Skill)traitChanges[t].obj);
 							break;
-						case StatsChangeSource.POTION_EFFECT:
+						case StatsChangeSource.SOURCE_POTION:
 							saveTrait.objIndex = (int)(PotionType)traitChanges[t].obj;
 							break;
-						case StatsChangeSource.TRAP_EXPIRE:
+						case StatsChangeSource.SOURCE_TRAP:
 							saveTrait.objIndex = dungeon.GetTrapIndex((Trap)traitChanges[t].obj);
 							break;
-						case StatsChangeSource.STATE_FLAG:
+						case StatsChangeSource.SOURCE_STATUS:
 							saveTrait.objIndex = (int)(StateFlag)traitChanges[t].obj;
 							break;
-						case StatsChangeSource.INVENTORY_ITEM:
+						case StatsChangeSource.SOURCE_BOSS:
 							saveTrait.objIndex = 0;
 							break;
 						default:
@@ -675,11 +675,11 @@ namespace TellaNor
 				lootInfo.Save(writer);
 			break;
 			case ItemType.SHIELD:
-			case ItemType.ARMOUR:
-			case ItemType.HELM:
+			case ItemType.ARMOR:
+			case ItemType.HELMET:
 			case ItemType.RING:
 			case ItemType.BOOTS:
-			case ItemType.SCROLL:
+			case ItemType.AMULET:
 				EquipmentItem eitem = item as EquipmentItem;
 				EquipmentItemSaveStruct saveUpgrade = eitem.GetEquipmentSaveStruct(skillTable);
 				saveUpgrade.Save(writer);
@@ -909,21 +909,21 @@ namespace TellaNor
 			for (int i = 0; i < tic; i++) {
 				object origin = null;
 				switch (tc[i].source) {
-				case StatsChangeSource.SKILL:
+				case StatsChangeSource.SOURCE_SKILL:
 					origin = skillFactory.GetSkill(skillTable, (int)tc[i].objIndex);
 					break;
-				case StatsChangeSource.POTION_EFFECT:
+				case StatsChangeSource.SOURCE_POTION:
 					origin = (PotionType)tc[i].objIndex;
 					break;
-				case StatsChangeSource.TRAP_EXPIRE:
+				case StatsChangeSource.SOURCE_TRAP:
 					if ((inner.dungeonTraps != null) && (tc[i].objIndex < inner.dungeonTraps.Count) && (tc[i].objIndex != -1)) {
 						origin = inner.dungeonTraps[(int)tc[i].objIndex];
 					}
 					break;
-				case StatsChangeSource.STATE_FLAG:
+				case StatsChangeSource.SOURCE_STATUS:
 					origin = (StateFlag)tc[i].objIndex;
 					break;
-				case StatsChangeSource.INVENTORY_ITEM:
+				case StatsChangeSource.SOURCE_BOSS:
 					origin = monster;
 					break;
 				default:
@@ -1223,11 +1223,11 @@ namespace TellaNor
 				LootSaveStruct loot = LootSaveStruct.Load(reader);
 				return itemFactory.CreateLoot(loot.type, loot.value);
 			case ItemType.SHIELD:
-			case ItemType.ARMOUR:
-			case ItemType.HELM:
+			case ItemType.ARMOR:
+			case ItemType.HELMET:
 			case ItemType.RING:
 			case ItemType.BOOTS:
-			case ItemType.SCROLL:
+			case ItemType.AMULET:
 				EquipmentItemSaveStruct equipment = EquipmentItemSaveStruct.Load(reader);
 				ItemBaseDefinition ibdw = itemFactory.GetItemDefinition(itemSave.base_name);
 				if (ibdw == null) {
@@ -1446,7 +1446,7 @@ namespace TellaNor
 			// or can't be met
 			DungeonTile tile;
 			switch (handler.eventType) {
-			case DungeonEventType.DUNGEON_EVENT_DOOR:
+			case DungeonEventType.DOOR_OPENED:
 				if (GetTileSafe(handler.pos.X, handler.pos.Y, out tile) == false) {
 					continue;
 				}
@@ -1458,7 +1458,7 @@ namespace TellaNor
 					continue;
 				}
 				break;
-			case DungeonEventType.DUNGEON_EVENT_ITEM:
+			case DungeonEventType.ITEM_TAKEN:
 				if (GetTileSafe(handler.pos.X, handler.pos.Y, out tile) == false) {
 					continue;
 				}
@@ -1468,7 +1468,7 @@ namespace TellaNor
 				}
 
 				break;
-			case DungeonEventType.DUNGEON_EVENT_FIGHT:
+			case DungeonEventType.MONSTER_KILLED:
 				// fight event should not be stored and checked
 				// until object is already known
 				// on prewake state this handler should be things,
@@ -1482,8 +1482,8 @@ namespace TellaNor
 				if (tile.occupied == null) {
 					continue;
 				}
-				tile.occupied.SetFlag(MonsterFlag.FLAG_STRANGER);
-				if (tile.occupied.IsFlagSet(MonsterFlag.FLAG_STRANGER) == false) {
+				tile.occupied.SetFlag(MonsterFlag.MONSTER_KILL_EVENT);
+				if (tile.occupied.IsFlagSet(MonsterFlag.MONSTER_KILL_EVENT) == false) {
 					continue;
 				}
 				handler.rtObject = tile.occupied;

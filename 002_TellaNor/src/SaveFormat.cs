@@ -84,10 +84,10 @@ namespace TellaNor
 			EquipmentItem body = (body_item != "") ? itemFactory.CreateNamedItemComplete (body_item) : null;
 
 			Equipment	equipment = new Equipment ();
-			equipment.Equip (arm_1, EquipmentPlace.ARM_HOLD_1);
-			equipment.Equip (arm_2, EquipmentPlace.ARM_HOLD_2);
+			equipment.Equip (arm_1, EquipmentPlace.ARM1);
+			equipment.Equip (arm_2, EquipmentPlace.ARM2);
 			equipment.Equip (head, EquipmentPlace.HEAD);
-			equipment.Equip (body, EquipmentPlace.TORSO);
+			equipment.Equip (body, EquipmentPlace.BODY);
 			return equipment;
 		}
 

@@ -23,7 +23,7 @@ namespace TellaNor
 
 		public virtual SceneType GetSceneType()
 		{
-			return SceneType.SCENE_LOW_NUMBER;
+			return SceneType.SCENE_ALL;
 		}
 
 		public virtual void Init()

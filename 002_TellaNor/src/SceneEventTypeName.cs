@@ -5,9 +5,9 @@ namespace TellaNor
 	public struct SceneEventTypeName {
 		public SceneEventType eType;
 		public string name;
-		public static SceneEventTypeName scene_started = new SceneEventTypeName(SceneEventType.EVENT_STARTED, "scene_started");
-		public static SceneEventTypeName scene_finished = new SceneEventTypeName(SceneEventType.EVENT_SCENE_FINISHED, "scene_finished");
-		public static SceneEventTypeName input_action = new SceneEventTypeName(SceneEventType.EVENT_NONE, "action");
+		public static SceneEventTypeName scene_started = new SceneEventTypeName(SceneEventType.SCENE_INFO_STARTED, "scene_started");
+		public static SceneEventTypeName scene_finished = new SceneEventTypeName(SceneEventType.SCENE_INFO_FINISHED, "scene_finished");
+		public static SceneEventTypeName input_action = new SceneEventTypeName(SceneEventType.SCENE_INPUT_ACTION, "action");
 		public static SceneEventTypeName[] eventNames = {
 			scene_started, scene_finished, input_action
 		};
@@ -21,7 +21,7 @@ namespace TellaNor
 					return eventNames[i].eType;
 				}
 			}
-			return SceneEventType.EVENT_NONE;
+			return SceneEventType.SCENE_INPUT_ACTION;
 		}
 	}
 }

@@ -89,7 +89,7 @@ public class SceneManager {
 	/// slot per SceneType below SCENE_TYPES_COUNT.
 	/// </summary>
 	private SceneManager() {
-		allScenes = new Scene[(int)SceneType.SCENE_TYPES_COUNT];
+		allScenes = new Scene[(int)SceneType.SCENE_ALL];
 		sceneStack = new SceneNode[MAX_LAYERS];
 		eduFactory = EducationFactory.GetInstance();
 	}
@@ -99,7 +99,7 @@ public class SceneManager {
 
 	public bool IsCrashScene() {
 		if(lastScene == null) return false;
-		return lastScene.GetSceneType() == SceneType.CRASH_SCENE;
+		return lastScene.GetSceneType() == SceneType.SCENE_CRASH;
 	}
 	
 	public void SetGameLogics(GameLogics gameLogics) {
@@ -118,7 +118,7 @@ public class SceneManager {
 	public void InitHelperScene() {
 		helperScene = new HelperScene();
 		helperScene.Init();
-		SetScene(SceneType.HELPER_SCENE, helperScene);
+		SetScene(SceneType.SCENE_HELPER, helperScene);
 	}
 
 	public void SetBlockTouchProcessing(bool toSet) {
@@ -130,7 +130,7 @@ public class SceneManager {
 	/// used as an index.
 	/// </summary>
 	public void SetScene(SceneType sceneType, Scene scene) {
-		if(sceneType == SceneType.SCENE_TYPES_COUNT) return;
+		if(sceneType == SceneType.SCENE_ALL) return;
 		if(allScenes == null) return;
 		allScenes[(int)sceneType] = scene;
 	}
@@ -178,11 +178,11 @@ public class SceneManager {
 		// the next event pass.
 		if(lastScene != null) {
 			lastScene.Leave(scene.GetSceneType());
-			PushSceneEvent(lastScene.GetSceneType(), SceneEventType.EVENT_INFO_SCENE_FINISH, null);
+			PushSceneEvent(lastScene.GetSceneType(), SceneEventType.SCENE_INFO_FINISHED, null);
 		}
 		lastScene = scene;
 
-		PushSceneEvent(lastScene.GetSceneType(), SceneEventType.EVENT_INFO_SCENE_START, null);
+		PushSceneEvent(lastScene.GetSceneType(), SceneEventType.SCENE_INFO_STARTED, null);
 	}
 
 	/// <summary>
@@ -190,13 +190,13 @@ public class SceneManager {
 	/// ignores.
 	/// </summary>
 	public void Push(SceneType sceneType, bool autoRemove, bool alwaysRender) {
-		if(sceneType == SceneType.SCENE_TYPES_COUNT) return;
+		if(sceneType == SceneType.SCENE_ALL) return;
 		Scene scene = allScenes[(int)sceneType];
 		Push(scene, autoRemove, alwaysRender);
 	}
 
 	public static void StaticPush(SceneType sceneType, bool autoRemove, bool alwaysRender) {
-		if(sceneType == SceneType.SCENE_TYPES_COUNT) return;
+		if(sceneType == SceneType.SCENE_ALL) return;
 		if(instance == null) instance = GetInstance();
 		instance.Push(sceneType, autoRemove, alwaysRender);
 	}
@@ -207,12 +207,12 @@ public class SceneManager {
 	}
 
 	public Scene GetScene(SceneType sceneType) {
-		if(sceneType == SceneType.SCENE_TYPES_COUNT) return null;
+		if(sceneType == SceneType.SCENE_ALL) return null;
 		return allScenes[(int)sceneType];
 	}
 	
 	public static Scene StaticGetScene(SceneType sceneType) {
-		if(sceneType == SceneType.SCENE_TYPES_COUNT) return null;
+		if(sceneType == SceneType.SCENE_ALL) return null;
 		if(instance == null) instance = GetInstance();
 		return instance.GetScene(sceneType);
 	}
@@ -230,7 +230,7 @@ public class SceneManager {
 	/// Returns SCENE_TYPES_COUNT for an empty stack, the same "no scene" marker used elsewhere.
 	/// </summary>
 	public SceneType GetCurrentScene() {
-		if(sceneCount == 0) return SceneType.SCENE_TYPES_COUNT;
+		if(sceneCount == 0) return SceneType.SCENE_ALL;
 		return sceneStack[sceneCount - 1].scene.GetSceneType();
 	}
 
@@ -259,11 +259,11 @@ public class SceneManager {
 		// Leave receives SCENE_TYPES_COUNT when the stack became empty, otherwise the type of the
 		// uncovered scene.
 		if(old != null) {
-			PushSceneEvent(old.GetSceneType(), SceneEventType.EVENT_INFO_SCENE_FINISH, null);
+			PushSceneEvent(old.GetSceneType(), SceneEventType.SCENE_INFO_FINISHED, null);
 			if(lastScene != null) {
 				old.Leave(lastScene.GetSceneType());
 			} else {
-				old.Leave(SceneType.SCENE_TYPES_COUNT);
+				old.Leave(SceneType.SCENE_ALL);
 			}
 		}
 	}
@@ -273,7 +273,7 @@ public class SceneManager {
 	/// </summary>
 	public void Render() {
 		if(sceneCount == 0) return;
-		bool edStateOnly = currentEducationState != null && currentEducationState.sceneOnly != SceneType.SCENE_TYPES_COUNT;
+		bool edStateOnly = currentEducationState != null && currentEducationState.sceneOnly != SceneType.SCENE_ALL;
 		// Covered scenes are drawn only when pushed with alwaysRender; when the tutorial state
 		// names a sceneOnly type, the helper is drawn right after that scene so later scenes can
 		// cover it.
@@ -396,7 +396,7 @@ public class SceneManager {
 		// it was not the scene being closed.
 		if(lastScene != null) {
 			lastScene.Resume(stype);
-			PushSceneEvent(lastScene.GetSceneType(), SceneEventType.EVENT_INFO_SCENE_START, null);
+			PushSceneEvent(lastScene.GetSceneType(), SceneEventType.SCENE_INFO_STARTED, null);
 		}
 	}
 
@@ -473,25 +473,25 @@ public class SceneManager {
 		EquippedMonster player = dungeon != null ? dungeon.GetPlayer() : null;
 		SceneType sType = se.GetSceneType();
 		switch(sType) {
-			case SceneType.LEVEL_UP_SCENE: PushLevelUpScene(player); break;
-			case SceneType.STATS_SCENE: PushStatsScene(player); break;
-			case SceneType.EQUIPMENT_SCENE: PushEquipmentScene(player); break;
-			case SceneType.SKILLSET_SELECTION: PushSkillSelectionScene(dungeon, (int)se.GetObjectData()); break;
-			case SceneType.SKILL_UPGRADE_INFO_SCENE: PushSkillInfoScene((UpgradeableSkill)se.GetObjectData(), player); break;
-			case SceneType.TRAIT_INFO_SCENE:  PushTraitInfoScene((TraitData)se.GetObjectData()); break;
-			case SceneType.CLASS_INFO_SCENE: PushClassInfoScene((MonsterDefinition)se.GetObjectData()); break;
-			case SceneType.SELECT_MODE_SCENE: PushSelectModeScene((MonsterDefinition)se.GetObjectData()); break;
-			case SceneType.SELECT_ENDING_SCENE: PushSelectEndingScene(player); break;
-			case SceneType.MINIMAP_SCENE: PushMinimapScene(dungeon); break;
-			case SceneType.GAME_MENU_SCENE: PushGameMenuScene(dungeon); break;
-			case SceneType.GAME_OVER_SCENE: PushGameOverScene(player); break;
-			case SceneType.DIALOG_SCENE: PushDialogScene(se.GetObjectData() as Dialog); break;
-			case SceneType.CONFIRMATION_SCENE: PushConfirmScene((string)se.GetObjectData()); break;
-			case SceneType.GAMESCREEN_SCENE: PushMainScene(); break;
-			case SceneType.SETTINGS_SCENE: PushSettingsScene(); break;
-			case SceneType.CREDITS_SCENE: PushCreditsScene((string)se.GetObjectData()); break;
-			case SceneType.ASSIGN_SKILL_SCENE: PushAssignSkillScene((Skill)se.GetObjectData()); break;
-			case SceneType.RATE_US_SCENE: PushRateUsScene(); break;
+			case SceneType.SCENE_LEVELUP: PushLevelUpScene(player); break;
+			case SceneType.SCENE_STATS: PushStatsScene(player); break;
+			case SceneType.SCENE_EQUIPMENT: PushEquipmentScene(player); break;
+			case SceneType.SCENE_SELECT_SKILL: PushSkillSelectionScene(dungeon, (int)se.GetObjectData()); break;
+			case SceneType.SCENE_SKILLINFO: PushSkillInfoScene((UpgradeableSkill)se.GetObjectData(), player); break;
+			case SceneType.SCENE_TRAITINFO:  PushTraitInfoScene((TraitData)se.GetObjectData()); break;
+			case SceneType.SCENE_CLASSINFO: PushClassInfoScene((MonsterDefinition)se.GetObjectData()); break;
+			case SceneType.SCENE_SELECT_MODE: PushSelectModeScene((MonsterDefinition)se.GetObjectData()); break;
+			case SceneType.SCENE_SELECT_ENDING: PushSelectEndingScene(player); break;
+			case SceneType.SCENE_MINIMAP: PushMinimapScene(dungeon); break;
+			case SceneType.SCENE_GAMEMENU: PushGameMenuScene(dungeon); break;
+			case SceneType.SCENE_GAME_OVER: PushGameOverScene(player); break;
+			case SceneType.SCENE_DIALOG: PushDialogScene(se.GetObjectData() as Dialog); break;
+			case SceneType.SCENE_CONFIRM: PushConfirmScene((string)se.GetObjectData()); break;
+			case SceneType.SCENE_MAIN: PushMainScene(); break;
+			case SceneType.SCENE_SETTINGS: PushSettingsScene(); break;
+			case SceneType.SCENE_CREDITS: PushCreditsScene((string)se.GetObjectData()); break;
+			case SceneType.SCENE_ASSIGNSKILL: PushAssignSkillScene((Skill)se.GetObjectData()); break;
+			case SceneType.SCENE_RATE_US: PushRateUsScene(); break;
 			// Types without a dedicated method are pushed with auto-remove and always-render both
 			// on.
 			default: Push(sType, true, true); break;
@@ -527,14 +527,14 @@ public class SceneManager {
 	/// matches events from any scene; otherwise only events from its own scene count.
 	/// </summary>
 	public void CheckEducationState(SceneType sType, SceneEventType eType, InputAction action) {
-		if(currentEducationState.sceneType != SceneType.SCENE_TYPES_COUNT &&
+		if(currentEducationState.sceneType != SceneType.SCENE_ALL &&
 		   currentEducationState.sceneType != sType) return;
 
 		// The event type must equal the state's exit event, and for input events the action must
 		// also equal exitAction.
 		if(currentEducationState.exitEvent != eType) return;
 
-		if(currentEducationState.exitEvent == SceneEventType.EVENT_INPUT_ACTION && action != currentEducationState.exitAction) return;
+		if(currentEducationState.exitEvent == SceneEventType.SCENE_INPUT_ACTION && action != currentEducationState.exitAction) return;
 
 		// When the step ends, its dialog is queued as a start event, so it opens on the next event
 		// pass.
@@ -542,7 +542,7 @@ public class SceneManager {
 			var df = DialogFactory.GetInstance();
 			Dialog dlg = df.GetDialog(currentEducationState.startDialog);
 			if(dlg != null) {
-				PushSceneEvent(SceneType.DIALOG_SCENE, SceneEventType.EVENT_START_SCENE, dlg);
+				PushSceneEvent(SceneType.SCENE_DIALOG, SceneEventType.SCENE_CMD_START, dlg);
 			}
 		}
 
@@ -565,7 +565,7 @@ public class SceneManager {
 		if(lastScene == null) return;
 		if(!ignoreCrash && IsCrashScene()) return;
 		SceneType lst = lastScene.GetSceneType();
-		PushSceneEvent(lst, SceneEventType.EVENT_FINISH_SCENE, null);
+		PushSceneEvent(lst, SceneEventType.SCENE_CMD_FINISH, null);
 	}
 
 	/// <summary>
@@ -588,24 +588,24 @@ public class SceneManager {
 		SceneEventType et = se.GetSceneEventType();
 		// While the crash screen is on top, only input actions and a request to start the main
 		// menu get through.
-		if(IsCrashScene() && et != SceneEventType.EVENT_INPUT_ACTION && !(et == SceneEventType.EVENT_START_SCENE && se.GetSceneType() == SceneType.MAIN_MENU_SCENE)) return;
+		if(IsCrashScene() && et != SceneEventType.SCENE_INPUT_ACTION && !(et == SceneEventType.SCENE_CMD_START && se.GetSceneType() == SceneType.SCENE_MAINMENU)) return;
 		switch(et) {
 			default: break;
-			case SceneEventType.EVENT_START_SCENE:
+			case SceneEventType.SCENE_CMD_START:
 				ProcessSceneStartEvent(se, dungeon);
 				break;
-			case SceneEventType.EVENT_FINISH_SCENE:
+			case SceneEventType.SCENE_CMD_FINISH:
 				ProcessSceneFinishEvent(se, dungeon);
 				break;
-			case SceneEventType.EVENT_INFO_SCENE_START:
+			case SceneEventType.SCENE_INFO_STARTED:
 				ProcessSceneStartInfoEvent(se, dungeon);
 				if(currentEducationState != null) CheckEducationState(se.GetSceneType(), se.GetSceneEventType(), InputAction.NONE);
 				break;
-			case SceneEventType.EVENT_INFO_SCENE_FINISH:
+			case SceneEventType.SCENE_INFO_FINISHED:
 				ProcessSceneFinishInfoEvent(se, dungeon);
 				if(currentEducationState != null) CheckEducationState(se.GetSceneType(), se.GetSceneEventType(), InputAction.NONE);
 				break;
-			case SceneEventType.EVENT_INPUT_ACTION:
+			case SceneEventType.SCENE_INPUT_ACTION:
 				{
 					InputAction iAction = (InputAction)se.GetObjectData();
 					// A tutorial state with lockActions drops every input action except its
@@ -616,91 +616,91 @@ public class SceneManager {
 				}
 				break;
 			// The object data is a tutorial state name, or null to clear the tutorial.
-			case SceneEventType.EVENT_SIMPLE_ACTION:
+			case SceneEventType.SCENE_SET_HELPER:
 				ProcessSetHelper((string)se.GetObjectData());
 				break;
 		}
 	}
 
 	public void PushGameMenuScene(Dungeon dungeon) {
-		GameMenuScene gameMenu = GetScene(SceneType.GAME_MENU_SCENE) as GameMenuScene;
+		GameMenuScene gameMenu = GetScene(SceneType.SCENE_GAMEMENU) as GameMenuScene;
 		// Each typed Push ignores a request for the scene that is already on top, so repeated
 		// requests open only one copy.
 		if(lastScene == gameMenu) return;
 		
 		if(gameMenu != null) {
 			gameMenu.InitWithData(dungeon);
-			Push(SceneType.GAME_MENU_SCENE, true, true);
+			Push(SceneType.SCENE_GAMEMENU, true, true);
 		}
 	}
 
 	public void PushMinimapScene(Dungeon dungeon) {
-		var scene = GetScene(SceneType.MINIMAP_SCENE) as MinimapScene;
+		var scene = GetScene(SceneType.SCENE_MINIMAP) as MinimapScene;
 		if(lastScene == scene) return;
 
-		GameScreenScene gsc = GetScene(SceneType.GAMESCREEN_SCENE) as GameScreenScene;
+		GameScreenScene gsc = GetScene(SceneType.SCENE_MAIN) as GameScreenScene;
 		
 		if(scene == null || gsc == null) return;
 		GameRender gameRender = gsc.GetRender();
 
 		// Pushed without alwaysRender, so the map stops being drawn once another scene covers it;
 		// its data is set after Push, once Init has run.
-		Push(SceneType.MINIMAP_SCENE, true, false);
+		Push(SceneType.SCENE_MINIMAP, true, false);
 		scene.InitWithData(dungeon, gameRender);
 	}
 
 	public void PushEquipmentScene(EquippedMonster player) {
-		EquipmentScene scene = GetScene(SceneType.EQUIPMENT_SCENE) as EquipmentScene;
+		EquipmentScene scene = GetScene(SceneType.SCENE_EQUIPMENT) as EquipmentScene;
 		if(lastScene == scene) return;
 		if(scene != null) {
 			scene.InitData(player.GetEquipment());
-			Push(SceneType.EQUIPMENT_SCENE, true, true);
+			Push(SceneType.SCENE_EQUIPMENT, true, true);
 		}
 	}
 
 	public void PushStatsScene(EquippedMonster player) {
-		StatsScene scene = GetScene(SceneType.STATS_SCENE) as StatsScene;
+		StatsScene scene = GetScene(SceneType.SCENE_STATS) as StatsScene;
 		if(lastScene == scene) return;
 		if(scene != null) {
 			scene.InitWithMonster(player);
-			Push(SceneType.STATS_SCENE, true, true);
+			Push(SceneType.SCENE_STATS, true, true);
 		}
 	}
 
 	public void PushCrashScene(string crashInfo) {
-		CrashScene scene = GetScene(SceneType.CRASH_SCENE) as CrashScene;
+		CrashScene scene = GetScene(SceneType.SCENE_CRASH) as CrashScene;
 		if(lastScene == scene) return;
 		if(scene != null) {
 			scene.InitData(crashInfo);
 			// The stack is cleared with ignoreCrash so that lastScene is null and the crash check
 			// in Push does not block this push.
 			ResetScenes(true);
-			Push(SceneType.CRASH_SCENE, true, false);
+			Push(SceneType.SCENE_CRASH, true, false);
 		}
 	}
 
 	public void PushSelectEndingScene(EquippedMonster player) {
-		var scene = GetScene(SceneType.SELECT_ENDING_SCENE) as EndingScene;
+		var scene = GetScene(SceneType.SCENE_SELECT_ENDING) as EndingScene;
 		if(lastScene == scene) return;
 		if(scene != null) {
 			scene.InitWithData(player);
-			Push(SceneType.SELECT_ENDING_SCENE, true, false);
+			Push(SceneType.SCENE_SELECT_ENDING, true, false);
 		}
 	}
 	
 	public void PushLevelUpScene(EquippedMonster player) {
-		LevelUpScene scene = GetScene(SceneType.LEVEL_UP_SCENE) as LevelUpScene;
+		LevelUpScene scene = GetScene(SceneType.SCENE_LEVELUP) as LevelUpScene;
 		if(lastScene == scene) return;
 		if(scene != null) {
 			scene.InitData(player);
-			Push(SceneType.LEVEL_UP_SCENE, true, true);
+			Push(SceneType.SCENE_LEVELUP, true, true);
 		}
 	}
 
 	public void PushDialogScene(Dialog dlg) {
 		if(dlg == null) return;
 
-		DialogScene scene = GetScene(SceneType.DIALOG_SCENE) as DialogScene;
+		DialogScene scene = GetScene(SceneType.SCENE_DIALOG) as DialogScene;
 		if(lastScene == scene) return;
 		if(scene != null) {
 			var dungeon = dungeonProcessor.GetDungeon();
@@ -708,16 +708,16 @@ public class SceneManager {
 			// Records the current top before the dialog covers it; the dialog then gets its data
 			// after Push, once Init has run.
 			beforeDialog = lastScene;
-			Push(SceneType.DIALOG_SCENE, true, true);
+			Push(SceneType.SCENE_DIALOG, true, true);
 			// Without a player, the dialog is shown with the WARRIOR character.
-			PlayerCharacter character = player != null ? player.GetCharacter() : PlayerCharacter.WARRIOR;
+			PlayerCharacter character = player != null ? player.GetCharacter() : PlayerCharacter.CHARACTER_STRONG;
 			scene.InitData(dlg, dungeon, character, gameLogics);
 		}
 	}
 
 	public void PushGameOverScene(EquippedMonster player) {
-		GameOverScene scene = GetScene(SceneType.GAME_OVER_SCENE) as GameOverScene;
-		GameScreenScene gsc = GetScene(SceneType.GAMESCREEN_SCENE) as GameScreenScene;
+		GameOverScene scene = GetScene(SceneType.SCENE_GAME_OVER) as GameOverScene;
+		GameScreenScene gsc = GetScene(SceneType.SCENE_MAIN) as GameScreenScene;
 
 		if(scene != null && gsc != null) {
 			GameRender render = gsc.GetRender();
@@ -728,7 +728,7 @@ public class SceneManager {
 			// The hero drawer is passed again even when the game-over screen is already on top;
 			// only the push is skipped then.
 			if(lastScene == scene) return;
-			Push(SceneType.GAME_OVER_SCENE, true, false);
+			Push(SceneType.SCENE_GAME_OVER, true, false);
 		}
 	}
 	
@@ -737,36 +737,36 @@ public class SceneManager {
 		SkillSet ss = player.GetSkillSet();
 
 		SceneManager manager = GetInstance();
-		SkillSelection ss_scene = manager.GetScene(SceneType.SKILLSET_SELECTION) as SkillSelection;
+		SkillSelection ss_scene = manager.GetScene(SceneType.SCENE_SELECT_SKILL) as SkillSelection;
 		if(ss_scene == null) return;
 		
 		ss_scene.SetDungeon(dungeon);
 		// The scene is pushed only when InitSkillSet returns a non-zero value; on zero nothing
 		// opens.
 		int res = ss_scene.InitSkillSet(ss, index);
-		if(res != 0) manager.Push(SceneType.SKILLSET_SELECTION, true, true);
+		if(res != 0) manager.Push(SceneType.SCENE_SELECT_SKILL, true, true);
 	}
 
 	public void PushSkillInfoScene(UpgradeableSkill uskill, EquippedMonster player) {
-		SkillInfoScene ss_scene = GetScene(SceneType.SKILL_UPGRADE_INFO_SCENE) as SkillInfoScene;
+		SkillInfoScene ss_scene = GetScene(SceneType.SCENE_SKILLINFO) as SkillInfoScene;
 		if(lastScene == ss_scene) return;
 		if(ss_scene == null) return;
 
 		ss_scene.SetData(uskill, player.GetCrystalls());
-		Push(SceneType.SKILL_UPGRADE_INFO_SCENE, true, true);
+		Push(SceneType.SCENE_SKILLINFO, true, true);
 	}
 
 	public void PushConfirmScene(string str) {
-		ConfirmScene scene = GetScene(SceneType.CONFIRMATION_SCENE) as ConfirmScene;
+		ConfirmScene scene = GetScene(SceneType.SCENE_CONFIRM) as ConfirmScene;
 		if(lastScene == scene) return;
 		if(scene == null) return;
 		
 		scene.InitData(str);
-		Push(SceneType.CONFIRMATION_SCENE, true, false);
+		Push(SceneType.SCENE_CONFIRM, true, false);
 	}
 	
 	public void PushTraitInfoScene(TraitData td) {
-		TraitInfoScene scene = GetScene(SceneType.TRAIT_INFO_SCENE) as TraitInfoScene;
+		TraitInfoScene scene = GetScene(SceneType.SCENE_TRAITINFO) as TraitInfoScene;
 		if(lastScene == scene) return;
 		if(scene == null) return;
 		
@@ -775,20 +775,20 @@ public class SceneManager {
 		Monster monster = dungeon.GetPlayer();
 		if(monster == null) return;
 		scene.SetData(monster, td.trait, td.drawer);
-		Push(SceneType.TRAIT_INFO_SCENE, true, false);
+		Push(SceneType.SCENE_TRAITINFO, true, false);
 	}
 
 	public void PushMainScene() {
-		GameScreenScene gsc = GetScene(SceneType.GAMESCREEN_SCENE) as GameScreenScene;
+		GameScreenScene gsc = GetScene(SceneType.SCENE_MAIN) as GameScreenScene;
 		if(gsc != null) gsc.ClearFromItem();
-		Push(SceneType.GAMESCREEN_SCENE, true, true);
+		Push(SceneType.SCENE_MAIN, true, true);
 	}
 
 	public void PushSettingsScene() {
-		SettingsScene scene = GetScene(SceneType.SETTINGS_SCENE) as SettingsScene;
+		SettingsScene scene = GetScene(SceneType.SCENE_SETTINGS) as SettingsScene;
 		if(scene == null) return;
 		scene.SetData();
-		Push(SceneType.SETTINGS_SCENE, true, true);
+		Push(SceneType.SCENE_SETTINGS, true, true);
 	}
 
 	public void PushCreditsScene(string name) {
@@ -797,10 +797,10 @@ public class SceneManager {
 		StoryData story = sFact.GetStory(name);
 		if(story == null) return;
 
-		CreditsScene scene = GetScene(SceneType.CREDITS_SCENE) as CreditsScene;
+		CreditsScene scene = GetScene(SceneType.SCENE_CREDITS) as CreditsScene;
 		if(scene == null) return;
 		scene.InitData(story);
-		Push(SceneType.CREDITS_SCENE, true, true);
+		Push(SceneType.SCENE_CREDITS, true, true);
 	}
 
 	public void PushAssignSkillScene(Skill skill) {
@@ -809,24 +809,24 @@ public class SceneManager {
 		Dungeon dungeon = dungeonProcessor.GetDungeon();
 		if(dungeon == null) return;
 
-		AssignSkillScene scene = GetScene(SceneType.ASSIGN_SKILL_SCENE) as AssignSkillScene;
+		AssignSkillScene scene = GetScene(SceneType.SCENE_ASSIGNSKILL) as AssignSkillScene;
 		if(scene == null) return;
 		scene.SetData(dungeon.GetPlayer(), skill);
-		Push(SceneType.ASSIGN_SKILL_SCENE, true, true);
+		Push(SceneType.SCENE_ASSIGNSKILL, true, true);
 	}
 
 	public void PushClassInfoScene(MonsterDefinition mdef) {
 		if(mdef == null) return;
-		ClassInfoScene cis = GetScene(SceneType.CLASS_INFO_SCENE) as ClassInfoScene;
+		ClassInfoScene cis = GetScene(SceneType.SCENE_CLASSINFO) as ClassInfoScene;
 		if(cis == null) return;
 		PlayerClass pc = PlayerClassName.GetClass(mdef.monsterName);
 		cis.InitData(pc);
-		Push(SceneType.CLASS_INFO_SCENE, true, true);
+		Push(SceneType.SCENE_CLASSINFO, true, true);
 	}
 
 	public void PushSelectModeScene(MonsterDefinition mdef) {
 		if(mdef == null) return;
-		var sms = GetScene(SceneType.SELECT_MODE_SCENE) as SelectModeScene;
+		var sms = GetScene(SceneType.SCENE_SELECT_MODE) as SelectModeScene;
 		if(sms == null) return;
 
 		string pcName = mdef.monsterName;
@@ -845,14 +845,14 @@ public class SceneManager {
 
 		sms.InitData(gameLogics, mdef, completed);
 		
-		Push(SceneType.SELECT_MODE_SCENE, true, true);
+		Push(SceneType.SCENE_SELECT_MODE, true, true);
 	}
 
 	public void PushRateUsScene() {
-		RateScene rs = GetScene(SceneType.RATE_US_SCENE) as RateScene;
+		RateScene rs = GetScene(SceneType.SCENE_RATE_US) as RateScene;
 		if(rs == null) return;
 		rs.InitData(gameLogics);
-		Push(SceneType.RATE_US_SCENE, true, true);
+		Push(SceneType.SCENE_RATE_US, true, true);
 	}
 
 

@@ -3,35 +3,35 @@ namespace TellaNor
     public struct SceneName
     {
         public static SceneName main = new SceneName(
-            Dugen.SceneType.main, "main");
+            Dugen.SceneType.SCENE_MAIN, "main");
         public static SceneName equipment = new SceneName(
-            Dugen.SceneType.equipment, "equipment");
+            Dugen.SceneType.SCENE_EQUIPMENT, "equipment");
         public static SceneName minimap = new SceneName(
-            Dugen.SceneType.minimap, "minimap");
+            Dugen.SceneType.SCENE_MINIMAP, "minimap");
         public static SceneName levelup = new SceneName(
-            Dugen.SceneType.levelup, "levelup");
+            Dugen.SceneType.SCENE_LEVELUP, "levelup");
        
         public static SceneName select_skill = new SceneName(
-            Dugen.SceneType.select_skill, "select_skill");
+            Dugen.SceneType.SCENE_SELECT_SKILL, "select_skill");
         public static SceneName stats = new SceneName(
-           Dugen.SceneType.stats, "stats");
+           Dugen.SceneType.SCENE_STATS, "stats");
      
         public static SceneName skill_info = new SceneName(
-          Dugen.SceneType.skill_info, "skill_info");
+          Dugen.SceneType.SCENE_SKILLINFO, "skill_info");
         public static SceneName select_class = new SceneName(
-          Dugen.SceneType.select_class, "select_class");
+          Dugen.SceneType.SCENE_SELECT_CLASS, "select_class");
         public static SceneName trait_info =
-            new SceneName(Dugen.SceneType.trait_info, "trait_info");
+            new SceneName(Dugen.SceneType.SCENE_TRAITINFO, "trait_info");
 
         public static SceneName game_menu =
-           new SceneName(Dugen.SceneType.game_menu, "game_menu");
+           new SceneName(Dugen.SceneType.SCENE_GAMEMENU, "game_menu");
        
         public static SceneName select_save =
-            new SceneName(Dugen.SceneType.select_save, "select_save");
+            new SceneName(Dugen.SceneType.SCENE_SELECT_SAVE, "select_save");
         public static SceneName dialog =
-           new SceneName(Dugen.SceneType.dialog, "dialog");
+           new SceneName(Dugen.SceneType.SCENE_DIALOG, "dialog");
         public static SceneName ending =
-          new SceneName(Dugen.SceneType.ending, "ending");
+          new SceneName(Dugen.SceneType.SCENE_SELECT_ENDING, "ending");
 
         
         public static SceneName[] sceneNames =
@@ -63,7 +63,7 @@ namespace TellaNor
                     return sceneNames[i].sceneType;
                 }
             }
-            return Dugen.SceneType.size;
+            return Dugen.SceneType.SCENE_ALL;
         }
 
     }

@@ -90,7 +90,7 @@ namespace TellaNor
             else
             {
                 //First, the playable classes
-                for( int i = 0; i < ( int )PlayerClass.COUNT; i++ )
+                for( int i = 0; i < ( int )PlayerClass.ALL; i++ )
                 {
                     string playerClassName = PlayerClassName.GetClassName( ( PlayerClass )i  );
                     if( playerClassName == null ) continue;
@@ -123,7 +123,7 @@ namespace TellaNor
 
             factory.SelectClass( className );
 
-            sceneManager.PushSceneEvent( SceneType.SCENE_SELECT_MODE, SceneEventType.SCENE_EVENT_INIT, classes[currentClass] );
+            sceneManager.PushSceneEvent( SceneType.SCENE_SELECT_MODE, SceneEventType.SCENE_CMD_START, classes[currentClass] );
 
         }
 
@@ -143,8 +143,8 @@ namespace TellaNor
         public override bool Exit()
         {
             finished = true;
-            sceneManager.PushSceneEvent( SceneType.SCENE_SELECT_SAVE, SceneEventType.SCENE_EVENT_INIT, null );
-            sceneManager.PushSceneEvent( SceneType.SCENE_SELECT_CLASS, SceneEventType.SCENE_EVENT_FINISH, null );
+            sceneManager.PushSceneEvent( SceneType.SCENE_SELECT_SAVE, SceneEventType.SCENE_CMD_START, null );
+            sceneManager.PushSceneEvent( SceneType.SCENE_SELECT_CLASS, SceneEventType.SCENE_CMD_FINISH, null );
 
             return true;
         }
@@ -193,7 +193,7 @@ namespace TellaNor
 
             className[ eqIdx ].SetColor( Color.White );
 
-            if( playerClassToUnlock != PlayerClass.COUNT )
+            if( playerClassToUnlock != PlayerClass.ALL )
             {
                 Settings settings = gameLogics.GetSettings();
                 if( settings != null )
@@ -258,7 +258,7 @@ namespace TellaNor
             }
             else
             {
-                sceneManager.PushSceneEvent( SceneType.SCENE_UNLOCK, SceneEventType.SCENE_EVENT_INIT, classes[currentClass] );
+                sceneManager.PushSceneEvent( SceneType.SCENE_CLASSINFO, SceneEventType.SCENE_CMD_START, classes[currentClass] );
             }
 
         }

@@ -145,8 +145,8 @@ namespace TellaNor
             MonsterFactory factory = MonsterFactory.GetInstance();
             factory.SelectClass( name );
 
-            sceneManager.PushSceneEvent( SceneType.SCENE_SELECT_CLASS, SceneEventType.SCENE_EVENT_FINISH, null );
-            sceneManager.PushSceneEvent( SceneType.SCENE_SELECT_MODE, SceneEventType.SCENE_EVENT_FINISH, null );
+            sceneManager.PushSceneEvent( SceneType.SCENE_SELECT_CLASS, SceneEventType.SCENE_CMD_FINISH, null );
+            sceneManager.PushSceneEvent( SceneType.SCENE_SELECT_MODE, SceneEventType.SCENE_CMD_FINISH, null );
             gameLogics.StartGame( id, currentMode );
 
         }
@@ -166,8 +166,8 @@ namespace TellaNor
             }
             else
             {
-                sceneManager.PushSceneEvent( SceneType.SCENE_SELECT_CLASS, SceneEventType.SCENE_EVENT_FINISH, null );
-                sceneManager.PushSceneEvent( SceneType.SCENE_SELECT_MODE, SceneEventType.SCENE_EVENT_FINISH, null );
+                sceneManager.PushSceneEvent( SceneType.SCENE_SELECT_CLASS, SceneEventType.SCENE_CMD_FINISH, null );
+                sceneManager.PushSceneEvent( SceneType.SCENE_SELECT_MODE, SceneEventType.SCENE_CMD_FINISH, null );
                 gameLogics.StartGame( null, currentMode );
             }
         }

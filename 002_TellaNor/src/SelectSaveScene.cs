@@ -311,15 +311,15 @@ namespace TellaNor
             }
             else
             {
-                sceneManager.PushSceneEvent( SceneType.SCENE_SELECT_SAVE, SceneEventType.SCENE_EVENT_FINISH, null );
-                sceneManager.PushSceneEvent( SceneType.SCENE_SELECT_CLASS, SceneEventType.SCENE_EVENT_INIT, null );
+                sceneManager.PushSceneEvent( SceneType.SCENE_SELECT_SAVE, SceneEventType.SCENE_CMD_FINISH, null );
+                sceneManager.PushSceneEvent( SceneType.SCENE_SELECT_CLASS, SceneEventType.SCENE_CMD_START, null );
             }
         }
 
         public void DeletePressed( int slot )
         {
             chosenSlot = slot;
-            sceneManager.PushSceneEvent( SceneType.SCENE_CONFIRM, SceneEventType.SCENE_EVENT_INIT, "confirm:delete_slot" );
+            sceneManager.PushSceneEvent( SceneType.SCENE_CONFIRM, SceneEventType.SCENE_CMD_START, "confirm:delete_slot" );
 
         }
 
@@ -430,8 +430,8 @@ namespace TellaNor
         public override bool Exit()
         {
             finished = true;
-            sceneManager.PushSceneEvent( SceneType.SCENE_DESKTOP_MAIN, SceneEventType.SCENE_EVENT_INIT, null );
-            sceneManager.PushSceneEvent( SceneType.SCENE_SELECT_SAVE, SceneEventType.SCENE_EVENT_FINISH, null );
+            sceneManager.PushSceneEvent( SceneType.SCENE_MAINMENU, SceneEventType.SCENE_CMD_START, null );
+            sceneManager.PushSceneEvent( SceneType.SCENE_SELECT_SAVE, SceneEventType.SCENE_CMD_FINISH, null );
             return true;
         }
 

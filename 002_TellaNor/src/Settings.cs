@@ -27,12 +27,12 @@ namespace TellaNor
 		public Settings()
 		{
 			knownClasses[(int)Dugen.PlayerClass.WARRIOR] = true;
-			knownClasses[(int)Dugen.PlayerClass.SHINOBI] = true;
+			knownClasses[(int)Dugen.PlayerClass.ROGUE] = true;
 		}
 
 		public bool IsUnlocked(Dugen.PlayerClass pClass)
 		{
-			if (pClass == Dugen.PlayerClass.WARRIOR || pClass == Dugen.PlayerClass.SHINOBI)
+			if (pClass == Dugen.PlayerClass.WARRIOR || pClass == Dugen.PlayerClass.ROGUE)
 			{
 				return true;
 			}

@@ -38,7 +38,7 @@ namespace TellaNor
 
 		public override SceneType GetSceneType()
 		{
-			return SceneType.ST_SETTINGS;
+			return SceneType.SCENE_SETTINGS;
 		}
 
 		public static void RequestRequiredAssets()

@@ -88,7 +88,7 @@ namespace TellaNor
 
 		public static Color GetColorBySkillGroup(SkillGroup sg)
 		{
-			if (sg == SkillGroup.GROUP_NOGROUP)
+			if (sg == SkillGroup.SKILL_NONE)
 			{
 				return groupColors[0];
 			}
@@ -100,11 +100,11 @@ namespace TellaNor
 
 		public void SetColorBySkill(Skill skill)
 		{
-			if (skill.group == SkillGroup.GROUP_NOGROUP)
+			if (skill.group == SkillGroup.SKILL_NONE)
 			{
-				if (skill.trigger == TriggerType.TT_ALWAYS)
+				if (skill.trigger == TriggerType.STATS_MOD)
 				{
-					if (skill.rage != RageType.RAGE_NONE)
+					if (skill.rage != RageType.NONE)
 					{
 						color = groupColors[1];
 					}

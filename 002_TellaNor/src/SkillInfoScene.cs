@@ -25,7 +25,7 @@ namespace TellaNor
 
 		public override SceneType GetSceneType()
 		{
-			return SceneType.ST_SKILL_UPGRADE;
+			return SceneType.SCENE_SKILLINFO;
 		}
 
 		public static void RequestRequiredAssets()
@@ -269,14 +269,14 @@ namespace TellaNor
 			String typeString = null;
 
 			int mp = info.skill.need_mp;
-			if (info.skill.group == SkillGroup.GROUP_NOGROUP)
+			if (info.skill.group == SkillGroup.SKILL_NONE)
 			{
 				typeString = locale.Translate("skillinfo:passive");
 			}
 			else
 			{
 				RageType rage = info.skill.rage;
-				if (rage != RageType.RAGE_NONE)
+				if (rage != RageType.NONE)
 				{
 					typeString = "skillinfo:" + RageName.GetRageName(rage);
 					typeString = locale.Translate(typeString);

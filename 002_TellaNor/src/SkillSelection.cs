@@ -68,7 +68,7 @@ namespace TellaNor
     }
     public override SceneType GetSceneType()
     {
-      return( SceneType.SceneTypeSkillSelect );
+      return( SceneType.SCENE_SELECT_SKILL );
     }
     public void SetDungeon( Dungeon dungeon )
     {
@@ -91,8 +91,8 @@ namespace TellaNor
         if( selectedSkills == SkillSelection.ALL_BUTTONS ) break;
 
         Skill skill = skills[ i ];
-        if( skill.skillType == SkillType.SkillTypeNone ) continue;
-        if( skill.trigger != TriggerType.TriggerNone ) continue;
+        if( skill.skillType == SkillType.NONE ) continue;
+        if( skill.trigger != TriggerType.USAGE ) continue;
           
         buttonDescriptors[ selectedSkills ].skill = skill;
 				buttonDescriptors[ selectedSkills ].skillButton.Enable();
@@ -134,7 +134,7 @@ namespace TellaNor
 
 			SceneManager sceneManager = SceneManager.GetInstance();
       
-      GameScreenScene gameScene = sceneManager.GetScene( Dugen.SceneType.SceneTypeGameScreen ) as GameScreenScene;
+      GameScreenScene gameScene = sceneManager.GetScene( Dugen.SceneType.SCENE_MAIN ) as GameScreenScene;
 
       if( ( skill != null )&&( this.dungeon != null ) && ( this.skillSlot != -1 ) )
       {
@@ -150,7 +150,7 @@ namespace TellaNor
         gameScene.MoveUIToScreen();
       }
 
-      sceneManager.PushSceneEvent( SceneType.SceneTypeGameScreen, SceneEventType.SceneEventResetInput, InputAction.HELPER_SKILL_SELECTED );
+      sceneManager.PushSceneEvent( SceneType.SCENE_MAIN, SceneEventType.SCENE_INPUT_ACTION, InputAction.HELPER_SKILL_SELECTED );
 
       guiProcessor.Animate( "onscreen", "outscreen", 10 );
 

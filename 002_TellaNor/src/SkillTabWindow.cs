@@ -197,11 +197,11 @@ namespace TellaNor
 					return;
 				}
 
-				if ( skill.trigger != TriggerType.ONACTION ) {
+				if ( skill.trigger != TriggerType.USAGE ) {
 					return;
 				}
 
-				sceneManager.PushSceneEvent( SceneType.SKILLINFO, SceneEventType.EVENT0, skill );
+				sceneManager.PushSceneEvent( SceneType.SCENE_ASSIGNSKILL, SceneEventType.SCENE_CMD_START, skill );
 				return;
 			}
 
@@ -215,14 +215,14 @@ namespace TellaNor
 			}
 
 			int i = skillButton.GetGuiId();
-			LevelUpScene levelUpScene = sceneManager.GetScene( SceneType.LEVELUP ) as LevelUpScene;
+			LevelUpScene levelUpScene = sceneManager.GetScene( SceneType.SCENE_LEVELUP ) as LevelUpScene;
 
 			if ( levelUpScene == null || i < 0 || i >= 12 ) {
 				return;
 			}
 
 			if ( i == 0 && currentTab == defaultTab ) {
-				sceneManager.PushSceneEvent( SceneType.LEVELUP, SceneEventType.GAME_DO_ACTION, InputAction.HELPER_FIRST_SKILL_SELECTED );
+				sceneManager.PushSceneEvent( SceneType.SCENE_LEVELUP, SceneEventType.SCENE_INPUT_ACTION, InputAction.HELPER_FIRST_SKILL_SELECTED );
 			}
 			if ( !sceneManager.IsLockedEducation() || i == 0 ) {
 				levelUpScene.SkillButtonPressed( upgradeInfo[i] );

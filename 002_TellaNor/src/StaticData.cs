@@ -81,7 +81,7 @@ namespace TellaNor
 		public static Color cursedColor = new Color(218,112,214);
 
 		static public Color GetColorForMonster(Monster monster) {
-				if(monster.IsFlagSet(MonsterFlag.MONSTER_AF_INVISIBLE)) {
+				if(monster.IsFlagSet(MonsterFlag.MONSTER_INVISIBLE)) {
 					return StaticData.invisibleColor;
 				}
 
@@ -107,14 +107,14 @@ namespace TellaNor
 
 		public static int allEquipmentPlaces = 8;
 		public static Dugen.Items.EquipmentPlace[] equipmentOrder = new Dugen.Items.EquipmentPlace[]{
-			Dugen.Items.EquipmentPlace.EP_RING_RIGHT,
-			Dugen.Items.EquipmentPlace.EP_RING_LEFT,
-			Dugen.Items.EquipmentPlace.EP_RIGHT_HAND,
-			Dugen.Items.EquipmentPlace.EP_LEFT_HAND,
-			Dugen.Items.EquipmentPlace.EP_HEAD,
-			Dugen.Items.EquipmentPlace.EP_BODY,
-			Dugen.Items.EquipmentPlace.EP_FEET,
-			Dugen.Items.EquipmentPlace.EP_AMULET
+			Dugen.Items.EquipmentPlace.PALM,
+			Dugen.Items.EquipmentPlace.SECOND_WEAPON,
+			Dugen.Items.EquipmentPlace.ARM1,
+			Dugen.Items.EquipmentPlace.ARM2,
+			Dugen.Items.EquipmentPlace.HEAD,
+			Dugen.Items.EquipmentPlace.BODY,
+			Dugen.Items.EquipmentPlace.LEG,
+			Dugen.Items.EquipmentPlace.NECK
 		};
 
 		public static ResistanceDescription[] resDesc = new ResistanceDescription[] {

@@ -37,14 +37,14 @@ namespace TellaNor
 		GUIImageButton okButton;
 		bool simpleState;
 
-		static Trait[] traitsOrder = new Trait[]{Trait.TRAIT_STRENGTH,Trait.TRAIT_INTELISENCE,Trait.TRAIT_PERSEPTION,
-										  Trait.TRAIT_STANCE_DEFENCE,Trait.TRAIT_STANCE_ATTACK,
-										  Trait.TRAIT_ACTION_POINTS,Trait.TRAIT_MOVEMENT_POINTS,
-										  Trait.TRAIT_HIT_CHANCE,Trait.TRAIT_DODGE_CHANCE};
+		static Trait[] traitsOrder = new Trait[]{Trait.POWER,Trait.WILL,Trait.DEFENSE,
+										  Trait.MP,Trait.HP,
+										  Trait.SPEED,Trait.STUN,
+										  Trait.CRITICAL,Trait.EVASION};
 
 		static Trait[] resistanceOrder = new Trait[]{
-										Trait.TRAIT_FIRE_RESISTANCE,Trait.TRAIT_POISON_RESISTANCE,
-										Trait.TRAIT_COLD_RESISTANCE,Trait.TRAIT_MAGIC_RESISTANCE,Trait.TRAIT_PHYSICAL_RESISTANCE
+										Trait.RESISTANCE_FIRE,Trait.RESISTANCE_POISON,
+										Trait.RESISTANCE_FREEZE,Trait.RESISTANCE_CHARM,Trait.RESISTANCE_PHYSICAL
 		};
 		
 		public void InitResistanceButtons() {
@@ -83,11 +83,11 @@ namespace TellaNor
 	
 
 		public void TraitButtonPressed(Trait trait,GUITraitButton button) {
-			sceneManager.PushSceneEvent(SceneType.HELP_TRAIT_SCENE,SceneEventType.ADD_SCENE,new TraitData(trait,button.GetSpriteDrawer()));
+			sceneManager.PushSceneEvent(SceneType.SCENE_TRAITINFO,SceneEventType.SCENE_CMD_START,new TraitData(trait,button.GetSpriteDrawer()));
 		}
 
 		public void ResistanceButtonPressed(Trait trait,GUIResistanceButton button) {
-			sceneManager.PushSceneEvent(SceneType.HELP_TRAIT_SCENE,SceneEventType.ADD_SCENE,new TraitData(trait,button.GetSpriteDrawer()));
+			sceneManager.PushSceneEvent(SceneType.SCENE_TRAITINFO,SceneEventType.SCENE_CMD_START,new TraitData(trait,button.GetSpriteDrawer()));
 		}
 		
 		public void InitGUI() {
@@ -123,7 +123,7 @@ namespace TellaNor
 
 		public override SceneType GetSceneType() {
 
-			return SceneType.STATS_SCENE;
+			return SceneType.SCENE_STATS;
 
 		}
 		
@@ -170,7 +170,7 @@ namespace TellaNor
 			GUIEvent evnt = null;
 			while((evnt = guiProcessor.NextEvent()) != null)
 				{
-					if(evnt.type == GUIEventType.PRESSED) {
+					if(evnt.type == GUIEventType.EVENT_TAP) {
 						if(evnt.source == this.okButton) {
 							this.Finish();
 						}
@@ -210,15 +210,15 @@ namespace TellaNor
 					{
 							switch (traitsOrder[i])
 							{
-								case Trait.TRAIT_STANCE_ATTACK:
+								case Trait.HP:
 								{
-									baseTraitValue = tmpStats.GetTrait(Trait.TRAIT_FORCEMIND);
+									baseTraitValue = tmpStats.GetTrait(Trait.MAX_HP);
 									break;
 								}
 
-								case Trait.TRAIT_STANCE_DEFENCE:
+								case Trait.MP:
 								{
-									baseTraitValue = tmpStats.GetTrait(Trait.TRAIT_ATHLETICS);
+									baseTraitValue = tmpStats.GetTrait(Trait.MAX_MP);
 									break;
 								}
 
@@ -242,8 +242,8 @@ namespace TellaNor
 				
 				for(int i=0;i<ResistanceName.resistanceNames.Length;i++)
 					{
-						if(ResistanceName.resistanceNames[i].type == Trait.TRAIT_BLOCK_CHANCE) continue;
-						if(ResistanceName.resistanceNames[i].type == Trait.TRAIT_PROTECTION) continue;
+						if(ResistanceName.resistanceNames[i].type == Trait.RESISTANCE_LIGHTNING) continue;
+						if(ResistanceName.resistanceNames[i].type == Trait.RESISTANCE_STUN) continue;
 						
 						int currentResistanceValue = monsterStats.GetResistance(ResistanceName.resistanceNames[i].type);
 
@@ -270,11 +270,11 @@ namespace TellaNor
 		public override void Leave(SceneType nextScene) {
 			this.guiProcessor.Animate("onscreen","outscreen",10);
 			
-			if(nextScene != SceneType.GAME_SCREEN_SCENE) {
+			if(nextScene != SceneType.SCENE_MAIN) {
 				return;
 			}
 
-			GameScreenScene gameScreenScene = SceneManager.StaticGetScene(SceneType.GAME_SCREEN_SCENE) as GameScreenScene;
+			GameScreenScene gameScreenScene = SceneManager.StaticGetScene(SceneType.SCENE_MAIN) as GameScreenScene;
 			if(gameScreenScene != null) {
 				gameScreenScene.MoveUIToScreen();
 			}

@@ -168,7 +168,7 @@ namespace TellaNor
             {
                 if (pool.GetIfValid(i, out cStruct))
                 {
-                    if (cStruct.source == StatsChangeSource.STATS_SKILL)
+                    if (cStruct.source == StatsChangeSource.SOURCE_SKILL)
                     {
                         Skill s = (Skill)cStruct.obj;
                         int index = GetSkillIndex(s);
@@ -179,7 +179,7 @@ namespace TellaNor
                             iconBinding[index].turns = cStruct.turnsLeft;
                         }
                     }
-                    else if (cStruct.source == StatsChangeSource.STATS_ITEM_BONUS)
+                    else if (cStruct.source == StatsChangeSource.SOURCE_POTION)
                     {
                         isBadPotion = true;
                     }
@@ -205,33 +205,33 @@ namespace TellaNor
             allStates = 0;
             if (status.GetFired() != 0)
             {
-                AddStateIcon(fired, status.GetStatusTurnsLeft(StateFlag.STATE_FIRED));
+                AddStateIcon(fired, status.GetStatusTurnsLeft(StateFlag.FIRED));
             }
             if (status.IsPoisoned())
             {
-                AddStateIcon(poisoned, status.GetStatusTurnsLeft(StateFlag.STATE_POISONED));
+                AddStateIcon(poisoned, status.GetStatusTurnsLeft(StateFlag.POISONED));
             }
             if (status.IsFrozen())
             {
-                AddStateIcon(frozen, status.GetStatusTurnsLeft(StateFlag.STATE_FROZEN));
+                AddStateIcon(frozen, status.GetStatusTurnsLeft(StateFlag.FROZEN));
             }
             if (status.IsStunned())
             {
-                AddStateIcon(stunned, status.GetStatusTurnsLeft(StateFlag.STATE_STUNNED));
+                AddStateIcon(stunned, status.GetStatusTurnsLeft(StateFlag.STUNNED));
             }
             if (status.IsWeak())
             {
-                AddStateIcon(weakened, status.GetStatusTurnsLeft(StateFlag.STATE_WEAK));
+                AddStateIcon(weakened, status.GetStatusTurnsLeft(StateFlag.WEAKNESS));
             }
 
             if (status.IsMad())
             {
-                AddStateIcon(madness, status.GetStatusTurnsLeft(StateFlag.STATE_MAD));
+                AddStateIcon(madness, status.GetStatusTurnsLeft(StateFlag.MADNESS));
             }
 
             if (status.IsShackled())
             {
-                AddStateIcon(shackled, status.GetStatusTurnsLeft(StateFlag.STATE_SHACKLED));
+                AddStateIcon(shackled, status.GetStatusTurnsLeft(StateFlag.SHACKLED));
             }
 
             UpdateSkillIcons(monster);

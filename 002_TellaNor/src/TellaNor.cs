@@ -145,7 +145,7 @@ namespace TellaNor
 			sceneManager.Process( gameTime ); 
 
 			SceneType currentScene = sceneManager.GetCurrentScene();	
-      if( currentScene == SceneType.SceneTypeGameScreen )
+      if( currentScene == SceneType.SCENE_MAIN )
       {        
         if( gameLogics != null )
           gameLogics.UpdateMainLogics();
@@ -275,10 +275,10 @@ namespace TellaNor
 			loadingScene = new LoadingScene();
       CrashScene crashSceneScene = new CrashScene();
 
-			sceneManager.SetScene( SceneType.SceneTypeLoading, loadingScene );
-			sceneManager.SetScene( SceneType.SceneTypeCrash, crashSceneScene );
+			sceneManager.SetScene( SceneType.SCENE_LOADING, loadingScene );
+			sceneManager.SetScene( SceneType.SCENE_CRASH, crashSceneScene );
 
-			sceneManager.Push( SceneType.SceneTypeLoading, true, false );
+			sceneManager.Push( SceneType.SCENE_LOADING, true, false );
 
 
       //Load Advertisement
@@ -374,96 +374,96 @@ namespace TellaNor
     {
  			try {
         GameScreenScene gameScreenScene = new GameScreenScene();
-        sceneManager.SetScene( SceneType.SceneTypeGameScreen, gameScreenScene );
+        sceneManager.SetScene( SceneType.SCENE_MAIN, gameScreenScene );
 
         LevelUpScene levelUpScene = new LevelUpScene();
         levelUpScene.Init();
-        sceneManager.SetScene( SceneType.SceneTypeLeveling, levelUpScene );
+        sceneManager.SetScene( SceneType.SCENE_LEVELUP, levelUpScene );
 
         SkillSelection skillSelection = new SkillSelection();
         skillSelection.Init();
-        sceneManager.SetScene( SceneType.SceneTypeSkillSelect, skillSelection );
+        sceneManager.SetScene( SceneType.SCENE_SELECT_SKILL, skillSelection );
 
         statsScene = new StatsScene();
         statsScene.Init();
-        sceneManager.SetScene( SceneType.SceneTypeStatus, statsScene );
+        sceneManager.SetScene( SceneType.SCENE_STATS, statsScene );
 
         SkillInfoScene skillInfoScene = new SkillInfoScene();
         skillInfoScene.Init();
-        sceneManager.SetScene( SceneType.SceneTypeSkillInfo, skillInfoScene );
+        sceneManager.SetScene( SceneType.SCENE_SKILLINFO, skillInfoScene );
 
         TraitInfoScene traitInfoScene = new TraitInfoScene();
         traitInfoScene.Init();
-        sceneManager.SetScene( SceneType.SceneTypeTraitInfo, traitInfoScene );
+        sceneManager.SetScene( SceneType.SCENE_TRAITINFO, traitInfoScene );
 
         GameMenuScene gameMenuScene = new GameMenuScene( gameLogics );
         gameMenuScene.Init();
-        sceneManager.SetScene( SceneType.SceneTypeGameMenu, gameMenuScene );
+        sceneManager.SetScene( SceneType.SCENE_GAMEMENU, gameMenuScene );
 
         gameScreenScene.SetGameLogics(gameLogics);
         gameScreenScene.Init();
 
         SelectClassScene selectClassScene = new SelectClassScene( gameLogics );
         selectClassScene.Init();
-        sceneManager.SetScene( SceneType.SceneTypeSelectClass, selectClassScene );
+        sceneManager.SetScene( SceneType.SCENE_SELECT_CLASS, selectClassScene );
 
 				EquipmentScene equipmentScene = new EquipmentScene( gameLogics );
-				sceneManager.SetScene( SceneType.SceneTypeEquipment, equipmentScene );
+				sceneManager.SetScene( SceneType.SCENE_EQUIPMENT, equipmentScene );
 
 				MainMenuScene mainMenuScene = new MainMenuScene(gameLogics);
-				sceneManager.SetScene( SceneType.SceneTypeMainMenu, mainMenuScene );
+				sceneManager.SetScene( SceneType.SCENE_MAINMENU, mainMenuScene );
 
         SelectSaveScene selectSaveScene = new SelectSaveScene(gameLogics);
-				sceneManager.SetScene( SceneType.SceneTypeSelectSave, selectSaveScene );
+				sceneManager.SetScene( SceneType.SCENE_SELECT_SAVE, selectSaveScene );
 
 
 				DialogScene dialogScene = new DialogScene();
         dialogScene.Init();
-				sceneManager.SetScene( SceneType.SceneTypeDialog, dialogScene );
+				sceneManager.SetScene( SceneType.SCENE_DIALOG, dialogScene );
 
 				ConfirmScene confirmScene = new ConfirmScene();
         confirmScene.Init();
-				sceneManager.SetScene( SceneType.SceneTypeConfirm, confirmScene );
+				sceneManager.SetScene( SceneType.SCENE_CONFIRM, confirmScene );
 
 				GameOverScene gameOverScene = new GameOverScene(gameLogics);
         gameOverScene.Init();
-				sceneManager.SetScene( SceneType.SceneTypeGameOver, gameOverScene );
+				sceneManager.SetScene( SceneType.SCENE_GAME_OVER, gameOverScene );
 
 				SettingsScene settingsScene = new SettingsScene(gameLogics);
         settingsScene.Init();
-				sceneManager.SetScene( SceneType.SceneTypeSettings, settingsScene );
+				sceneManager.SetScene( SceneType.SCENE_SETTINGS, settingsScene );
 
 				EndingScene endingScene = new EndingScene(gameLogics);
         endingScene.Init();
-				sceneManager.SetScene( SceneType.SceneTypeTheEnd, endingScene );
+				sceneManager.SetScene( SceneType.SCENE_SELECT_ENDING, endingScene );
 
 				CreditsScene creditsScene = new CreditsScene();
 				creditsScene.Init();
-				sceneManager.SetScene( SceneType.SceneTypeCredits, creditsScene );
+				sceneManager.SetScene( SceneType.SCENE_CREDITS, creditsScene );
 
 				DemoEndScene demoEndScene = new DemoEndScene(gameLogics);
         demoEndScene.Init();
-				sceneManager.SetScene( SceneType.SceneTypeDemoEnd, demoEndScene );
+				sceneManager.SetScene( SceneType.SCENE_DEMOEND, demoEndScene );
 
 				AboutScene aboutScene = new AboutScene();
         aboutScene.Init();
-				sceneManager.SetScene( SceneType.SceneTypeAbout, aboutScene );
+				sceneManager.SetScene( SceneType.SCENE_ABOUT, aboutScene );
 
 				AssignSkillScene assignSkillScene = new AssignSkillScene();
         assignSkillScene.Init();
-				sceneManager.SetScene( SceneType.SceneTypeAssignSkill, assignSkillScene );
+				sceneManager.SetScene( SceneType.SCENE_ASSIGNSKILL, assignSkillScene );
 
 				ClassInfoScene classInfoScene = new ClassInfoScene();
         classInfoScene.Init();
-				sceneManager.SetScene( SceneType.SceneTypeClassInfo, classInfoScene );
+				sceneManager.SetScene( SceneType.SCENE_CLASSINFO, classInfoScene );
 
 				SelectModeScene selectModeScene = new SelectModeScene();
         selectModeScene.Init();
-				sceneManager.SetScene( SceneType.SceneTypeSelectMode, selectModeScene );
+				sceneManager.SetScene( SceneType.SCENE_SELECT_MODE, selectModeScene );
 
 				RateScene rateScene = new RateScene();
         rateScene.Init();
-				sceneManager.SetScene( SceneType.SceneTypeRate, rateScene );
+				sceneManager.SetScene( SceneType.SCENE_RATE_US, rateScene );
 
 				Logger.Log( "Setting game logics" );
 				sceneManager.SetGameLogics( gameLogics );
@@ -485,13 +485,13 @@ namespace TellaNor
 				{
           gameLogics.SyncLoadFromSave( startFromSlot );
 
-					sceneManager.PushSceneEvent( SceneType.SceneTypeLoading, SceneEventType.SceneEventQuit, null );
-					sceneManager.PushSceneEvent( SceneType.SceneTypeGameScreen, SceneEventType.SceneEventStart, null );
+					sceneManager.PushSceneEvent( SceneType.SCENE_LOADING, SceneEventType.SCENE_CMD_FINISH, null );
+					sceneManager.PushSceneEvent( SceneType.SCENE_MAIN, SceneEventType.SCENE_CMD_START, null );
 				}
 				else
 				{
-					sceneManager.PushSceneEvent( SceneType.SceneTypeLoading, SceneEventType.SceneEventQuit, null );
-					sceneManager.PushSceneEvent( SceneType.SceneTypeMainMenu, SceneEventType.SceneEventStart, null );
+					sceneManager.PushSceneEvent( SceneType.SCENE_LOADING, SceneEventType.SCENE_CMD_FINISH, null );
+					sceneManager.PushSceneEvent( SceneType.SCENE_MAINMENU, SceneEventType.SCENE_CMD_START, null );
 				}
 
       } catch( Exception exc )
@@ -505,27 +505,27 @@ namespace TellaNor
     private void ProcessInputActions()
     {
       InputAction inputAction = InputQueue.Next();
-      SceneType currentScene = (sceneManager != null)?sceneManager.GetCurrentScene():SceneType.SceneTypeNone;
+      SceneType currentScene = (sceneManager != null)?sceneManager.GetCurrentScene():SceneType.SCENE_ALL;
       switch( inputAction )
       {
         case InputAction.TOGGLE_MAP:
-          if( currentScene == SceneType.SceneTypeAdventureMap ) {
+          if( currentScene == SceneType.SCENE_MINIMAP ) {
             sceneManager.ExitScene();
           }
           break;
         case InputAction.TOGGLE_EQUIPMENT:
-          if( currentScene == SceneType.SceneTypeEquipment )
+          if( currentScene == SceneType.SCENE_EQUIPMENT )
 	          sceneManager.ExitScene();
           break;
         case InputAction.TOGGLE_LEVELUP:
-          if( currentScene == SceneType.SceneTypeLeveling ) {
+          if( currentScene == SceneType.SCENE_LEVELUP ) {
             sceneManager.ExitScene();
           }
           break;
         case InputAction.TAKE_ITEM:
-          if( currentScene == SceneType.SceneTypeDialog )
+          if( currentScene == SceneType.SCENE_DIALOG )
           {
-            DialogScene dialogScene = sceneManager.GetScene( SceneType.SceneTypeDialog ) as DialogScene;
+            DialogScene dialogScene = sceneManager.GetScene( SceneType.SCENE_DIALOG ) as DialogScene;
             if( dialogScene != null )
               dialogScene.OkPressed();
           }
@@ -542,7 +542,7 @@ namespace TellaNor
         case InputAction.LOAD:
           break;
         case InputAction.TOGGLE_STATS:
-          if( currentScene == SceneType.SceneTypeStatus )
+          if( currentScene == SceneType.SCENE_STATS )
             sceneManager.ExitScene();
           break;
         case InputAction.TOGGLE_FULLSCREEN:
@@ -567,12 +567,12 @@ namespace TellaNor
 			SceneType currentScene = sceneManager.GetCurrentScene();
 			switch( currentScene )
 			{
-			case SceneType.SceneTypeMainMenu:
-			case SceneType.SceneTypeSelectClass:
-			case SceneType.SceneTypeSelectSave:
-			case SceneType.SceneTypeSettings:
-			case SceneType.SceneTypeAbout:
-			case SceneType.SceneTypeSelectMode:
+			case SceneType.SCENE_MAINMENU:
+			case SceneType.SCENE_SELECT_CLASS:
+			case SceneType.SCENE_SELECT_SAVE:
+			case SceneType.SCENE_SETTINGS:
+			case SceneType.SCENE_ABOUT:
+			case SceneType.SCENE_SELECT_MODE:
 				return true;
 			}
 
@@ -582,7 +582,7 @@ namespace TellaNor
 		{
 			if( sceneManager == null ) return false;
 
-			return( sceneManager.HaveSceneInStack( SceneType.SceneTypeGameScreen ) ); 
+			return( sceneManager.HaveSceneInStack( SceneType.SCENE_MAIN ) ); 
 		}
 		protected override void OnDeactivated (object sender, EventArgs args)
 		{
@@ -673,14 +673,14 @@ namespace TellaNor
 
       sceneManager = SceneManager.GetInstance();
 
-      LoadingScene loadingScene = sceneManager.GetScene( SceneType.SceneTypeLoading ) as LoadingScene;
+      LoadingScene loadingScene = sceneManager.GetScene( SceneType.SCENE_LOADING ) as LoadingScene;
       if( loadingScene != null )
       {
         Logger.Log( "Reloading resources for LoadingScene" );
         loadingScene.ReloadResources();
       }
 
-      sceneManager.Push( SceneType.SceneTypeLoading, true, true );
+      sceneManager.Push( SceneType.SCENE_LOADING, true, true );
 
 			// Load the game content on a thread pool thread
 			System.Threading.ThreadPool.QueueUserWorkItem((object o) =>
@@ -714,7 +714,7 @@ namespace TellaNor
       if( monsterGraphicsFactory != null )
         monsterGraphicsFactory.ReloadResources();
 
-      sceneManager.PushSceneEvent( Dugen.SceneType.SceneTypeLoading, Dugen.SceneEventType.SceneEventQuit, null );
+      sceneManager.PushSceneEvent( Dugen.SceneType.SCENE_LOADING, Dugen.SceneEventType.SCENE_CMD_FINISH, null );
     }
     public void DestroyLicenseManager()
     {

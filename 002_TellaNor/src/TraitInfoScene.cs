@@ -24,7 +24,7 @@ namespace TellaNor
 
         public override SceneType GetSceneType()
         {
-            return SceneType.COUNCIL_TRAITINFO_SCENE;
+            return SceneType.SCENE_TRAITINFO;
         }
 
         public static void RequestRequiredAssets()
@@ -79,7 +79,7 @@ namespace TellaNor
 
             while ((ev = guiProcessor.NextEvent()) != null)
             {
-                if (ev.type == GUIEventType.MOUSE_CLICK &&
+                if (ev.type == GUIEventType.EVENT_TAP &&
                      cancelButton == ev.source)
                 {
                     CancelPressed();
@@ -108,24 +108,24 @@ namespace TellaNor
 
             switch (trait)
             {
-                case Trait.POISON_POWER:
-                case Trait.COLD_POWER:
-                case Trait.FIRE_POWER:
-                case Trait.LIGHTNING_POWER:
-                case Trait.MENTAL_POWER:
-                case Trait.ACID_POWER:
+                case Trait.RESISTANCE_POISON:
+                case Trait.RESISTANCE_FREEZE:
+                case Trait.RESISTANCE_FIRE:
+                case Trait.RESISTANCE_LIGHTNING:
+                case Trait.RESISTANCE_CHARM:
+                case Trait.RESISTANCE_PHYSICAL:
                     val = locale.Translate(StaticData.resDesc[stats.GetResistance(trait) + 3].text);
                     break;
-                case Trait.ESCAPE:
-                case Trait.STUN_CHANGE:
-                case Trait.MOST_CRITICAL:
+                case Trait.EVASION:
+                case Trait.STUN:
+                case Trait.CRITICAL:
                     val = string.Format("{0}%", stats.GetTrait(trait));
                     break;
-                case Trait.HIT_POINTS:
-                    val = string.Format("{0}/{1}", stats.GetTrait(Trait.HIT_POINTS), stats.GetTrait(Trait.MAX_HIT_POINTS));
+                case Trait.HP:
+                    val = string.Format("{0}/{1}", stats.GetTrait(Trait.HP), stats.GetTrait(Trait.MAX_HP));
                     break;
-                case Trait.MANA_POINTS:
-                    val = string.Format("{0}/{1}", stats.GetTrait(Trait.MANA_POINTS), stats.GetTrait(Trait.MAX_MANA_POINTS));
+                case Trait.MP:
+                    val = string.Format("{0}/{1}", stats.GetTrait(Trait.MP), stats.GetTrait(Trait.MAX_MP));
                     break;
                 default:
                     val = string.Format("{0}", stats.GetTrait(trait));

@@ -132,7 +132,7 @@ namespace TellaNor
                                 {
                                     case BasicTileType.BASIC_TILE_ROOM:
                                     case BasicTileType.BASIC_TILE_CORRIDOR:
-                                        if (map[i, j].inner.type == DungeonTileType.DUNGEON_TILE_SECRET)
+                                        if (map[i, j].inner.type == DungeonTileType.TILE_SECRET_ROOM)
                                         {
                                             AddCell(srcUnknownArea, src, secretRoomColor);
                                         }
@@ -155,7 +155,7 @@ namespace TellaNor
 
                                 switch (map[i, j].objectType)
                                 {
-                                    case DungeonObjectType.DUNGEON_OBJECT_DOOR:
+                                    case DungeonObjectType.OBJECT_DOOR:
                                         Door door = map[i, j].GetDoor();
                                         if (door == null)
                                         {
@@ -182,10 +182,10 @@ namespace TellaNor
                                         }
 
                                         break;
-                                    case DungeonObjectType.DUNGEON_OBJECT_TELEPORT:
+                                    case DungeonObjectType.OBJECT_TELEPORT:
                                         AddCell(srcUnknownArea, src, Color.White);
                                         break;
-                                    case DungeonObjectType.DUNGEON_OBJECT_ITEM_CONTAINER:
+                                    case DungeonObjectType.OBJECT_ITEM_CONTAINER:
                                         if (Math.Abs(i - playerPos.X) < 11 && Math.Abs(j - playerPos.Y) < 11)
                                         {
                                             ItemContainer itemContainer = map[i, j].GetItemContainer();
@@ -197,7 +197,7 @@ namespace TellaNor
                                                     if (itm != null)
                                                     {
                                                         ItemType type = itm.GetItemType();
-                                                        if (type == ItemType.ITEM_POTION)
+                                                        if (type == ItemType.POTION)
                                                         {
                                                             AddCell(srcUnknownArea, src, Color.Yellow);
                                                         }
@@ -206,10 +206,10 @@ namespace TellaNor
                                             }
                                         }
                                         break;
-                                    case DungeonObjectType.DUNGEON_OBJECT_LEVEL_EXIT:
+                                    case DungeonObjectType.OBJECT_LADDER:
                                         AddCell(srcUnknownArea, src, Color.Blue);
                                         break;
-                                    case DungeonObjectType.DUNGEON_OBJECT_DECORATION:
+                                    case DungeonObjectType.OBJECT_DECOR:
                                         DungeonDecoration dec = map[i, j].GetDecoration();
                                         if (dec != null)
                                         {
@@ -226,7 +226,7 @@ namespace TellaNor
                                     AddCell(srcUnknownArea, src, Color.Gray);
                                 }
 
-                                if (map[i, j].occupied != null && map[i, j].occupied.IsFlagSet(MonsterFlag.DEBUG_MONSTER))
+                                if (map[i, j].occupied != null && map[i, j].occupied.IsFlagSet(MonsterFlag.MONSTER_STAY))
                                 {
                                     AddCell(srcUnknownArea, src, Color.Gray);
                                 }
