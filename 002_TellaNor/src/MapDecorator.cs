@@ -207,7 +207,7 @@ namespace TellaNor
       {
         if ( added == 5 ) return;
         --actempts;
-        if ( dungeon.SelectRandomFreePosition ( ref decorPos, ref unused ) == false ) continue;
+        if ( dungeon.SelectRandomFreePosition ( out decorPos, ref unused ) == false ) continue;
         bool isDecorable = true;
         for ( int ypos = 0; ypos < 2; ++ypos )
         {
