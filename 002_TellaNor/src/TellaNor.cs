@@ -779,7 +779,8 @@ namespace TellaNor
 
       this.inches =(float)Math.Sqrt( widthInches * widthInches + heightInches * heightInches );
 
-      graphics.IsFullScreen = true;
+      // full screen on Android is the device's screen: here the host's window (DesktopGL's takes the desktop)
+      graphics.IsFullScreen = false;
       graphics.PreferredBackBufferWidth = metrics.WidthPixels;
       graphics.PreferredBackBufferHeight = metrics.HeightPixels;
       this.width = graphics.PreferredBackBufferWidth;
