@@ -200,6 +200,14 @@ namespace TellaNor
 			object bind;
 			if (!binds.TryGetValue(decoration, out bind))
 			{
+				// a decoration scattered by the generator takes an object of its size from the object set
+				if (decoration.GetPayload() == null)
+				{
+					ObjectDefinition def = objectSet.GetObjectFor(decoration.GetDecorationType());
+					decoration.SetPayload(def.Empty() ? def.GetName() : def.GetRandomVariant());
+					decoration.SetFlags(def.GetFlags());
+					decoration.SetLight(def.GetLight());
+				}
 				bind = new DecorationObjectBind(decoration, new SpriteDrawer(decoration.GetPayload()), decoration.GetLight());
 				binds.Add(decoration, bind);
 			}
