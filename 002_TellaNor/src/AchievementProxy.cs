@@ -1,5 +1,6 @@
 using Dugen;
 using Java.Lang;
+using Achievements;
 
 namespace TellaNor
 {
@@ -7,18 +8,23 @@ namespace TellaNor
   {
     public static void UnlockMinotaur()
     {
+      AchievementsService.Unlock("minotaur");
     }
     public static void UnlockHydra()
     {
+      AchievementsService.Unlock("hydra");
     }
     public static void ShowAchievements()
     {
+      AchievementsService.Show();
     }
     public static void UndeadKilled()
     {
+      AchievementsService.Unlock("undead");
     }
     public static void SphereCollector()
     {
+      AchievementsService.Unlock("sphere_collector");
     }
   }
 }

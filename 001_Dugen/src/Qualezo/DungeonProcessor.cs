@@ -704,6 +704,7 @@ namespace Dugen
 			this.ProcessMonsterStatus(player, doHealTurn);
 			this.eventProcessor.ClearForTurn(currentTurn);
 			if (this.CheckIfPlayerDead(player, player.GetStats())){
+				turnPhase = TurnPhase.PHASE_NONE;
 				return;
 			}
 			this.ProcessStartTurnSkills();

@@ -1,0 +1,260 @@
+using System;
+using System.IO;
+using System.Threading;
+using Dugen;
+using Dugen.Items;
+using Microsoft.Xna.Framework;
+using Xunit;
+
+namespace TellaNor.Tests
+{
+	/// A new game played as a user plays it: taps on the GUI and the input actions of the keys, on the running game.
+	[Collection("game")]
+	public class GameplayTests
+	{
+		static readonly Direction[] Ways = { Direction.NORTH, Direction.EAST, Direction.SOUTH, Direction.WEST };
+		static readonly InputAction[] Moves = { InputAction.MOVE_NORTH, InputAction.MOVE_EAST, InputAction.MOVE_SOUTH, InputAction.MOVE_WEST };
+		static readonly InputAction[] Looks = { InputAction.LOOK_NORTH, InputAction.LOOK_EAST, InputAction.LOOK_SOUTH, InputAction.LOOK_WEST };
+
+		static SceneManager Scenes { get { return SceneManager.GetInstance(); } }
+		static Dungeon Level { get { return GameFixture.Logics.GetDungeon(); } }
+		static EquippedMonster Hero { get { return Level.GetPlayer(); } }
+
+		static void WaitForScene(SceneType scene)
+		{
+			GameFixture.WaitFor(() => GameFixture.CurrentScene == scene);
+		}
+
+		static void Touch(SceneType scene, int id)
+		{
+			WaitForScene(scene);
+			GUIProcessor gui = Scenes.GetSceneGUIProcessor(scene);
+			GameFixture.WaitFor(() => !gui.AnimationInProgress());
+			GUIElement e = gui.GetElementById(id);
+			Point p = e.GetBounds().Center;
+			e.StartTouch(p, gui);
+			e.FinishTouch(p, gui);
+			e.Tap(p, gui);
+			Thread.Sleep(50);
+		}
+
+		/// The game waits for the hero's next action.
+		static void WaitForTurn()
+		{
+			GameFixture.WaitFor(() => GameFixture.CurrentScene == SceneType.SCENE_MAIN && Level != null
+				&& GameFixture.Logics.GetDungeonProcessor().GetTurnPhase() == TurnPhase.PHASE_NONE
+				&& !GameFixture.Logics.GetRender().GetRenderState().IsMoving());
+		}
+
+		/// A key held until the hero takes his turn (the game drops keys while the hero still moves); the monsters' turn follows.
+		static void Act(InputAction action)
+		{
+			int turn = Level.GetTurns();
+			for (int i = 0; Level.GetTurns() == turn; i++)
+			{
+				WaitForTurn();
+				if (i % 50 == 0)
+					InputQueue.Add(action);
+				Thread.Sleep(20);
+			}
+			Thread.Sleep(100);
+			GameFixture.WaitFor(() => GameFixture.Logics.GetDungeonProcessor().GetTurnPhase() == TurnPhase.PHASE_NONE);
+		}
+
+		static void Look(Direction d)
+		{
+			WaitForTurn();
+			InputQueue.Add(Looks[Array.IndexOf(Ways, d)]);
+			GameFixture.WaitFor(() => Hero.LookingTo() == d);
+		}
+
+		/// A way from the hero with free floor on the next tile.
+		static Direction FreeWay()
+		{
+			return Array.Find(Ways, d => Hero.CanMove(d, Level.GetMap()) && !Level.GetTile(Hero.GetValidPos(), d).HaveObject());
+		}
+
+		static DungeonPos Next(Direction d)
+		{
+			DungeonPos p = Hero.GetValidPos();
+			p.Move(d);
+			return p;
+		}
+
+		/// A monster put next to the hero (while the game waits for him), awake.
+		static Monster MonsterAt(Direction d)
+		{
+			Monster m = Level.CreateMonster("slime", false, false);
+			Level.DropMonster(m, Next(d));
+			m.GetStats().SetActive(true);
+			return m;
+		}
+
+		/// Start, an empty slot, the Warrior, a mode without the tutorial: the level is on screen.
+		static void NewGame()
+		{
+			File.Delete(Path.Combine(Android.Content.Context.FilesDir, "1.save"));
+			Touch(SceneType.SCENE_MAINMENU, 1);
+			Touch(SceneType.SCENE_SELECT_SAVE, 1);
+			Touch(SceneType.SCENE_SELECT_CLASS, 9);
+			WaitForScene(SceneType.SCENE_SELECT_MODE);
+			if (((GUICheckBox)Scenes.GetSceneGUIProcessor(SceneType.SCENE_SELECT_MODE).GetElementById(7)).IsChecked())
+				Touch(SceneType.SCENE_SELECT_MODE, 7);
+			Touch(SceneType.SCENE_SELECT_MODE, 2);
+			WaitForTurn();
+		}
+
+		/// Back (Escape), then Yes: the game returns to the main menu.
+		static void QuitToMenu()
+		{
+			WaitForTurn();
+			InputQueue.Add(InputAction.EXIT);
+			Touch(SceneType.SCENE_CONFIRM, 3);
+			WaitForScene(SceneType.SCENE_MAINMENU);
+		}
+
+		[Fact]
+		public void ATapOnTheMapMovesTheHeroOneTileThatWay()
+		{
+			NewGame();
+			Direction d = FreeWay();
+			DungeonPos to = Next(d);
+			Point tap = new[] { new Point(400, 5), new Point(795, 240), new Point(400, 475), new Point(5, 240) }[Array.IndexOf(Ways, d)];
+			WaitForTurn();
+			Scenes.ProcessMouse(tap.X, tap.Y, true);
+			Scenes.ProcessMouse(tap.X, tap.Y, false);
+			GameFixture.WaitFor(() => Hero.GetValidPos().Equals(to));
+			QuitToMenu();
+		}
+
+		[Fact]
+		public void AnAttackLowersTheHPOfTheMonsterInFront()
+		{
+			NewGame();
+			Direction d = FreeWay();
+			Monster slime = MonsterAt(d);
+			Look(d);
+			Act(InputAction.ATTACK);
+			Assert.True(slime.GetTrait(Trait.HP) < slime.GetTrait(Trait.MAX_HP));
+			QuitToMenu();
+		}
+
+		[Fact]
+		public void TheLevelChosenInTheMainMenuIsTheLevelGenerated()
+		{
+			Touch(SceneType.SCENE_MAINMENU, 2);
+			Touch(SceneType.SCENE_MAINMENU, 2);
+			NewGame();
+			int level = Level.GetLevel();
+			QuitToMenu();
+			for (int i = 0; i < 28; i++)
+				Touch(SceneType.SCENE_MAINMENU, 2);
+			Assert.Equal(3, level);
+		}
+
+		[Fact]
+		public void ASwordTakenWithSpaceIsWornAndTheOldOneLiesOnTheFloor()
+		{
+			NewGame();
+			Direction d = FreeWay();
+			EquipmentItem old = Hero.GetEquipment().GetItemAt(EquipmentPlace.ARM1);
+			EquipmentItem sword = ItemFactory.GetInstance().CreateNamedItem("short_sword");
+			Level.DropItem(sword, Next(d), false);
+			Act(Moves[Array.IndexOf(Ways, d)]);
+			Act(InputAction.TAKE_ITEM);
+			Assert.Same(sword, Hero.GetEquipment().GetItemAt(EquipmentPlace.ARM1));
+			Assert.Same(old, Level.GetTile(Hero.GetValidPos()).GetItemContainer().GetItem());
+			QuitToMenu();
+		}
+
+		[Fact]
+		public void AnHPPotionDrunkFromTheFloorRestoresHP()
+		{
+			NewGame();
+			Direction d = FreeWay();
+			Level.DropItem(Level.CreatePotion(PotionType.HEALTH), Next(d), false);
+			Act(Moves[Array.IndexOf(Ways, d)]);
+			Hero.GetStats().SetHP(10);
+			Act(InputAction.DRINK_POTION);
+			Assert.True(Hero.GetTrait(Trait.HP) > 10);
+			QuitToMenu();
+		}
+
+		[Fact]
+		public void AnHPPotionKeptWithSpaceIsDrunkWithZ()
+		{
+			NewGame();
+			Direction d = FreeWay();
+			Level.DropItem(Level.CreatePotion(PotionType.HEALTH), Next(d), false);
+			Act(Moves[Array.IndexOf(Ways, d)]);
+			Act(InputAction.TAKE_ITEM);
+			Assert.True(Hero.HavePotion(PotionType.HEALTH));
+			Hero.GetStats().SetHP(10);
+			Act(InputAction.DRINK_HP_POTION);
+			Assert.True(Hero.GetTrait(Trait.HP) > 10);
+			Assert.False(Hero.HavePotion(PotionType.HEALTH));
+			QuitToMenu();
+		}
+
+		[Fact]
+		public void ASkillPutOnButton1SpendsItsMPAndHitsTheMonsterInFront()
+		{
+			NewGame();
+			WaitForTurn();
+			InputQueue.Add(InputAction.TOGGLE_SKILL_SELECT_1);
+			Touch(SceneType.SCENE_SELECT_SKILL, 1);
+			WaitForTurn();
+			Skill skill = Hero.GetSkillSet().GetActiveSkill(0);
+			Assert.Equal("power_attack", skill.name);
+			Direction d = FreeWay();
+			Monster slime = MonsterAt(d);
+			Look(d);
+			int mp = Hero.GetTrait(Trait.MP);
+			Act(InputAction.PRESS_SKILL1);
+			Assert.Equal(mp - skill.need_mp, Hero.GetTrait(Trait.MP));
+			Assert.True(slime.GetTrait(Trait.HP) < slime.GetTrait(Trait.MAX_HP));
+			QuitToMenu();
+		}
+
+		[Fact]
+		public void TheLadderDownLoadsTheNextLevel()
+		{
+			NewGame();
+			int level = Level.GetLevel();
+			DungeonPos ladder = Level.GetLadderUp().GetPos();
+			Direction d = Array.Find(Ways, w =>
+			{
+				DungeonPos p = ladder;
+				p.Move(w);
+				DungeonTile t = Level.GetTile(p);
+				return t.IsPassable() && t.occupied == null && !t.HaveObject();
+			});
+			DungeonPos beside = ladder;
+			beside.Move(d);
+			Hero.SetXY(beside, Level.GetMap());
+			InputQueue.Add(Moves[(Array.IndexOf(Ways, d) + 2) % 4]);
+			GameFixture.WaitFor(() => Level != null && Level.GetLevel() == level + 1);
+			WaitForTurn();
+			QuitToMenu();
+		}
+
+		[Fact]
+		public void DeathOpensTheGameOverScreenAndContinueReplaysTheLevel()
+		{
+			NewGame();
+			Dungeon dead = Level;
+			int continues = dead.GetContinues();
+			MonsterAt(FreeWay());
+			Hero.GetStats().SetHP(1);
+			while (!Hero.IsDead())
+				Act(InputAction.DRINK_HP_POTION);
+			WaitForScene(SceneType.SCENE_GAME_OVER);
+			Touch(SceneType.SCENE_GAME_OVER, 6);
+			WaitForTurn();
+			Assert.NotSame(dead, Level);
+			Assert.Equal(continues - 1, Level.GetContinues());
+			Assert.Equal(Hero.GetTrait(Trait.MAX_HP), Hero.GetTrait(Trait.HP));
+			QuitToMenu();
+		}
+	}
+}
