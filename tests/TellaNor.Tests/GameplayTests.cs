@@ -46,26 +46,30 @@ namespace TellaNor.Tests
 				&& !GameFixture.Logics.GetRender().GetRenderState().IsMoving());
 		}
 
-		/// A key held until the hero takes his turn (the game drops keys while the hero still moves); the monsters' turn follows.
-		static void Act(InputAction action)
+		/// A key or a finger held until it has done its work: the game drops input while the hero still moves.
+		static void Hold(Action press, Func<bool> done)
 		{
-			int turn = Level.GetTurns();
-			for (int i = 0; Level.GetTurns() == turn; i++)
+			for (int i = 0; !done(); i++)
 			{
 				WaitForTurn();
 				if (i % 50 == 0)
-					InputQueue.Add(action);
+					press();
 				Thread.Sleep(20);
 			}
+		}
+
+		/// A key that takes the hero's turn; the monsters' turn follows.
+		static void Act(InputAction action)
+		{
+			int turn = Level.GetTurns();
+			Hold(() => InputQueue.Add(action), () => Level.GetTurns() > turn);
 			Thread.Sleep(100);
 			GameFixture.WaitFor(() => GameFixture.Logics.GetDungeonProcessor().GetTurnPhase() == TurnPhase.PHASE_NONE);
 		}
 
 		static void Look(Direction d)
 		{
-			WaitForTurn();
-			InputQueue.Add(Looks[Array.IndexOf(Ways, d)]);
-			GameFixture.WaitFor(() => Hero.LookingTo() == d);
+			Hold(() => InputQueue.Add(Looks[Array.IndexOf(Ways, d)]), () => Hero.LookingTo() == d);
 		}
 
 		/// A way from the hero with free floor on the next tile.
@@ -90,7 +94,7 @@ namespace TellaNor.Tests
 			return m;
 		}
 
-		/// Start, an empty slot, the Warrior, a mode without the tutorial: the level is on screen.
+		/// Start, an empty slot, the Warrior, a mode without the tutorial: the level (of a seeded dungeon) is on screen.
 		static void NewGame()
 		{
 			File.Delete(Path.Combine(Android.Content.Context.FilesDir, "1.save"));
@@ -100,6 +104,7 @@ namespace TellaNor.Tests
 			WaitForScene(SceneType.SCENE_SELECT_MODE);
 			if (((GUICheckBox)Scenes.GetSceneGUIProcessor(SceneType.SCENE_SELECT_MODE).GetElementById(7)).IsChecked())
 				Touch(SceneType.SCENE_SELECT_MODE, 7);
+			Dice.InitSeed(1);
 			Touch(SceneType.SCENE_SELECT_MODE, 2);
 			WaitForTurn();
 		}
@@ -120,10 +125,7 @@ namespace TellaNor.Tests
 			Direction d = FreeWay();
 			DungeonPos to = Next(d);
 			Point tap = new[] { new Point(400, 5), new Point(795, 240), new Point(400, 475), new Point(5, 240) }[Array.IndexOf(Ways, d)];
-			WaitForTurn();
-			Scenes.ProcessMouse(tap.X, tap.Y, true);
-			Scenes.ProcessMouse(tap.X, tap.Y, false);
-			GameFixture.WaitFor(() => Hero.GetValidPos().Equals(to));
+			Hold(() => { Scenes.ProcessMouse(tap.X, tap.Y, true); Scenes.ProcessMouse(tap.X, tap.Y, false); }, () => Hero.GetValidPos().Equals(to));
 			QuitToMenu();
 		}
 
@@ -200,7 +202,6 @@ namespace TellaNor.Tests
 		public void ASkillPutOnButton1SpendsItsMPAndHitsTheMonsterInFront()
 		{
 			NewGame();
-			WaitForTurn();
 			InputQueue.Add(InputAction.TOGGLE_SKILL_SELECT_1);
 			Touch(SceneType.SCENE_SELECT_SKILL, 1);
 			WaitForTurn();
@@ -217,7 +218,7 @@ namespace TellaNor.Tests
 		}
 
 		[Fact]
-		public void TheLadderDownLoadsTheNextLevel()
+		public void TheLadderLoadsTheNextLevel()
 		{
 			NewGame();
 			int level = Level.GetLevel();
@@ -232,9 +233,7 @@ namespace TellaNor.Tests
 			DungeonPos beside = ladder;
 			beside.Move(d);
 			Hero.SetXY(beside, Level.GetMap());
-			InputQueue.Add(Moves[(Array.IndexOf(Ways, d) + 2) % 4]);
-			GameFixture.WaitFor(() => Level != null && Level.GetLevel() == level + 1);
-			WaitForTurn();
+			Hold(() => InputQueue.Add(Moves[(Array.IndexOf(Ways, d) + 2) % 4]), () => Level != null && Level.GetLevel() == level + 1);
 			QuitToMenu();
 		}
 
@@ -246,7 +245,7 @@ namespace TellaNor.Tests
 			int continues = dead.GetContinues();
 			MonsterAt(FreeWay());
 			Hero.GetStats().SetHP(1);
-			while (!Hero.IsDead())
+			for (int i = 0; i < 30 && !Hero.IsDead(); i++)
 				Act(InputAction.DRINK_HP_POTION);
 			WaitForScene(SceneType.SCENE_GAME_OVER);
 			Touch(SceneType.SCENE_GAME_OVER, 6);
