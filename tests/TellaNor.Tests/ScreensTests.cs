@@ -33,6 +33,7 @@ namespace TellaNor.Tests
 			GameFixture.WaitFor(() => !gui.AnimationInProgress());
 			Rectangle b = e.GetBounds();
 			Point p = new Point(b.X + (int)(b.Width * x), b.Center.Y);
+			Assert.True(e.Hit(p));
 			e.StartTouch(p, gui);
 			e.FinishTouch(p, gui);
 			if (longTap)
@@ -126,9 +127,11 @@ namespace TellaNor.Tests
 		{
 			NewGame(3);
 			Assert.True(File.Exists(SaveFilePath(3)));
+			Dungeon.GetPlayer().AddCrystalls(7);
 			QuitToMenu();
 			LevelInfo info = SaveFile.LoadLevelInfo("3.save");
 			Assert.Equal(GameFixture.Logics.GetLevel(), info.level);
+			Assert.Equal(7, info.crystals);
 			Assert.Equal("short_sword", info.arm1_item);
 
 			Touch(SceneType.SCENE_MAINMENU, 1);
@@ -261,14 +264,19 @@ namespace TellaNor.Tests
 		}
 
 		[Fact]
-		public void ASkillIsBoughtUpgradedWithCrystalsAndPutOnAButton()
+		public void ASkillIsOnlyShownWithoutCrystalsThenBoughtUpgradedAndPutOnAButton()
 		{
 			NewGame(3);
 			EquippedMonster player = Dungeon.GetPlayer();
-			player.AddCrystalls(15);
 			Key(InputAction.TOGGLE_LEVELUP);
 			WaitForScene(SceneType.SCENE_LEVELUP);
 			GUIProcessor tree = ((GUITabWindow)Element(SceneType.SCENE_LEVELUP, 1)).GetGUIProcessor();
+			Touch(tree, tree.GetElementById(0));
+			WaitForScene(SceneType.SCENE_SKILLINFO);
+			Assert.False(Element(SceneType.SCENE_SKILLINFO, 8).IsVisible());
+			Touch(SceneType.SCENE_SKILLINFO, 9);
+
+			player.AddCrystalls(15);
 			foreach (int left in new[] { 10, 0 })
 			{
 				WaitForScene(SceneType.SCENE_LEVELUP);
@@ -335,10 +343,14 @@ namespace TellaNor.Tests
 			Swing();
 			Touch(SceneType.SCENE_SELECT_ENDING, 2);
 			Touch(SceneType.SCENE_SELECT_ENDING, 9);
-			Touch(SceneType.SCENE_SELECT_ENDING, 9);
 			Touch(SceneType.SCENE_CREDITS, 1);
 			WaitForScene(SceneType.SCENE_MAINMENU);
 			Assert.Equal(LevelInfo.FLAG_IS_FINISHED, SaveFile.LoadLevelInfo("3.save").flags & LevelInfo.FLAG_IS_FINISHED);
+			Touch(SceneType.SCENE_MAINMENU, 1);
+			WaitForScene(SceneType.SCENE_SELECT_SAVE);
+			Assert.False(Element(SceneType.SCENE_SELECT_SAVE, 3).IsEnabled());
+			Touch(SceneType.SCENE_SELECT_SAVE, 10);
+			WaitForScene(SceneType.SCENE_MAINMENU);
 		}
 
 		// --- menus ---
@@ -476,7 +488,7 @@ namespace TellaNor.Tests
 			NewGame(3);
 			GameFixture.Logics.GetDungeonProcessor().QueueEvent(new AchievementEvent(Achievement.MinotaurDefeat));
 			Swing();
-			Assert.Contains("minotaur", AchievementsService.Unlocked);
+			GameFixture.WaitFor(() => AchievementsService.Unlocked.Contains("minotaur"));
 			QuitToMenu();
 
 			TextWriter console = Console.Out;
