@@ -112,8 +112,7 @@ namespace TellaNor.Tests
 		/// Back (Escape), then Yes: the game returns to the main menu.
 		static void QuitToMenu()
 		{
-			WaitForTurn();
-			InputQueue.Add(InputAction.EXIT);
+			Hold(() => InputQueue.Add(InputAction.EXIT), () => GameFixture.CurrentScene == SceneType.SCENE_CONFIRM);
 			Touch(SceneType.SCENE_CONFIRM, 3);
 			WaitForScene(SceneType.SCENE_MAINMENU);
 		}
