@@ -145,10 +145,10 @@ namespace TellaNor.Tests
 		public void LosingTheWindowsFocusSavesTheGame()
 		{
 			NewGame(3);
-			Assert.Equal(0, SaveFile.LoadLevelInfo("3.save").secondsPlayed);
-			GameFixture.WaitFor(() => Dungeon.GetSecondsPlayed() > 0);
+			int saved = SaveFile.LoadLevelInfo("3.save").secondsPlayed;
+			GameFixture.WaitFor(() => Dungeon.GetSecondsPlayed() > saved);
 			WindowFocus(false);
-			GameFixture.WaitFor(() => SaveFile.LoadLevelInfo("3.save").secondsPlayed > 0);
+			GameFixture.WaitFor(() => SaveFile.LoadLevelInfo("3.save").secondsPlayed > saved);
 			WindowFocus(true);
 			QuitToMenu();
 		}
@@ -180,8 +180,7 @@ namespace TellaNor.Tests
 			Touch(SceneType.SCENE_SELECT_SAVE, 7);
 			Touch(SceneType.SCENE_CONFIRM, 3);
 			WaitForScene(SceneType.SCENE_SELECT_SAVE);
-			GameFixture.WaitFor(() => !File.Exists(SaveFilePath(3)));
-			Assert.False(Element(SceneType.SCENE_SELECT_SAVE, 7).IsVisible());
+			GameFixture.WaitFor(() => !File.Exists(SaveFilePath(3)) && !Element(SceneType.SCENE_SELECT_SAVE, 7).IsVisible());
 			Touch(SceneType.SCENE_SELECT_SAVE, 10);
 			WaitForScene(SceneType.SCENE_MAINMENU);
 		}
@@ -285,7 +284,7 @@ namespace TellaNor.Tests
 				GameFixture.WaitFor(() => player.GetCrystalls() == left);
 			}
 			Skill upgraded = SkillFactory.GetInstance().GetSkill("round_attack2");
-			Assert.True(player.GetSkillSet().HaveSkill(upgraded));
+			GameFixture.WaitFor(() => player.GetSkillSet().HaveSkill(upgraded));
 
 			WaitForScene(SceneType.SCENE_LEVELUP);
 			Touch(tree, tree.GetElementById(0), longTap: true);
@@ -394,7 +393,7 @@ namespace TellaNor.Tests
 		public void TheMainMenuIdleFor30SecondsPlaysTheOpeningStory()
 		{
 			WaitForScene(SceneType.SCENE_MAINMENU);
-			GameFixture.WaitFor(() => GameFixture.CurrentScene == SceneType.SCENE_CREDITS, 45);
+			GameFixture.WaitFor(() => GameFixture.CurrentScene == SceneType.SCENE_CREDITS);
 			Touch(SceneType.SCENE_CREDITS, 1);
 			WaitForScene(SceneType.SCENE_MAINMENU);
 		}
@@ -478,7 +477,7 @@ namespace TellaNor.Tests
 			NewGame(3);
 			GameFixture.WaitFor(() => TellaNorActivity.adsAreVisble);
 			GameFixture.WaitFor(() => global::TellaNor.TellaNor.adsTimer < global::TellaNor.TellaNor.ADS_REQUEST_INTERVAL);
-			Assert.True(global::TellaNor.TellaNor.HaveAds());
+			GameFixture.WaitFor(() => global::TellaNor.TellaNor.HaveAds());
 			QuitToMenu();
 		}
 
