@@ -1,5 +1,7 @@
 // Stand-in for Android: creates the game's activity and runs its lifecycle on this machine, in a window of the
 // size the GUI data is written for (Display's default, 800x480), showing 60 frames a second as a phone's screen does.
+// The window losing the focus or minimized is the Home button: the activity is paused and stopped; the window
+// active again is the return to the game: it is started and resumed.
 using System;
 using System.Diagnostics;
 using System.Reflection;
@@ -23,13 +25,37 @@ namespace AndroidHost
 				Thread.Sleep(1);
 			// the game is made and not yet running: OnCreate sets the content view just before game.Run()
 			var game = (Game)typeof(Game).GetProperty("Instance", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			bool left = false;
 			if (game != null)
+			{
 				game.Components.Add(new Refresh(game));
+				game.Deactivated += (sender, e) =>
+				{
+					Console.WriteLine("Host: the window is left: OnPause, OnStop");
+					left = true;
+					Activity.PerformPause();
+					Activity.PerformStop();
+				};
+				// the window's first activation is the launch, which the lines below run
+				game.Activated += (sender, e) =>
+				{
+					if (left)
+					{
+						Console.WriteLine("Host: the window is back: OnStart, OnResume");
+						Activity.PerformStart();
+						Activity.PerformResume();
+					}
+					left = false;
+				};
+			}
 			Activity.PerformStart();
 			Activity.PerformResume();
 			created.Join();
-			Activity.PerformPause();
-			Activity.PerformStop();
+			if (!left)
+			{
+				Activity.PerformPause();
+				Activity.PerformStop();
+			}
 			Activity.PerformDestroy();
 			return 0;
 		}

@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Threading;
 using Achievements;
 using Dugen;
 using Microsoft.Xna.Framework;
@@ -142,14 +145,27 @@ namespace TellaNor.Tests
 		}
 
 		[Fact]
-		public void LosingTheWindowsFocusSavesTheGame()
+		public void LosingTheWindowsFocusPausesAndSavesTheGameAndItsReturnResumesItAfterTheLoadingScreen()
 		{
 			NewGame(3);
 			int saved = SaveFile.LoadLevelInfo("3.save").secondsPlayed;
 			GameFixture.WaitFor(() => Dungeon.GetSecondsPlayed() > saved);
-			WindowFocus(false);
-			GameFixture.WaitFor(() => SaveFile.LoadLevelInfo("3.save").secondsPlayed > saved);
-			WindowFocus(true);
+			TextWriter console = Console.Out;
+			StringWriter shown = new StringWriter();
+			Console.SetOut(shown);
+			try
+			{
+				WindowFocus(false);
+				GameFixture.WaitFor(() => SaveFile.LoadLevelInfo("3.save").secondsPlayed > saved);
+				WindowFocus(true);
+				Assert.True(SpinWait.SpinUntil(() => GameFixture.CurrentScene == SceneType.SCENE_LOADING, 10000));
+				WaitForScene(SceneType.SCENE_MAIN);
+			}
+			finally
+			{
+				Console.SetOut(console);
+			}
+			Assert.Matches("(?s)OnPause.*OnResume", shown.ToString());
 			QuitToMenu();
 		}
 
