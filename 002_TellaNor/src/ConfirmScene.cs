@@ -119,7 +119,7 @@ namespace TellaNor
 
 		public override void UpdateStringLocale(Localisation locale)
 		{
-
+			base.UpdateStringLocale(locale);
 		}
 	}
 }

@@ -387,6 +387,7 @@ namespace TellaNor
 
         public override void UpdateStringLocale(Localisation locale)
         {
+            base.UpdateStringLocale(locale);
         }
     }
 }

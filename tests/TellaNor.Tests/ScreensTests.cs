@@ -203,6 +203,15 @@ namespace TellaNor.Tests
 
 		// --- settings ---
 
+		/// The main menu's Start label (the element after the Start button in its GUI data), as drawn.
+		static string StartLabel()
+		{
+			GUIProcessor gui = Scenes.GetSceneGUIProcessor(SceneType.SCENE_MAINMENU);
+			var elements = (List<GUIElement>)typeof(GUIProcessor).GetField("elements", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(gui);
+			GUIElement label = elements[elements.IndexOf(Element(SceneType.SCENE_MAINMENU, 1)) + 1];
+			return (string)typeof(GUILabel).GetField("text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(label);
+		}
+
 		[Fact]
 		public void SettingsAreWrittenToSettingsDatAndReadBack()
 		{
@@ -231,6 +240,7 @@ namespace TellaNor.Tests
 			Touch(SceneType.SCENE_SETTINGS, 2);
 			GameFixture.WaitFor(() => Localisation.StaticTranslate("menu:start") == "Начать");
 			WaitForScene(SceneType.SCENE_MAINMENU);
+			Assert.Equal("Начать", StartLabel());
 
 			Touch(SceneType.SCENE_MAINMENU, 3);
 			Touch(SceneType.SCENE_SETTINGS, 7);
@@ -238,6 +248,7 @@ namespace TellaNor.Tests
 			Touch(SceneType.SCENE_SETTINGS, 2);
 			GameFixture.WaitFor(() => Localisation.StaticTranslate("menu:start") == "Start");
 			WaitForScene(SceneType.SCENE_MAINMENU);
+			Assert.Equal("Start", StartLabel());
 			Assert.Equal(LanguageSetting.LANGUAGE_DEFAULT, Settings.Load().locale);
 		}
 
