@@ -160,7 +160,8 @@ namespace TellaNor
 
 		public override void Confirm ()
 		{
-			ContinuePressed ();
+			if (haveContinue)
+				ContinuePressed ();
 		}
 
 		public override bool Exit ()

@@ -254,5 +254,23 @@ namespace TellaNor.Tests
 			Assert.Equal(Hero.GetTrait(Trait.MAX_HP), Hero.GetTrait(Trait.HP));
 			QuitToMenu();
 		}
+
+		[Fact]
+		public void ReturnOnNoContinuesLeftDoesNotContinue()
+		{
+			NewGame();
+			Level.SetContinues(0);
+			MonsterAt(FreeWay());
+			Hero.GetStats().SetHP(1);
+			for (int i = 0; i < 30 && !Hero.IsDead(); i++)
+				Act(InputAction.DRINK_HP_POTION);
+			WaitForScene(SceneType.SCENE_GAME_OVER);
+			InputQueue.Add(InputAction.CONFIRM);
+			Thread.Sleep(500);
+			Assert.Equal(SceneType.SCENE_GAME_OVER, GameFixture.CurrentScene);
+			Assert.Equal(0, Level.GetContinues());
+			Touch(SceneType.SCENE_GAME_OVER, 4);
+			WaitForScene(SceneType.SCENE_MAINMENU);
+		}
 	}
 }
