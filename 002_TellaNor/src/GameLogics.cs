@@ -230,13 +230,13 @@ namespace TellaNor
 		public void LoadLevelDoWork_android()
 		{
 			LoadLevelDoWork(null, null);
-			StartGameCompleted(null, null);
+			loadCompleted = () => StartGameCompleted(null, null);
 		}
 		
 		public void LoadLevelStringDoWork_android(String levelStr)
 		{
 			LoadLevelStringDoWork(null, new DoWorkEventArgs(levelStr));
-			StartGameCompleted(null, null);
+			loadCompleted = () => StartGameCompleted(null, null);
 		}
 
 		public void StartGame(String levelStr, int gameMode)
@@ -304,7 +304,7 @@ namespace TellaNor
         {
             this.level = level;
             LoadLevelDoWork(null, null);
-            LoadLevelCompleted(null, null);
+            loadCompleted = () => LoadLevelCompleted(null, null);
         }
 		
         public void StartLoadLevel(int level)
@@ -320,7 +320,7 @@ namespace TellaNor
 		{
 			this.saveSlot = slot;
 			this.LoadSaveDoWork(null, null);
-			this.LoadLevelCompleted(null, null);
+			loadCompleted = () => this.LoadLevelCompleted(null, null);
 		}
 		
 		public void StartLoadLevelFromSave(int slot)
@@ -849,6 +849,11 @@ namespace TellaNor
 		
 		public bool Update(GameTime gameTime)
 		{
+            // a load's completion, left by the loading thread, runs here on the game thread that draws the level
+            Action completed = Interlocked.Exchange(ref loadCompleted, null);
+            if (completed != null)
+                completed();
+
             UpdatePlayedTime(gameTime.ElapsedGameTime);
 
             this.controller.Update();
@@ -866,6 +871,7 @@ namespace TellaNor
 
         private int msPlayed;
         private bool needExit;
+        private Action loadCompleted;
         private static int totalSecs;
 		
         private int previousRage;

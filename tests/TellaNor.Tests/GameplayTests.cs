@@ -217,22 +217,30 @@ namespace TellaNor.Tests
 		}
 
 		[Fact]
-		public void TheLadderLoadsTheNextLevel()
+		public void TheLadderLoadsTheNextLevelTenTimesInARow()
 		{
 			NewGame();
-			int level = Level.GetLevel();
-			DungeonPos ladder = Level.GetLadderUp().GetPos();
-			Direction d = Array.Find(Ways, w =>
+			Settings settings = GameFixture.Logics.GetSettings();
+			RateQuestion rate = settings.rateQuestion;
+			settings.rateQuestion = RateQuestion.DontAsk;
+			for (int i = 0; i < 10; i++)
 			{
-				DungeonPos p = ladder;
-				p.Move(w);
-				DungeonTile t = Level.GetTile(p);
-				return t.IsPassable() && t.occupied == null && !t.HaveObject();
-			});
-			DungeonPos beside = ladder;
-			beside.Move(d);
-			Hero.SetXY(beside, Level.GetMap());
-			Hold(() => InputQueue.Add(Moves[(Array.IndexOf(Ways, d) + 2) % 4]), () => Level != null && Level.GetLevel() == level + 1);
+				WaitForTurn();
+				int level = Level.GetLevel();
+				DungeonPos ladder = Level.GetLadderUp().GetPos();
+				Direction d = Array.Find(Ways, w =>
+				{
+					DungeonPos p = ladder;
+					p.Move(w);
+					DungeonTile t = Level.GetTile(p);
+					return t.IsPassable() && t.occupied == null && !t.HaveObject();
+				});
+				DungeonPos beside = ladder;
+				beside.Move(d);
+				Hero.SetXY(beside, Level.GetMap());
+				Hold(() => InputQueue.Add(Moves[(Array.IndexOf(Ways, d) + 2) % 4]), () => Level != null && Level.GetLevel() == level + 1);
+			}
+			settings.rateQuestion = rate;
 			QuitToMenu();
 		}
 
