@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Threading;
+using Achievements;
 using Dugen;
 using Dugen.Items;
 using Microsoft.Xna.Framework;
@@ -85,6 +86,21 @@ namespace TellaNor.Tests
 			return p;
 		}
 
+		/// The hero put on a free tile beside p; the way from him to p.
+		static Direction StandBeside(DungeonPos p)
+		{
+			Direction d = Array.Find(Ways, w =>
+			{
+				DungeonPos b = p;
+				b.Move(w);
+				DungeonTile t = Level.GetTile(b);
+				return t.IsPassable() && t.occupied == null && !t.HaveObject();
+			});
+			p.Move(d);
+			Hero.SetXY(p, Level.GetMap());
+			return Ways[(Array.IndexOf(Ways, d) + 2) % 4];
+		}
+
 		/// A monster put next to the hero (while the game waits for him), awake.
 		static Monster MonsterAt(Direction d)
 		{
@@ -94,11 +110,13 @@ namespace TellaNor.Tests
 			return m;
 		}
 
-		/// Start, an empty slot, the Warrior, a mode without the tutorial: the level (of a seeded dungeon) is on screen.
+		/// Start, an empty slot, the Warrior, a mode without the tutorial: the level (of a seeded dungeon) is on screen
+		/// (the rate question, asked from level 5 on, put off with Back).
 		static void NewGame()
 		{
 			File.Delete(Path.Combine(Android.Content.Context.FilesDir, "1.save"));
 			Touch(SceneType.SCENE_MAINMENU, 1);
+			bool rateUs = GameFixture.Logics.GetLevel() >= 5 && GameFixture.Logics.GetSettings().CanShowRateUs();
 			Touch(SceneType.SCENE_SELECT_SAVE, 1);
 			Touch(SceneType.SCENE_SELECT_CLASS, 9);
 			WaitForScene(SceneType.SCENE_SELECT_MODE);
@@ -106,6 +124,11 @@ namespace TellaNor.Tests
 				Touch(SceneType.SCENE_SELECT_MODE, 7);
 			Dice.InitSeed(1);
 			Touch(SceneType.SCENE_SELECT_MODE, 2);
+			if (rateUs)
+			{
+				WaitForScene(SceneType.SCENE_RATE_US);
+				InputQueue.Add(InputAction.EXIT);
+			}
 			WaitForTurn();
 		}
 
@@ -198,6 +221,21 @@ namespace TellaNor.Tests
 		}
 
 		[Fact]
+		public void AnUnknownPotionIsLearntByDrinkingIt()
+		{
+			NewGame();
+			Direction d = FreeWay();
+			Assert.False(PotionTable.GetInstance().IsKnown(PotionType.POWER));
+			Level.DropItem(Level.CreatePotion(PotionType.POWER), Next(d), false);
+			Act(Moves[Array.IndexOf(Ways, d)]);
+			Act(InputAction.DRINK_POTION);
+			WaitForScene(SceneType.SCENE_DIALOG);
+			Assert.True(PotionTable.GetInstance().IsKnown(PotionType.POWER));
+			InputQueue.Add(InputAction.TAKE_ITEM);
+			QuitToMenu();
+		}
+
+		[Fact]
 		public void ASkillPutOnButton1SpendsItsMPAndHitsTheMonsterInFront()
 		{
 			NewGame();
@@ -221,19 +259,37 @@ namespace TellaNor.Tests
 		{
 			NewGame();
 			int level = Level.GetLevel();
-			DungeonPos ladder = Level.GetLadderUp().GetPos();
-			Direction d = Array.Find(Ways, w =>
-			{
-				DungeonPos p = ladder;
-				p.Move(w);
-				DungeonTile t = Level.GetTile(p);
-				return t.IsPassable() && t.occupied == null && !t.HaveObject();
-			});
-			DungeonPos beside = ladder;
-			beside.Move(d);
-			Hero.SetXY(beside, Level.GetMap());
-			Hold(() => InputQueue.Add(Moves[(Array.IndexOf(Ways, d) + 2) % 4]), () => Level != null && Level.GetLevel() == level + 1);
+			Direction d = StandBeside(Level.GetLadderUp().GetPos());
+			Hold(() => InputQueue.Add(Moves[Array.IndexOf(Ways, d)]), () => Level != null && Level.GetLevel() == level + 1);
 			QuitToMenu();
+		}
+
+		[Fact]
+		public void TheHydrasLastHeadKilledOnLevel20ShowsItsDialogTheWayUpAndItsAchievement()
+		{
+			for (int i = 0; i < 19; i++)
+				Touch(SceneType.SCENE_MAINMENU, 2);
+			NewGame();
+			Assert.Equal(20, Level.GetLevel());
+			Assert.Equal(3, Level.GetMonsterCount("hydra"));
+			int continues = Level.GetContinues();
+			for (int i = 0; i < 3; i++)
+			{
+				Assert.False(Level.GetLadderUp().IsFlagSet(LadderFlags.LADDER_VISBLE));
+				Monster head = Level.GetMonsterByName("hydra");
+				Direction d = StandBeside(head.GetPos());
+				head.GetStats().SetHP(1);
+				Look(d);
+				Act(InputAction.ATTACK);
+			}
+			WaitForScene(SceneType.SCENE_DIALOG);
+			Assert.True(Level.GetLadderUp().IsFlagSet(LadderFlags.LADDER_VISBLE));
+			Assert.Equal(continues + 3, Level.GetContinues());
+			GameFixture.WaitFor(() => AchievementsService.Unlocked.Contains("hydra"));
+			InputQueue.Add(InputAction.TAKE_ITEM);
+			QuitToMenu();
+			for (int i = 0; i < 11; i++)
+				Touch(SceneType.SCENE_MAINMENU, 2);
 		}
 
 		[Fact]
