@@ -56,7 +56,7 @@ namespace TellaNor
             Dugen.MonsterFactory factory =
                 Dugen.MonsterFactory.GetInstance();
             Dugen.MonsterDefinition mdef =
-                factory.GetPlayerDefinition("Hero");
+                factory.GetPlayerDefinition("hero");
             equippedMonster.SetMonsterDefinition(mdef);
             equipmentDrawer.SetEquipment(equipment);
             equipmentDrawer.FillItemGraphics();
