@@ -236,6 +236,44 @@ namespace TellaNor.Tests
 			QuitToMenu();
 		}
 
+		/// The Level chooser on level 2 (the prison, a schema level), a new game there; after it the chooser goes round to 1 again.
+		static void PlayLevel2(Action play)
+		{
+			Touch(SceneType.SCENE_MAINMENU, 2);
+			NewGame();
+			Assert.Equal(2, Level.GetLevel());
+			play();
+			QuitToMenu();
+			for (int i = 0; i < 29; i++)
+				Touch(SceneType.SCENE_MAINMENU, 2);
+		}
+
+		[Fact]
+		public void StepsOnThePlateOfLevel2OpenTheLockedDoor()
+		{
+			PlayLevel2(() =>
+			{
+				Door door = Level.GetDoorAtPos(new DungeonPos(7, 4));
+				Assert.True(door.IsFlagSet(DoorFlags.DOOR_LOCKED));
+				Act(InputAction.MOVE_EAST);
+				Assert.False(door.IsOpen());
+				Act(InputAction.MOVE_EAST);
+				Assert.True(door.IsOpen());
+			});
+		}
+
+		[Fact]
+		public void TheTeleportOfLevel2TakesTheHeroIntoTheRoomWithoutDoors()
+		{
+			PlayLevel2(() =>
+			{
+				foreach (InputAction move in new[] { InputAction.MOVE_SOUTH, InputAction.MOVE_SOUTH, InputAction.MOVE_SOUTH,
+					InputAction.MOVE_EAST, InputAction.MOVE_EAST, InputAction.MOVE_EAST })
+					Act(move);
+				GameFixture.WaitFor(() => Hero.GetValidPos().Equals(new DungeonPos(5, 15)));
+			});
+		}
+
 		[Fact]
 		public void DeathOpensTheGameOverScreenAndContinueReplaysTheLevel()
 		{

@@ -335,11 +335,25 @@ namespace TellaNor.Tests
 		}
 
 		[Fact]
-		public void TheEndingIsChosenThenTheCreditsReturnToTheMenuAndTheSlotIsFinished()
+		public void TheThroneOfLevel30OpensTheEndingThenTheCreditsReturnToTheMenuAndTheSlotIsFinished()
 		{
+			for (int i = 0; i < 29; i++)
+				Touch(SceneType.SCENE_MAINMENU, 2);
+			// a player who has answered the rate question (it is asked from level 5 on)
+			Settings settings = GameFixture.Logics.GetSettings();
+			RateQuestion rate = settings.rateQuestion;
+			settings.rateQuestion = RateQuestion.DontAsk;
 			NewGame(3);
-			GameFixture.Logics.GetDungeonProcessor().QueueSceneEvent(SceneType.SCENE_SELECT_ENDING, SceneEventType.SCENE_CMD_START, null);
-			Swing();
+			settings.rateQuestion = rate;
+			Assert.Equal(30, Dungeon.GetLevel());
+			// the hero put west of the throne room's place, then a step onto it
+			DungeonPos place = Dungeon.GetEventStorage().GetEventHandlers().Find(h => h.action == DungeonAction.START_SCENE).pos;
+			Dungeon.GetPlayer().SetXY(new DungeonPos(place.X - 1, place.Y), Dungeon.GetMap());
+			while (GameFixture.CurrentScene != SceneType.SCENE_SELECT_ENDING)
+			{
+				Key(InputAction.MOVE_EAST);
+				System.Threading.Thread.Sleep(500);
+			}
 			Touch(SceneType.SCENE_SELECT_ENDING, 2);
 			Touch(SceneType.SCENE_SELECT_ENDING, 9);
 			Touch(SceneType.SCENE_CREDITS, 1);
@@ -350,6 +364,7 @@ namespace TellaNor.Tests
 			Assert.False(Element(SceneType.SCENE_SELECT_SAVE, 3).IsEnabled());
 			Touch(SceneType.SCENE_SELECT_SAVE, 10);
 			WaitForScene(SceneType.SCENE_MAINMENU);
+			Touch(SceneType.SCENE_MAINMENU, 2);
 		}
 
 		// --- menus ---

@@ -205,6 +205,14 @@ namespace Dugen
 				}
 				inner.dungeonDoors.Add(door);
 			}
+			// a teleport joins rooms (larva ids) room1 and room2; each end lies at x,y from its room's first floor tile
+			foreach (TeleportPlacement tp in scheme.teleportList)
+			{
+				int w = inner.roomLarvasWidth, sx = inner.roomScaleX, sy = inner.roomScaleY;
+				inner.dungeonTeleports.Add(new Teleport(
+					new DungeonPos((tp.room1 - 1) % w * sx + 1 + tp.x, (tp.room1 - 1) / w * sy + 2 + tp.y), tp.room1,
+					new DungeonPos((tp.room2 - 1) % w * sx + 1 + tp.x, (tp.room2 - 1) / w * sy + 2 + tp.y), tp.room2));
+			}
 			BuildRooms();
 			CarveTiles();
 		}

@@ -98,6 +98,29 @@ namespace Dugen
 			}
 		}
 
+		public void ProcessTeleportsElem( XElement definition, LevelDefinition ldef, LevelScheme ls )
+		{
+			IEnumerable<XElement> dElem = definition.Elements("teleport");
+			
+			foreach (XElement tp in dElem)
+			{
+				TeleportPlacement rp = default(TeleportPlacement);
+				
+				rp.room1 = XMLParser.GetIntValue(tp, "room1", -1);
+				rp.room2 = XMLParser.GetIntValue(tp, "room2", -1);
+				rp.x = XMLParser.GetIntValue(tp, "x", -1);
+				rp.y = XMLParser.GetIntValue(tp, "y", -1);
+				
+				if (rp.x == -1 || rp.y == -1 || rp.room1 == -1 || rp.room2 == -1)
+				{
+					Logger.Log("WARNING: teleport position x={0}, y={1} is wrong", rp.x, rp.y);
+					continue;
+				}
+
+				ls.teleportList.Add(rp);
+			}
+		}
+
 		public void ProcessEventsElem( XElement definition, LevelDefinition ldef, LevelScheme ls )
 		{
 			IEnumerable<XElement> dElem = definition.Elements("event");
@@ -273,6 +296,10 @@ namespace Dugen
 			XElement doors = definition.Element("Doors");
 			if (doors != null)
 				ProcessDoorsElem( doors, ldef, ls );
+			
+			XElement teleports = definition.Element("Teleports");
+			if (teleports != null)
+				ProcessTeleportsElem( teleports, ldef, ls );
 			
 			XElement events = definition.Element("Events");
 			if (events != null)
