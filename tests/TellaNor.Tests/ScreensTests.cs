@@ -362,7 +362,7 @@ namespace TellaNor.Tests
 		}
 
 		[Fact]
-		public void TheThroneOfLevel30OpensTheEndingThenTheCreditsReturnToTheMenuAndTheSlotIsFinished()
+		public void TheGoldenManKilledOnLevel30OpensTheEndingThenTheCreditsReturnToTheMenuAndTheSlotIsFinished()
 		{
 			for (int i = 0; i < 29; i++)
 				Touch(SceneType.SCENE_MAINMENU, 2);
@@ -373,11 +373,16 @@ namespace TellaNor.Tests
 			NewGame(3);
 			settings.rateQuestion = rate;
 			Assert.Equal(30, Dungeon.GetLevel());
-			// the hero put west of the throne room's place, then a step onto it
-			DungeonPos place = Dungeon.GetEventStorage().GetEventHandlers().Find(h => h.action == DungeonAction.START_SCENE).pos;
-			Dungeon.GetPlayer().SetXY(new DungeonPos(place.X - 1, place.Y), Dungeon.GetMap());
+			// the golden man on his throne, at his last breath, struck from the west until he falls
+			Monster golden = Dungeon.GetMonsterByName("goldenman");
 			while (GameFixture.CurrentScene != SceneType.SCENE_SELECT_ENDING)
 			{
+				if (Dungeon.GetMonsterByName("goldenman") != null)
+				{
+					golden.GetStats().SetHP(1);
+					DungeonPos at = golden.GetValidPos();
+					Dungeon.GetPlayer().SetXY(new DungeonPos(at.X - 1, at.Y), Dungeon.GetMap());
+				}
 				Key(InputAction.MOVE_EAST);
 				System.Threading.Thread.Sleep(500);
 			}
