@@ -3,7 +3,8 @@
  * texture. Touch start and finish shift it 2 px and back. SaveBounds and RestoreBounds snapshot a
  * position and later return the button to it through SetBounds, so the inset icon rectangle is
  * recomputed. UpdateCoords spreads up to ten 16 px point positions along an arc inside the button,
- * using the red and blue counts.
+ * using the red and blue counts. UpdatePoints takes the counts of HP and MP potions, and Draw shows
+ * them as red and blue points on the button.
  */
 using System;
 using Dugen;
@@ -95,7 +96,10 @@ namespace TellaNor
 		}
 
 		public void UpdatePoints(int red, int blue)
-		{}
+		{
+			redPointsCount = red;
+			bluePointsCount = blue;
+		}
 
 		override public void OffsetMove(int x, int y)
 		{
@@ -128,6 +132,16 @@ namespace TellaNor
 			if (currentTexture != null) 
 			{
 				sb.Draw (currentTexture, destPotion, srcPotion, Color.White);
+			}
+
+			// the points follow the button as it moves: red ones for the HP potions, then blue ones
+			UpdateCoords();
+			if (buttonTexture != null)
+			{
+				for (int t = 0; t < redPointsCount + bluePointsCount; t++)
+				{
+					sb.Draw (buttonTexture, potionPoints[t], srcPoint, (t < redPointsCount) ? StaticData.hitColor : StaticData.manaColor);
+				}
 			}
 		}
 
