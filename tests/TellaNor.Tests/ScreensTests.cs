@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using Achievements;
 using Dugen;
@@ -78,12 +79,14 @@ namespace TellaNor.Tests
 		}
 
 		/// Start, an empty slot, the Warrior, a mode (0 easy, 1 normal) with the tutorial or not: the level shows
-		/// (under its start dialog, or the rate question).
-		static void NewGame(int slot, bool tutorial = false, int mode = 1, SceneType shows = SceneType.SCENE_MAIN)
+		/// (under its start dialog, or the rate question). atClass runs on the class screen before its OK.
+		static void NewGame(int slot, bool tutorial = false, int mode = 1, SceneType shows = SceneType.SCENE_MAIN, Action atClass = null)
 		{
 			File.Delete(SaveFilePath(slot));
 			Touch(SceneType.SCENE_MAINMENU, 1);
 			Touch(SceneType.SCENE_SELECT_SAVE, slot);
+			if (atClass != null)
+				atClass();
 			Touch(SceneType.SCENE_SELECT_CLASS, 9);
 			WaitForScene(SceneType.SCENE_SELECT_MODE);
 			if (((GUICheckBox)Element(SceneType.SCENE_SELECT_MODE, 7)).IsChecked() != tutorial)
@@ -295,6 +298,28 @@ namespace TellaNor.Tests
 		}
 
 		[Fact]
+		public void ThePotionButtonShowsTheKeptPotionsAndSwapsTheSkillsForTheDrinkButtons()
+		{
+			NewGame(3);
+			Dungeon.GetPlayer().TakePotion(Dugen.Items.PotionType.HEALTH);
+			Dungeon.GetPlayer().TakePotion(Dugen.Items.PotionType.HEALTH);
+			Dungeon.GetPlayer().TakePotion(Dugen.Items.PotionType.MANA);
+			Swing();
+			GUIElement button = Element(SceneType.SCENE_MAIN, 15);
+			Func<string, object> count = field => typeof(PotionButton).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(button);
+			GameFixture.WaitFor(() => (int)count("redPointsCount") == 2 && (int)count("bluePointsCount") == 1);
+
+			Rectangle screen = new Rectangle(0, 0, 800, 480);
+			foreach (bool potions in new[] { true, false })
+			{
+				Touch(SceneType.SCENE_MAIN, 15);
+				GameFixture.WaitFor(() => screen.Contains(Element(SceneType.SCENE_MAIN, 12).GetBounds()) == potions
+					&& screen.Contains(Element(SceneType.SCENE_MAIN, 1).GetBounds()) != potions, 5);
+			}
+			QuitToMenu();
+		}
+
+		[Fact]
 		public void TheFullMapTurnsTheOverlayOnAndTabOff()
 		{
 			NewGame(3);
@@ -317,6 +342,9 @@ namespace TellaNor.Tests
 			GameFixture.Logics.GetDungeonProcessor().QueueDialogEvent("dlg:potion:hp");
 			Swing();
 			WaitForScene(SceneType.SCENE_DIALOG);
+			// its phrase asks for the top (the default)
+			GameFixture.WaitFor(() => !Scenes.GetSceneGUIProcessor(SceneType.SCENE_DIALOG).AnimationInProgress()
+				&& Element(SceneType.SCENE_DIALOG, 1).GetBounds().Top >= 0 && Element(SceneType.SCENE_DIALOG, 1).GetBounds().Bottom <= 240, 5);
 			Key(InputAction.TAKE_ITEM);
 			QuitToMenu();
 		}
@@ -362,6 +390,24 @@ namespace TellaNor.Tests
 			Assert.Equal(0, Settings.Load().lastGameMode);
 			QuitToMenu();
 			GameFixture.Logics.GetSettings().lastGameMode = 1;
+		}
+
+		[Fact]
+		public void TheClassCarouselAfterNextAndBackShowsTheClassThatOKStarts()
+		{
+			object shown = null;
+			NewGame(3, atClass: () =>
+			{
+				Touch(SceneType.SCENE_SELECT_CLASS, 10);
+				Touch(SceneType.SCENE_SELECT_CLASS, 14);
+				Touch(SceneType.SCENE_SELECT_SAVE, 3);
+				WaitForScene(SceneType.SCENE_SELECT_CLASS);
+				GameFixture.WaitFor(() => !Scenes.GetSceneGUIProcessor(SceneType.SCENE_SELECT_CLASS).AnimationInProgress());
+				int label = Element(SceneType.SCENE_SELECT_CLASS, 1).GetBounds().Contains(400, 200) ? 3 : 7;
+				shown = typeof(GUILabel).GetField("_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Element(SceneType.SCENE_SELECT_CLASS, label));
+			});
+			Assert.Equal(shown, Dungeon.GetPlayer().GetName());
+			QuitToMenu();
 		}
 
 		[Fact]
