@@ -82,9 +82,17 @@ namespace TellaNor
 			finished = true;
 		}
 
+		// Return presses the button shown: Buy, or Close where a skill can't be bought
 		public override void Confirm()
 		{
-			OkPressed();
+			if (twoButtons)
+			{
+				OkPressed();
+			}
+			else
+			{
+				CancelPressed();
+			}
 		}
 
 		public void CancelPressed()

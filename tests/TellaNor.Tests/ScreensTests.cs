@@ -290,7 +290,7 @@ namespace TellaNor.Tests
 		}
 
 		[Fact]
-		public void ASkillIsOnlyShownWithoutCrystalsThenBoughtUpgradedAndPutOnAButton()
+		public void ASkillIsOnlyShownWithoutCrystalsThenBoughtUpgradedAndPutOnAButtonAndReturnOnItMaxedBuysNothing()
 		{
 			NewGame(3);
 			EquippedMonster player = Dungeon.GetPlayer();
@@ -313,7 +313,18 @@ namespace TellaNor.Tests
 			Skill upgraded = SkillFactory.GetInstance().GetSkill("round_attack2");
 			GameFixture.WaitFor(() => player.GetSkillSet().HaveSkill(upgraded));
 
-			WaitForScene(SceneType.SCENE_LEVELUP);
+			for (int i = 0; i < 2; i++)
+			{
+				WaitForScene(SceneType.SCENE_LEVELUP);
+				Touch(tree, tree.GetElementById(0));
+				WaitForScene(SceneType.SCENE_SKILLINFO);
+				Assert.False(Element(SceneType.SCENE_SKILLINFO, 8).IsVisible());
+				Key(InputAction.CONFIRM);
+				WaitForScene(SceneType.SCENE_LEVELUP);
+				NextFrame();
+			}
+			Assert.Equal(0, player.GetCrystalls());
+
 			Touch(tree, tree.GetElementById(0), longTap: true);
 			Touch(SceneType.SCENE_ASSIGNSKILL, 2);
 			GameFixture.WaitFor(() => player.GetSkillSet().GetActiveSkill(1) == upgraded);
