@@ -192,6 +192,24 @@ namespace TellaNor.Tests
 		}
 
 		[Fact]
+		public void AStaffIsWornAndHitsTheMonsterInFront()
+		{
+			NewGame();
+			Direction d = FreeWay();
+			EquipmentItem staff = ItemFactory.GetInstance().CreateNamedItem("oak_staff");
+			Level.DropItem(staff, Next(d), false);
+			Act(Moves[Array.IndexOf(Ways, d)]);
+			Act(InputAction.TAKE_ITEM);
+			Assert.Same(staff, Hero.GetEquipment().GetItemAt(EquipmentPlace.ARM1));
+			d = FreeWay();
+			Monster slime = MonsterAt(d);
+			Look(d);
+			Act(InputAction.ATTACK);
+			Assert.True(slime.GetTrait(Trait.HP) < slime.GetTrait(Trait.MAX_HP));
+			QuitToMenu();
+		}
+
+		[Fact]
 		public void AnHPPotionDrunkFromTheFloorRestoresHP()
 		{
 			NewGame();
