@@ -118,6 +118,17 @@ namespace Dugen.Tests
 			}
 		}
 
+		// the room chosen from the level's SecretRooms is made behind a secret door with its chest in it
+		[Fact]
+		public void ASecretRoomOfTheLevelHoldsItsChest()
+		{
+			DungeonProcessor processor;
+			Dungeon d = Level(7, 1, out processor);
+			ItemContainer chest = All(d.GetItemContainersEnumerator()).Find(ic => ic is Chest);
+			Assert.Equal(DungeonTileType.TILE_SECRET_ROOM, d.GetTile(chest.GetPos()).inner.type);
+			Assert.Contains(All(d.GetDoorsEnumerator()), door => door.IsSecret());
+		}
+
 		[Fact]
 		public void SameSeedGivesTheSameLevel()
 		{

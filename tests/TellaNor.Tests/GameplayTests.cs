@@ -209,6 +209,42 @@ namespace TellaNor.Tests
 			QuitToMenu();
 		}
 
+		/// Level 7 has secret rooms: the hero walks into a secret door, it opens, and a hidden item of a secret room,
+		/// stepped on, is taken and worn.
+		[Fact]
+		public void ASecretDoorOpensAndAHiddenItemOfTheSecretRoomIsTakenAndWorn()
+		{
+			for (int i = 0; i < 6; i++)
+				Touch(SceneType.SCENE_MAINMENU, 2);
+			NewGame();
+			Door door = null;
+			DungeonObjectEnumerator<Door> doors = Level.GetDoorsEnumerator();
+			for (Door o = doors.Next(); o != null; o = doors.Next())
+				if (o.IsSecret())
+					door = o;
+			bool vertical = door.GetDoorWay() == Direction.NORTH || door.GetDoorWay() == Direction.SOUTH;
+			Direction into = vertical ? Direction.NORTH : Direction.WEST;
+			if (Level.GetTile(door.GetPos(), into).inner.type != DungeonTileType.TILE_SECRET_ROOM)
+				into = vertical ? Direction.SOUTH : Direction.EAST;
+			DungeonPos outside = door.GetPos();
+			outside.Move(Ways[(Array.IndexOf(Ways, into) + 2) % 4]);
+			Hero.SetXY(outside, Level.GetMap());
+			Hold(() => InputQueue.Add(Moves[Array.IndexOf(Ways, into)]), () => door.IsOpen());
+
+			ItemContainer hidden = null;
+			DungeonObjectEnumerator<ItemContainer> containers = Level.GetItemContainersEnumerator();
+			for (ItemContainer c = containers.Next(); c != null; c = containers.Next())
+				if (c.IsHidden() && Level.GetTile(c.GetPos()).inner.type == DungeonTileType.TILE_SECRET_ROOM)
+					hidden = c;
+			Item item = hidden.GetItem();
+			Act(Moves[Array.IndexOf(Ways, StandBeside(hidden.GetPos()))]);
+			Act(InputAction.TAKE_ITEM);
+			Assert.Same(item, Hero.GetEquipment().GetItemAt(EquipmentItem.GetPlaceFor(item.GetItemType())));
+			QuitToMenu();
+			for (int i = 0; i < 24; i++)
+				Touch(SceneType.SCENE_MAINMENU, 2);
+		}
+
 		[Fact]
 		public void AnHPPotionDrunkFromTheFloorRestoresHP()
 		{

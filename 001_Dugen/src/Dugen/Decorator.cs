@@ -227,8 +227,8 @@ namespace Dugen
                 Dugen.Items.Item it;
 
                 // Chests have no chance roll or occupancy check. isItem picks a complete named
-                // item; otherwise CreateItemForChest builds one and sets keyFlag, which is passed
-                // on to DropItem.
+                // item, left as it is; otherwise CreateItemForChest builds one and sets keyFlag,
+                // which is passed on to DropItem, and the item lies in a chest.
                 if (chs[i].isItem) {
                     it = itemFactory.CreateNamedItemComplete(chs[i].chestName);
                 }
@@ -241,7 +241,7 @@ namespace Dugen
                 }
 
                 DungeonPos pos = new DungeonPos(posx, posy);
-                dungeon.DropItem(it, pos, keyFlag);
+                dungeon.DropItem(it, pos, keyFlag, !chs[i].isItem);
             }
 
 

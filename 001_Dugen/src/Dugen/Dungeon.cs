@@ -1078,6 +1078,12 @@ namespace Dugen
 		// puts the item in a new container on p or the nearest tile with no object
 		public void DropItem(Item item, DungeonPos pos, bool hidden)
 		{
+			DropItem(item, pos, hidden, false);
+		}
+
+		// a chest: a container drawn as the level's chest
+		public void DropItem(Item item, DungeonPos pos, bool hidden, bool chest)
+		{
 			for (int i = 0; i < px.Length; i++)
 			{
 				DungeonPos p = new DungeonPos(pos.X + px[i], pos.Y + py[i]);
@@ -1086,7 +1092,7 @@ namespace Dugen
 				{
 					continue;
 				}
-				ItemContainer ic = new ItemContainer(p, item);
+				ItemContainer ic = chest ? new Chest(p, item) : new ItemContainer(p, item);
 				ic.SetHidden(hidden);
 				inner.itemContainers.Add(ic);
 				if (!inner.dungeonItems.Contains(item))
