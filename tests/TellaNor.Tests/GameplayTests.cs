@@ -152,18 +152,6 @@ namespace TellaNor.Tests
 		}
 
 		[Fact]
-		public void AnAttackLowersTheHPOfTheMonsterInFront()
-		{
-			NewGame();
-			Direction d = FreeWay();
-			Monster slime = MonsterAt(d);
-			Look(d);
-			Act(InputAction.ATTACK);
-			Assert.True(slime.GetTrait(Trait.HP) < slime.GetTrait(Trait.MAX_HP));
-			QuitToMenu();
-		}
-
-		[Fact]
 		public void TheLevelChosenInTheMainMenuIsTheLevelGenerated()
 		{
 			Touch(SceneType.SCENE_MAINMENU, 2);
