@@ -86,6 +86,19 @@ namespace TellaNor.Tests
 			return p;
 		}
 
+		/// The Level chooser on the level, a new game there; after it the chooser goes round (30 levels) to 1 again.
+		static void PlayLevel(int level, Action play)
+		{
+			for (int i = 1; i < level; i++)
+				Touch(SceneType.SCENE_MAINMENU, 2);
+			NewGame();
+			Assert.Equal(level, Level.GetLevel());
+			play();
+			QuitToMenu();
+			for (int i = level; i <= 30; i++)
+				Touch(SceneType.SCENE_MAINMENU, 2);
+		}
+
 		/// The hero put on a free tile beside p; the way from him to p.
 		static Direction StandBeside(DungeonPos p)
 		{
@@ -202,35 +215,32 @@ namespace TellaNor.Tests
 		[Fact]
 		public void ASecretDoorOpensAndAHiddenItemOfTheSecretRoomIsTakenAndWorn()
 		{
-			for (int i = 0; i < 6; i++)
-				Touch(SceneType.SCENE_MAINMENU, 2);
-			NewGame();
-			Door door = null;
-			DungeonObjectEnumerator<Door> doors = Level.GetDoorsEnumerator();
-			for (Door o = doors.Next(); o != null; o = doors.Next())
-				if (o.IsSecret())
-					door = o;
-			bool vertical = door.GetDoorWay() == Direction.NORTH || door.GetDoorWay() == Direction.SOUTH;
-			Direction into = vertical ? Direction.NORTH : Direction.WEST;
-			if (Level.GetTile(door.GetPos(), into).inner.type != DungeonTileType.TILE_SECRET_ROOM)
-				into = vertical ? Direction.SOUTH : Direction.EAST;
-			DungeonPos outside = door.GetPos();
-			outside.Move(Ways[(Array.IndexOf(Ways, into) + 2) % 4]);
-			Hero.SetXY(outside, Level.GetMap());
-			Hold(() => InputQueue.Add(Moves[Array.IndexOf(Ways, into)]), () => door.IsOpen());
+			PlayLevel(7, () =>
+			{
+				Door door = null;
+				DungeonObjectEnumerator<Door> doors = Level.GetDoorsEnumerator();
+				for (Door o = doors.Next(); o != null; o = doors.Next())
+					if (o.IsSecret())
+						door = o;
+				bool vertical = door.GetDoorWay() == Direction.NORTH || door.GetDoorWay() == Direction.SOUTH;
+				Direction into = vertical ? Direction.NORTH : Direction.WEST;
+				if (Level.GetTile(door.GetPos(), into).inner.type != DungeonTileType.TILE_SECRET_ROOM)
+					into = vertical ? Direction.SOUTH : Direction.EAST;
+				DungeonPos outside = door.GetPos();
+				outside.Move(Ways[(Array.IndexOf(Ways, into) + 2) % 4]);
+				Hero.SetXY(outside, Level.GetMap());
+				Hold(() => InputQueue.Add(Moves[Array.IndexOf(Ways, into)]), () => door.IsOpen());
 
-			ItemContainer hidden = null;
-			DungeonObjectEnumerator<ItemContainer> containers = Level.GetItemContainersEnumerator();
-			for (ItemContainer c = containers.Next(); c != null; c = containers.Next())
-				if (c.IsHidden() && Level.GetTile(c.GetPos()).inner.type == DungeonTileType.TILE_SECRET_ROOM)
-					hidden = c;
-			Item item = hidden.GetItem();
-			Act(Moves[Array.IndexOf(Ways, StandBeside(hidden.GetPos()))]);
-			Act(InputAction.TAKE_ITEM);
-			Assert.Same(item, Hero.GetEquipment().GetItemAt(EquipmentItem.GetPlaceFor(item.GetItemType())));
-			QuitToMenu();
-			for (int i = 0; i < 24; i++)
-				Touch(SceneType.SCENE_MAINMENU, 2);
+				ItemContainer hidden = null;
+				DungeonObjectEnumerator<ItemContainer> containers = Level.GetItemContainersEnumerator();
+				for (ItemContainer c = containers.Next(); c != null; c = containers.Next())
+					if (c.IsHidden() && Level.GetTile(c.GetPos()).inner.type == DungeonTileType.TILE_SECRET_ROOM)
+						hidden = c;
+				Item item = hidden.GetItem();
+				Act(Moves[Array.IndexOf(Ways, StandBeside(hidden.GetPos()))]);
+				Act(InputAction.TAKE_ITEM);
+				Assert.Same(item, Hero.GetEquipment().GetItemAt(EquipmentItem.GetPlaceFor(item.GetItemType())));
+			});
 		}
 
 		[Fact]
@@ -317,22 +327,10 @@ namespace TellaNor.Tests
 			QuitToMenu();
 		}
 
-		/// The Level chooser on level 2 (the prison, a schema level), a new game there; after it the chooser goes round to 1 again.
-		static void PlayLevel2(Action play)
-		{
-			Touch(SceneType.SCENE_MAINMENU, 2);
-			NewGame();
-			Assert.Equal(2, Level.GetLevel());
-			play();
-			QuitToMenu();
-			for (int i = 0; i < 29; i++)
-				Touch(SceneType.SCENE_MAINMENU, 2);
-		}
-
 		[Fact]
 		public void StepsOnThePlateOfLevel2OpenTheLockedDoor()
 		{
-			PlayLevel2(() =>
+			PlayLevel(2, () =>
 			{
 				Door door = Level.GetDoorAtPos(new DungeonPos(7, 4));
 				Assert.True(door.IsFlagSet(DoorFlags.DOOR_LOCKED));
@@ -346,7 +344,7 @@ namespace TellaNor.Tests
 		[Fact]
 		public void TheTeleportOfLevel2TakesTheHeroIntoTheRoomWithoutDoors()
 		{
-			PlayLevel2(() =>
+			PlayLevel(2, () =>
 			{
 				foreach (InputAction move in new[] { InputAction.MOVE_SOUTH, InputAction.MOVE_SOUTH, InputAction.MOVE_SOUTH,
 					InputAction.MOVE_EAST, InputAction.MOVE_EAST, InputAction.MOVE_EAST })
@@ -358,29 +356,25 @@ namespace TellaNor.Tests
 		[Fact]
 		public void TheHydrasLastHeadKilledOnLevel20ShowsItsDialogTheWayUpAndItsAchievement()
 		{
-			for (int i = 0; i < 19; i++)
-				Touch(SceneType.SCENE_MAINMENU, 2);
-			NewGame();
-			Assert.Equal(20, Level.GetLevel());
-			Assert.Equal(3, Level.GetMonsterCount("hydra"));
-			int continues = Level.GetContinues();
-			for (int i = 0; i < 3; i++)
+			PlayLevel(20, () =>
 			{
-				Assert.False(Level.GetLadderUp().IsFlagSet(LadderFlags.LADDER_VISBLE));
-				Monster head = Level.GetMonsterByName("hydra");
-				Direction d = StandBeside(head.GetPos());
-				head.GetStats().SetHP(1);
-				Look(d);
-				Act(InputAction.ATTACK);
-			}
-			WaitForScene(SceneType.SCENE_DIALOG);
-			Assert.True(Level.GetLadderUp().IsFlagSet(LadderFlags.LADDER_VISBLE));
-			Assert.Equal(continues + 3, Level.GetContinues());
-			GameFixture.WaitFor(() => AchievementsService.Unlocked.Contains("hydra"));
-			InputQueue.Add(InputAction.TAKE_ITEM);
-			QuitToMenu();
-			for (int i = 0; i < 11; i++)
-				Touch(SceneType.SCENE_MAINMENU, 2);
+				Assert.Equal(3, Level.GetMonsterCount("hydra"));
+				int continues = Level.GetContinues();
+				for (int i = 0; i < 3; i++)
+				{
+					Assert.False(Level.GetLadderUp().IsFlagSet(LadderFlags.LADDER_VISBLE));
+					Monster head = Level.GetMonsterByName("hydra");
+					Direction d = StandBeside(head.GetPos());
+					head.GetStats().SetHP(1);
+					Look(d);
+					Act(InputAction.ATTACK);
+				}
+				WaitForScene(SceneType.SCENE_DIALOG);
+				Assert.True(Level.GetLadderUp().IsFlagSet(LadderFlags.LADDER_VISBLE));
+				Assert.Equal(continues + 3, Level.GetContinues());
+				GameFixture.WaitFor(() => AchievementsService.Unlocked.Contains("hydra"));
+				InputQueue.Add(InputAction.TAKE_ITEM);
+			});
 		}
 
 		[Fact]
