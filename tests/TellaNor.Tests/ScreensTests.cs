@@ -400,7 +400,7 @@ namespace TellaNor.Tests
 		}
 
 		[Fact]
-		public void TheGoldenManKilledOnLevel30OpensTheEndingThenTheCreditsReturnToTheMenuAndTheSlotIsFinished()
+		public void TheGoldenMansLastWordsOnLevel30OpenTheEndingThenTheCreditsReturnToTheMenuAndTheSlotIsFinished()
 		{
 			for (int i = 0; i < 29; i++)
 				Touch(SceneType.SCENE_MAINMENU, 2);
@@ -413,7 +413,7 @@ namespace TellaNor.Tests
 			Assert.Equal(30, Dungeon.GetLevel());
 			// the golden man on his throne, at his last breath, struck from the west until he falls
 			Monster golden = Dungeon.GetMonsterByName("goldenman");
-			while (GameFixture.CurrentScene != SceneType.SCENE_SELECT_ENDING)
+			while (GameFixture.CurrentScene != SceneType.SCENE_DIALOG && GameFixture.CurrentScene != SceneType.SCENE_SELECT_ENDING)
 			{
 				if (Dungeon.GetMonsterByName("goldenman") != null)
 				{
@@ -424,6 +424,10 @@ namespace TellaNor.Tests
 				Key(InputAction.MOVE_EAST);
 				System.Threading.Thread.Sleep(500);
 			}
+			// his last words stand alone until they are read; then the ending opens
+			System.Threading.Thread.Sleep(1000);
+			Assert.Equal(SceneType.SCENE_DIALOG, GameFixture.CurrentScene);
+			Touch(SceneType.SCENE_DIALOG, 5);
 			Touch(SceneType.SCENE_SELECT_ENDING, 2);
 			Touch(SceneType.SCENE_SELECT_ENDING, 9);
 			Touch(SceneType.SCENE_CREDITS, 1);
