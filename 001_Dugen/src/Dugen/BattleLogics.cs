@@ -224,7 +224,7 @@ namespace Dugen
                     target.ProcessSkills(TriggerType.DEATH, user, newdata, this);
                 }
                 targetStats.RageUp(user);
-                if(Monster.AreEnemies(data.user.GetActiveAlignment(), data.target.GetActiveAlignment()))
+                if(Monster.AreEnemies(user.GetActiveAlignment(), target.GetActiveAlignment()))
                     userStats.RageUp(data, target);
             }
 
