@@ -181,8 +181,8 @@ namespace Dugen
 
         public virtual void Place(int x, int y, DungeonTile[,] map)
         {
-            map[x, y].SetDecoration(this);
             SetPosition(x, y);
+            Place(map);
         }
         public virtual DungeonDecoration Clone()
         {
