@@ -78,7 +78,7 @@ namespace Dugen
 			string fileName = realPath + "/" + name;
 			try
 			{
-				stream = File.OpenWrite(fileName);
+				stream = File.Create(fileName);
 			}
 			catch (Exception e)
 			{
