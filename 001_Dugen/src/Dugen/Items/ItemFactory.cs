@@ -221,7 +221,7 @@ namespace Dugen.Items
 
 		public void SetChestTable (DropTable<string> levelChests, string secret)
 		{
-			if (secret == null) {
+			if (secret == null || chestTable.TryGetValue (secret, out secretChest) == false) {
 				secretChest = null;
 			}
 
@@ -1301,7 +1301,7 @@ namespace Dugen.Items
 				NameTraitDefinition ndef = ProcessNameTrait (ntrait);
 
 				if (ndef == null) {
-					return;
+					continue;
 				}
 
 				suffixDictionary.Add (ndef.name, ndef);
@@ -1358,7 +1358,7 @@ namespace Dugen.Items
 				NameTraitDefinition ndef = ProcessNameTrait (ntrait);
 				
 				if (ndef == null) {
-					return;
+					continue;
 				}
 				
 				prefixDictionary.Add (ndef.name, ndef);
