@@ -324,8 +324,7 @@ namespace Dugen
 				ProcessMonstersElem( mons, ldef, ls );
 
 			//TrapTable
-			if (mons != null)
-				ProcessTrapsElem( definition, ldef, ls );
+			ProcessTrapsElem( definition, ldef, ls );
 			
 			XElement curElem = definition.Element("ladder_up");
 
