@@ -62,6 +62,7 @@ namespace Dugen
                 {
                     return true;
                 }
+                return false;
             }
 
             // ターゲットがいない場合
