@@ -95,7 +95,7 @@ namespace Dugen {
       if ( allSkills == 0 ) {
         return 0;
       } // if
-      if ( current >= allSkills ) {
+      if ( current + 1 >= allSkills ) {
         return -1;
       } // if
       if ( reducePrice && current == -1 ) {
