@@ -44,7 +44,9 @@ namespace Dugen {
       if ( skill == null ) {
         return;
       } // if
-      skillList.Remove( skill );
+      if ( !skillList.Remove( skill ) ) {
+        return;
+      } // if
       skillMask[(int) skill.trigger]--;
       if ( skillMask[(int) skill.trigger] < 0 ) {
         skillMask[(int) skill.trigger] = 0;
