@@ -92,8 +92,9 @@ namespace Dugen {
           } // if
           DungeonTile tile = dungeon.GetTile( x, y );
           if ( tile.IsFlagSet( TILE_FLAGS.HAVE_DEAD_MONSTER ) ) {
-            m = dungeon.GetDeadMonster( new DungeonPos( x, y ) );
-            if ( m != null ) {
+            Monster dead = dungeon.GetDeadMonster( new DungeonPos( x, y ) );
+            if ( dead != null && dead.CanRessurect() ) {
+              m = dead;
               break;
             } // if
           } // if
