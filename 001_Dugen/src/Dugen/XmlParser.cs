@@ -137,7 +137,7 @@ namespace Dugen
 			var p1 = elem.Element(paramName);
 			if (p1 != null)
 			{
-				return GetIntValue(p1, "value");
+				return GetIntValue(p1, "value", defaultValue);
 			}
 			return defaultValue;
 		}
@@ -156,15 +156,15 @@ namespace Dugen
 		{
 			var p1 = elem.Element(paramName);
 			if (p1 != null)
-				return GetStringValue(p1, "value");
+				return GetStringValue(p1, "value", defaultValue);
 			return defaultValue;
 		}
 		
 		public static XDocument OpenXML(string name)
 		{
 			var stream = IOHelper.OpenStream(name);
-			var reader = new System.IO.StreamReader(stream);
-			return XDocument.Load(reader);
+			using (var reader = new System.IO.StreamReader(stream))
+				return XDocument.Load(reader);
 		}
     }
 }
