@@ -38,6 +38,8 @@ namespace TellaNor
 				
 				Vector2 v = particles[i].pos - pos;
 				float m = v.Length()/16;
+				if (m == 0)
+					m = 1;
 				
 				particles[i].vel.X = v.X/(m*33);
 				particles[i].vel.Y = v.Y/(m*33);
