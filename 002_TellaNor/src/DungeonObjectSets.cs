@@ -175,7 +175,7 @@ namespace TellaNor {
 		}
 
 		public void Add(int index){
-			if (index < min){
+			if (list.Count == 0 || index < min){
 				min = index;
 			}
 			if (index > max){
@@ -275,7 +275,7 @@ namespace TellaNor {
 			}
 			int max = 0;
 			int basicTileTypes = (int) BasicTileType.BASIC_TILE_ALL;
-			for(int i = 1; i < size; ++i){
+			for(int i = 0; i < size; ++i){
 				TileSpriteIndex tsi = this.spriteList[i];
 				indexList[(int)tsi.tileType].Add(tsi.index);
 				if (tsi.index > max){
@@ -350,7 +350,7 @@ namespace TellaNor {
 			int size = spriteList.Count;
 			int basicDecorationCount = (int) BasicDecorationType.BASIC_DECORATION_ALL;
     		int max = 0;
-			for(int i = 1; i < size; ++i){
+			for(int i = 0; i < size; ++i){
 				DecorSpriteIndex dsi = this.spriteList[i];
 				indexList[(int)dsi.decorType].Add(dsi.index);
 				if (dsi.index > max){
