@@ -338,7 +338,7 @@ namespace TellaNor
             }
 
 
-            for( int i=0; i < allChanges; i++) {
+            for( int i=0; i < eqItem.GetTraitChangesNumber(); i++) {
                 if( showedChanges >= MAX_TRAIT_INFOS) {
                     break;
                 }
