@@ -39,7 +39,7 @@ namespace TellaNor
 				particles[i].pos.Y = Dice.RandomValueAround((int)pos.Y, radius);
 
 				float m = v.Length()/16;
-				particles[i].vel.X = v.X/(m*33);
+				particles[i].vel.X = -v.X/(m*33);
 				particles[i].vel.Y = -v.Y/(m*33);
 
 				particles[i].frame = 0;
