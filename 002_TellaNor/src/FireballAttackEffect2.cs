@@ -55,7 +55,7 @@ namespace TellaNor
 		
 		public override void Update(int msElapsed)
 		{
-			if (counter >= 33*12)
+			if (counter >= TIME)
 			{
 				if (boom)
 				{
