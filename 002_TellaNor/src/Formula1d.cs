@@ -43,7 +43,7 @@ namespace TellaNor
             int index = (int)(63 * x / limit);
 
             if ( index >= 64) {
-                return 63;
+                return values[ 63 ];
             }
             return values[ index ];
         }
