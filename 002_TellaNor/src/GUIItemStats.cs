@@ -476,6 +476,7 @@ namespace TellaNor
                 {
                     if (drawableStrings[j].trait > traitSmallest)
                     {
+                        traitSmallest = drawableStrings[j].trait;
                         indexSmallest = j;
                     }
                 }
