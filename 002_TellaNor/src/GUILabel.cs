@@ -39,12 +39,14 @@ public class GUILabel : GUIElement {
 	}
 	public GUILabel(string text, SpriteFontWrapper fontWrapper, Color color) {
 		this.text = text;
+		this._text = text;
 		this.fontWrapper = fontWrapper;
 		this.color = color;
 		ReloadResources();
 	}
 	public GUILabel(string text, string font, Color color) {
 		this.text = text;
+		this._text = text;
 		fontWrapper = ContentProxy.GetFont(font, true);
 		this.color = color;
 		ReloadResources();
@@ -120,6 +122,7 @@ public class GUILabel : GUIElement {
 
 	public void SetText(int number) {
 		text = number.ToString();
+		_text = text;
 		UpdatePos();
 	}
 
