@@ -123,6 +123,9 @@ namespace TellaNor
             destBody.Y -= 3;
             destBody.Width += 6;
             destBody.Height += 6;
+
+            destSolid = destBody;
+            destSolidWidth = destSolid.Width;
         }
 
         public void SetMaxValue(int mvalue)
