@@ -19,6 +19,7 @@ namespace TellaNor
 		GUIState lastState = null;
 		GUIState nextStart = null;
 		GUIState nextFinish = null;
+		int nextFrames = 10;
 
 		bool animationInProgress = false;
 		int elapsedMs;
@@ -98,6 +99,7 @@ namespace TellaNor
 			if (animationInProgress) {
 				nextStart = start;
 				nextFinish = finish;
+				nextFrames = frames;
 				return;
 			}
 
@@ -110,6 +112,7 @@ namespace TellaNor
 			if (animationInProgress) {
 				nextStart = lastState;
 				nextFinish = finish;
+				nextFrames = frames;
 				return;
 			}
 			if (lastState == null) return;
@@ -319,7 +322,7 @@ namespace TellaNor
 				if (nextStart == null) {
 					animationInProgress = false;
 				} else {
-					PrepareAnimation(nextStart, nextFinish, 10);
+					PrepareAnimation(nextStart, nextFinish, nextFrames);
 					nextStart = null;
 					nextFinish = null;
 				}
