@@ -727,12 +727,6 @@ namespace TellaNor
 			else
 			{
 				newDungeon = LoadLevel(level, gameMode);
-				if (newDungeon != null)
-				{
-					SetStartGameContinues(newDungeon);
-					SetDungeon(newDungeon);
-					Save(saveSlot);
-				}
 			}
 			
 			return newDungeon;
