@@ -143,6 +143,7 @@ namespace TellaNor {
 				darkness = ld.darkness;
 			}else {
 				lm.SetBGLight (0);
+				darkness = 0;
 			}
 
 
