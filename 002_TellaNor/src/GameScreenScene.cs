@@ -740,7 +740,7 @@ namespace TellaNor
 		
 		public void SetItem(Items.Item itemToSet, ItemGraphicsFactory itemGraphicsFactory)
 		{
-			Items.Item lastItem = itemStats.GetItem();
+			Items.Item lastItem = itemStats != null ? itemStats.GetItem() : null;
 			if (!desktopVersion && potionButton != null)
 			{
 				if (lastItem == null)
