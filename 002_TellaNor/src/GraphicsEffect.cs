@@ -196,6 +196,7 @@ namespace TellaNor
 			frame = 0;
 			origin = position;
 			origin.Y += 5 * 32 / 2;
+			src.Y = 0;
 			
 			switch (dir)
 			{
