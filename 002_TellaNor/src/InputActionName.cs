@@ -17,7 +17,7 @@ namespace TellaNor
 		public static InputActionName helper_take_item_pressed = new InputActionName(InputAction.HELPER_TAKE_ITEM_PRESSED, "take_item_pressed");
 		public static InputActionName helper_skill_bought = new InputActionName(InputAction.HELPER_SKILL_BOUGHT, "skill_bought");
 		public static InputActionName[] actionNames = {
-			move_north, move_south, move_east, move_west, take_item, rotate,
+			move_north, move_south, move_east, move_west, take_item, rotate, attack,
 			helper_take_item_pressed, helper_skill_selected, helper_first_skill_selected, helper_skill_bought
 		};
 		public InputActionName(InputAction action, string name) {
