@@ -94,7 +94,7 @@ namespace TellaNor
 
             DungeonTile[,] map = dungeon.GetMap();
             Rectangle src = new Rectangle(0, 0, 512, 512);
-            spriteBatch.Draw(this.icons, srcWhite, src, Color.White);
+            spriteBatch.Draw(this.icons, minimapDestination, srcWhite, Color.White);
 
             src = new Rectangle(minimapDestination.X, minimapDestination.Y, 4, 4);
             for (int j = 0; j < height; j++)
