@@ -115,9 +115,10 @@ namespace TellaNor
 					this.spriteDrawer [0, i].Update (ms);
 				}
 			}
-			for (int i = 0; i < 3; i++) {
+			for (int i = 0; i < 4; i++) {
 				for (int j = 0; j < 4; j++) {
-					if (this.spriteDrawer [i, j] != this.spriteDrawer [0, j] && this.spriteDrawer [i, j] != null) {
+					if (this.spriteDrawer [i, j] != this.spriteDrawer [0, j] && this.spriteDrawer [i, j] != null
+					    && (i != 3 || this.spriteDrawer [3, j] != this.spriteDrawer [2, j])) {
 						this.spriteDrawer [i, j].Update (ms);
 					}
 				}
