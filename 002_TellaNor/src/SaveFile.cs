@@ -22,6 +22,7 @@ namespace TellaNor
 		private PotionTable potionTable;
 		DungeonDrawTile[,] mapLayer;
 		DungeonInnerStruct inner;
+		System.Collections.Generic.List<Item> loadedItems;
 
 		DungeonProcessor dungeonProcessor; // this is just a dumb hack since level regeneration can take place now on load
 
@@ -194,6 +195,7 @@ namespace TellaNor
 				skillFactory = SkillFactory.GetInstance();
 
 				if (!LoadLevelInfo(ref inner, out li)) {
+					CloseFile();
 					return null;
 				}
 
@@ -884,6 +886,10 @@ namespace TellaNor
 				Logger.Log("Caught IOException during loading {0}: {1}", filename, e.ToString());
 				IOHelper.CloseStreamReader(br);
 				IOHelper.CloseStream(stream);
+			} catch {
+				IOHelper.CloseStreamReader(br);
+				IOHelper.CloseStream(stream);
+				throw;
 			}
 			return li;
 		}
@@ -1015,7 +1021,7 @@ namespace TellaNor
 				if (iteminfo.item_id == -1) {
 					equipment.UnEquip(iteminfo.place);
 				} else {
-					EquipmentItem item = inner.dungeonItems[iteminfo.item_id] as EquipmentItem;
+					EquipmentItem item = loadedItems[iteminfo.item_id] as EquipmentItem;
 					equipment.Equip(item, iteminfo.place);
 				}
 			}
@@ -1230,10 +1236,10 @@ namespace TellaNor
 			case ItemType.AMULET:
 				EquipmentItemSaveStruct equipment = EquipmentItemSaveStruct.Load(reader);
 				ItemBaseDefinition ibdw = itemFactory.GetItemDefinition(itemSave.base_name);
+				TraitChange[] traitChanges = LoadTraits(equipment.traitChanges);
 				if (ibdw == null) {
 					return null;
 				}
-				TraitChange[] traitChanges = LoadTraits(equipment.traitChanges);
 				EquipmentItem eitem = itemFactory.CreateEquipmentItem(ibdw, itemSave, traitChanges);
 				if (equipment.skill_id != -1) {
 				  Skill added = skillFactory.GetSkill(skillTable, equipment.skill_id);
@@ -1246,10 +1252,10 @@ namespace TellaNor
 			case ItemType.WEAPON:
 				WeaponSaveStruct weapon = WeaponSaveStruct.Load(reader);
 				ItemBaseDefinition ibdp = itemFactory.GetItemDefinition(itemSave.base_name);
+				TraitChange[] wtraitChanges = LoadTraits(weapon.traitChanges);
 				if (ibdp == null) {
 					return null;
 				}
-				TraitChange[] wtraitChanges = LoadTraits(weapon.traitChanges);
 				EquipmentItem witem = itemFactory.CreateEquipmentItem(ibdp, itemSave, wtraitChanges);
 				if (weapon.skill_id != -1) {
 				  Skill added = skillFactory.GetSkill(skillTable, weapon.skill_id);
@@ -1264,6 +1270,7 @@ namespace TellaNor
 		private bool LoadItems(ref DungeonInnerStruct inner)
 		{
 			inner.dungeonItems = new System.Collections.Generic.List<Item>();
+			loadedItems = new System.Collections.Generic.List<Item>();
 
 		ChunkInfo info = ChunkInfo.Load(reader);
 		if (info.code != ChunkCode.CHUNK_ITEMS) {
@@ -1274,6 +1281,7 @@ namespace TellaNor
 		ItemFactory itemFactory = gameFactories.GetItemFactory();
 		for (int i = 0; i < setInfo.count; i++) {
 			Item item = LoadItem(itemFactory);
+			loadedItems.Add(item);
 			if (item != null) {
 				inner.dungeonItems.Add(item);
 			}
@@ -1291,7 +1299,7 @@ namespace TellaNor
 		SetInfo setinfo = SetInfo.Load(reader);
 
 		for (int i = 0; i < setinfo.count; i++) {
-			ItemContainer ic = LoadItemContainer(inner.dungeonItems);
+			ItemContainer ic = LoadItemContainer(loadedItems);
 			if (ic != null) {
 				inner.itemContainers.Add(ic);
 				if (ic.GetItem() != null) {
