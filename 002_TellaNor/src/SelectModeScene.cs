@@ -208,6 +208,7 @@ namespace TellaNor
                 if( genericEvent.source == okButton )
                 {
                     OkPressed();
+                    return;
                 }
 
                 for( int i = 0; i < 3; i++ )
