@@ -105,6 +105,8 @@ namespace TellaNor
 
 
             crystalIcon.SetAutoUpdate( true );
+            rip.Hide();
+            Enable();
 
             if( ( li.flags & 1 ) == 1 )
             {
