@@ -55,7 +55,7 @@ namespace TellaNor
 		{
 			shockDrawer.Update(tm);
 			elapsed += tm;
-			for (int i = 0; i < particles.Length; ++i)
+			for (int i = 0; i < shockCount; ++i)
 			{
 				particles[i].pos.Y -= particles[i].vel.Y;
 				particles[i].pos.X += particles[i].vel.X;
@@ -66,7 +66,7 @@ namespace TellaNor
 		
 		public override void	Draw(SpriteBatch sb)
 		{
-			for (int i = 0; i < particles.Length; ++i)
+			for (int i = 0; i < shockCount; ++i)
 			{
 				shockDrawer.Draw(sb, particles[i].pos, particles[i].angle);
 			}
