@@ -256,13 +256,17 @@ namespace TellaNor
                 {
                     StopBGM();
                 }
+                currentAfd = afd;
                 mediaPlayer.Reset();
                 mediaPlayer.SetDataSource(afd.FileDescriptor, afd.StartOffset, afd.Length);
                 mediaPlayer.Looping = looping;
                 mediaPlayer.Prepare();
                 mediaPlayer.Start();
 #endif
-                previousBGM = currentBGM;
+                if(currentBGM != null)
+                {
+                    previousBGM = currentBGM;
+                }
                 currentBGM = name;
             }
             catch(Exception ex)
