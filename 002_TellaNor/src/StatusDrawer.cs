@@ -156,6 +156,7 @@ namespace TellaNor
             for (int i = 0; i < allBinds; i++)
             {
                 iconBinding[i].active = k.IsActive(iconBinding[i].skillName.type);
+                iconBinding[i].turns = 0;
             }
 
             Stats stats = monster.GetStats();
