@@ -70,10 +70,12 @@ namespace TellaNor
 				phrases [index].text = XMLParser.GetStringValue (el, "text");
 
 				// A phrase without text is overwritten by the next one; with three phrases and the
-				// second textless, slots 0 and 1 are filled and slot 2 keeps its default.
+				// second textless, slots 0 and 1 are filled and the array is trimmed to them.
 				if (phrases[index].text != null)
 					index++;
 			}
+
+			Array.Resize (ref phrases, index);
 
 			return new StoryData (phrases, name, al, reset, fpm);
 		}
