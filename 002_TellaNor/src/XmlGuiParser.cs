@@ -42,7 +42,7 @@ namespace TellaNor
 				var rr = XMLParser.GetIntValue (elem, "r", 0);
 				var rg = XMLParser.GetIntValue (elem, "g", 0);
 				var rb = XMLParser.GetIntValue (elem, "b", 0);
-				var ra = XMLParser.GetIntValue (elem, "a", 0);
+				var ra = XMLParser.GetIntValue (elem, "a", 255);
 				return new Color (rr, rg, rb, ra);
 			}
 			return Color.Black;
