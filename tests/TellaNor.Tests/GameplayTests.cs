@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using Achievements;
 using Dugen;
@@ -394,6 +395,36 @@ namespace TellaNor.Tests
 			Assert.Equal(continues - 1, Level.GetContinues());
 			Assert.Equal(Hero.GetTrait(Trait.MAX_HP), Hero.GetTrait(Trait.HP));
 			QuitToMenu();
+		}
+
+		[Fact]
+		public void ADeadSlotShowsRipUntilItIsContinuedAndSavedAlive()
+		{
+			NewGame();
+			MonsterAt(FreeWay());
+			Hero.GetStats().SetHP(1);
+			for (int i = 0; i < 30 && !Hero.IsDead(); i++)
+				Act(InputAction.DRINK_HP_POTION);
+			WaitForScene(SceneType.SCENE_GAME_OVER);
+			Touch(SceneType.SCENE_GAME_OVER, 4);
+			Touch(SceneType.SCENE_MAINMENU, 1);
+			Assert.True(Rip().IsVisible());
+			Touch(SceneType.SCENE_SELECT_SAVE, 1);
+			WaitForTurn();
+			Assert.False(Hero.IsDead());
+			QuitToMenu();
+			Touch(SceneType.SCENE_MAINMENU, 1);
+			bool rip = Rip().IsVisible();
+			Touch(SceneType.SCENE_SELECT_SAVE, 10);
+			WaitForScene(SceneType.SCENE_MAINMENU);
+			Assert.False(rip);
+		}
+
+		static GUILabel Rip()
+		{
+			WaitForScene(SceneType.SCENE_SELECT_SAVE);
+			GUIElement slot = Scenes.GetSceneGUIProcessor(SceneType.SCENE_SELECT_SAVE).GetElementById(1);
+			return (GUILabel)typeof(GUISaveSlot).GetField("rip", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(slot);
 		}
 
 		[Fact]
