@@ -324,8 +324,8 @@ namespace TellaNor.Tests
 				Direction d = StandBeside(Level.GetLadderUp().GetPos());
 				Hold(() => InputQueue.Add(Moves[Array.IndexOf(Ways, d)]), () => Level != null && Level.GetLevel() == level + 1);
 			}
-			settings.rateQuestion = rate;
 			QuitToMenu();
+			settings.rateQuestion = rate;
 		}
 
 		[Fact]
