@@ -157,9 +157,9 @@ namespace Dugen
             var dmgtemp = (1 - data.piercing) * data.damage - data.targetStats.GetTrait(Trait.DEFENSE);
             float dmgt = (dmgtemp > 0.0f) ? dmgtemp : 0.0f;
             float dmgp = data.damage * data.piercing;
-            float dmg = BattleLogics.GetResistanceValue(data.targetStats.GetResistance(data.effect));
+            float resistValue = BattleLogics.GetResistanceValue(data.targetStats.GetResistance(data.effect));
             // The cast truncates toward zero, so 4.9 becomes 4.
-            var dmgfin = (int) ((dmgt + dmgp) * dmg);  
+            var dmgfin = (int) ((dmgt + dmgp) * resistValue);  
             data.damage = dmgfin;
 
             // A hit that is fully absorbed fires no HIT, GOT_HIT, KILL or DEATH triggers and gives
@@ -199,8 +199,8 @@ namespace Dugen
             var dmgtemp = (1 - data.piercing) * data.damage - targetStats.GetTrait(Trait.DEFENSE);
             float dmgt = (dmgtemp > 0.0f) ? dmgtemp : 0.0f;
             float dmgp = data.damage * data.piercing;
-            float dmg = BattleLogics.GetResistanceValue(targetStats.GetResistance(data.effect));
-            var dmgfin = (int) ((dmgt + dmgp) * dmg);  
+            float resistValue = BattleLogics.GetResistanceValue(targetStats.GetResistance(data.effect));
+            var dmgfin = (int) ((dmgt + dmgp) * resistValue);  
             data.damage = dmgfin;
 
             // The triggers and the critical bonus act on this copy, which is retargeted to target,
@@ -241,9 +241,9 @@ namespace Dugen
 
             var dmgtemp = damage - targetStats.GetTrait(Trait.DEFENSE);
             float dmgt = (dmgtemp > 0.0f) ? dmgtemp : 0.0f;
-            float dmg = BattleLogics.GetResistanceValue(targetStats.GetResistance(effect));
+            float resistValue = BattleLogics.GetResistanceValue(targetStats.GetResistance(effect));
 
-            return (int) (dmgt * dmg);
+            return (int) (dmgt * resistValue);
         }
 
         /// <summary>
@@ -257,8 +257,8 @@ namespace Dugen
             var dmgtemp = (1 - piercing) * damage - targetStats.GetTrait(Trait.DEFENSE);
             float dmgt = (dmgtemp > 0.0f) ? dmgtemp : 0.0f;
             float dmgp = damage * piercing;
-            float dmg = BattleLogics.GetResistanceValue(targetStats.GetResistance(effect));
-            var dmgfin = (int) ((dmgt + dmgp) * dmg);  
+            float resistValue = BattleLogics.GetResistanceValue(targetStats.GetResistance(effect));
+            var dmgfin = (int) ((dmgt + dmgp) * resistValue);  
 
             return dmgfin;
         }

@@ -62,8 +62,8 @@ namespace Dugen
         {
             XDocument xmldoc = XMLParser.OpenXML("Content/data/Config.xml");
 
-            XName monsterName = XName.Get("Config");
-            var elements = xmldoc.Document.Descendants(monsterName);
+            XName configName = XName.Get("Config");
+            var elements = xmldoc.Document.Descendants(configName);
 
             foreach (XElement item in elements) {
                 Config config = ProcessDefinition(item);

@@ -439,10 +439,10 @@ namespace Dugen
 		/// Sets the base and active alignments independently, bypassing the control check that
 		/// UpdateActiveAlignment applies.
 		/// </summary>
-		public void SetAlignment(Alignment alignmentToSet, Alignment alignmentToSet2)
+		public void SetAlignment(Alignment alignmentToSet, Alignment activeAlignmentToSet)
 			{
 			inner.alignment=alignmentToSet;
-			activeAlignment=alignmentToSet2;
+			activeAlignment=activeAlignmentToSet;
 			}
 
 		public Alignment GetBaseAlignment()

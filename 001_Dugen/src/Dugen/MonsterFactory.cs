@@ -505,10 +505,10 @@ namespace Dugen
 					}
 				}
 
-				XElement xAttr2 = attackTable.Element("first");
-				if (xAttr2 != null)
+				XElement xFirst = attackTable.Element("first");
+				if (xFirst != null)
 				{
-					string first_name = xAttr2.Attribute("name").Value;
+					string first_name = xFirst.Attribute("name").Value;
 					Skill first_skill = sFactory.GetSkill(first_name);
 					if (first_skill != null)
 					{

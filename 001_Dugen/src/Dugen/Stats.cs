@@ -375,9 +375,9 @@ namespace Dugen {
             return inner.traits[(int)Trait.MP] >= value;
         }
 
-        public void SetMP(int hpToSet)
+        public void SetMP(int mpToSet)
         {
-            inner.traits[(int)Trait.MP] = hpToSet;
+            inner.traits[(int)Trait.MP] = mpToSet;
         }
 
         public int GetMaxHP()
@@ -682,9 +682,9 @@ namespace Dugen {
                 return;
             }
 
-            int oldvalue = inner.traits[(int)Trait.RAGE_GROWTH];
+            int rageGrowth = inner.traits[(int)Trait.RAGE_GROWTH];
             bool isNyash = monster.IsFlagSet(MonsterFlag.MONSTER_NYASH);
-            this.ModifyCharacteristic(Trait.RAGE, isNyash ? -oldvalue : oldvalue);
+            this.ModifyCharacteristic(Trait.RAGE, isNyash ? -rageGrowth : rageGrowth);
         }
 
         public void RageUp(Monster monster)
@@ -693,8 +693,8 @@ namespace Dugen {
             {
                 return;
             }
-            int oldvalue = inner.traits[(int)Trait.RAGE_GROWTH];
-            this.ModifyCharacteristic(Trait.RAGE, oldvalue);
+            int rageGrowth = inner.traits[(int)Trait.RAGE_GROWTH];
+            this.ModifyCharacteristic(Trait.RAGE, rageGrowth);
         }
 
         public void RageUp(int value)

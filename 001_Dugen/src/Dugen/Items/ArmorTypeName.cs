@@ -34,11 +34,11 @@ public struct ArmorTypeName
 	return null;
     }
 
-    static public ArmorTypeName light = new ArmorTypeName(ArmorType.CLOTH, "cloth");
-    static public ArmorTypeName normal = new ArmorTypeName(ArmorType.LIGHT, "light");
+    static public ArmorTypeName cloth = new ArmorTypeName(ArmorType.CLOTH, "cloth");
+    static public ArmorTypeName light = new ArmorTypeName(ArmorType.LIGHT, "light");
     static public ArmorTypeName heavy = new ArmorTypeName(ArmorType.HEAVY, "heavy");
 
-    static public ArmorTypeName[] armorTypeNames = new ArmorTypeName[]{light, 
-		normal, heavy};
+    static public ArmorTypeName[] armorTypeNames = new ArmorTypeName[]{cloth, 
+		light, heavy};
 }
 }
