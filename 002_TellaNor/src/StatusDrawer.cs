@@ -191,7 +191,7 @@ namespace TellaNor
             {
                 if (iconBinding[i].active == true)
                 {
-                    AddStateIcon(iconBinding[i].drawer, iconBinding[i].turns == 123456 ? 0 : iconBinding[i].turns);
+                    AddStateIcon(iconBinding[i].drawer, iconBinding[i].turns == TraitChangeStruct.INFINITE ? 0 : iconBinding[i].turns);
                 }
             }
 

@@ -52,7 +52,7 @@ namespace Dugen
 									int adjustment = (int)  Math.Round( ((float)def.value * percentage / 100));
 									if (adjustment != 0) {
 										data.userStats.AddTraitChange(def.trait, StatsChangeType.CHANGE_ABSOLUTE, adjustment
-										                          , 123456, StatsChangeSource.SOURCE_PASSIVE_SKILL, skUsage);
+										                          , TraitChangeStruct.INFINITE, StatsChangeSource.SOURCE_PASSIVE_SKILL, skUsage);
 										did = true;
 									}
 								}

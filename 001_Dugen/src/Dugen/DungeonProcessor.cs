@@ -1159,13 +1159,13 @@ namespace Dugen
 				charPoints.ModifyTrait(Trait.MAX_MP, 5);
 				break;
 			case PotionType.WEAKNESS:
-				stats.AddTraitChange(Trait.POWER, StatsChangeType.CHANGE_RELATIVE, -20, 123456, StatsChangeSource.SOURCE_POTION, PotionType.WEAKNESS);
+				stats.AddTraitChange(Trait.POWER, StatsChangeType.CHANGE_RELATIVE, -20, TraitChangeStruct.INFINITE, StatsChangeSource.SOURCE_POTION, PotionType.WEAKNESS);
 				break;
 			case PotionType.WEAKMIND:
-				stats.AddTraitChange(Trait.WILL, StatsChangeType.CHANGE_RELATIVE, -20, 123456, StatsChangeSource.SOURCE_POTION, PotionType.WEAKMIND);
+				stats.AddTraitChange(Trait.WILL, StatsChangeType.CHANGE_RELATIVE, -20, TraitChangeStruct.INFINITE, StatsChangeSource.SOURCE_POTION, PotionType.WEAKMIND);
 				break;
 			case PotionType.SLOW:
-				stats.AddTraitChange(Trait.SPEED, StatsChangeType.CHANGE_RELATIVE, -20, 123456, StatsChangeSource.SOURCE_POTION, PotionType.SLOW);
+				stats.AddTraitChange(Trait.SPEED, StatsChangeType.CHANGE_RELATIVE, -20, TraitChangeStruct.INFINITE, StatsChangeSource.SOURCE_POTION, PotionType.SLOW);
 				break;
 			case PotionType.RAGE:
 				stats.RageUp(10);
@@ -1189,7 +1189,7 @@ namespace Dugen
 				drop = false;
 				break;
 			case PotionType.BLIND:
-				stats.AddTraitChange(Trait.VIEW_RANGE, StatsChangeType.CHANGE_ABSOLUTE, -12, 123456, StatsChangeSource.SOURCE_POTION, PotionType.BLIND);
+				stats.AddTraitChange(Trait.VIEW_RANGE, StatsChangeType.CHANGE_ABSOLUTE, -12, TraitChangeStruct.INFINITE, StatsChangeSource.SOURCE_POTION, PotionType.BLIND);
 				break;
 			case PotionType.KNOWLEDGE:
 				pt.LearnRandom(2);

@@ -13,7 +13,7 @@ namespace Dugen
             int defense = istats[(int)Trait.DEFENSE] * data.skill.param[0] / 100;
 
             data.userStats.AddTraitChange(
-                Trait.DEFENSE, StatsChangeType.CHANGE_ABSOLUTE, defense, 123456,
+                Trait.DEFENSE, StatsChangeType.CHANGE_ABSOLUTE, defense, TraitChangeStruct.INFINITE,
                 StatsChangeSource.SOURCE_PASSIVE_SKILL, data.skill);
 
             return true;

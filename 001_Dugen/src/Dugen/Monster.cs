@@ -1212,11 +1212,11 @@ namespace Dugen
 			SetFlag(MonsterFlag.MONSTER_CANNOT_RESSURECT);
 			stats.SetActive(true);
 			// Here we re-set the monster stats that can be passed through ressurection 
-			stats.AddTraitChange(Trait.POWER, StatsChangeType.CHANGE_SET, basePower, 123456, StatsChangeSource.SOURCE_SKILL, null);
-			stats.AddTraitChange(Trait.SPEED, StatsChangeType.CHANGE_SET, baseSpeed, 123456, StatsChangeSource.SOURCE_SKILL, null);
-			stats.AddTraitChange(Trait.DEFENSE, StatsChangeType.CHANGE_SET, baseDefense, 123456, StatsChangeSource.SOURCE_SKILL, null);
+			stats.AddTraitChange(Trait.POWER, StatsChangeType.CHANGE_SET, basePower, TraitChangeStruct.INFINITE, StatsChangeSource.SOURCE_SKILL, null);
+			stats.AddTraitChange(Trait.SPEED, StatsChangeType.CHANGE_SET, baseSpeed, TraitChangeStruct.INFINITE, StatsChangeSource.SOURCE_SKILL, null);
+			stats.AddTraitChange(Trait.DEFENSE, StatsChangeType.CHANGE_SET, baseDefense, TraitChangeStruct.INFINITE, StatsChangeSource.SOURCE_SKILL, null);
 			// Here we take into account stats that are set up
-			stats.AddTraitChange(Trait.MAX_HP, StatsChangeType.CHANGE_SET, baseMaxHP, 123456, StatsChangeSource.SOURCE_SKILL, null);
+			stats.AddTraitChange(Trait.MAX_HP, StatsChangeType.CHANGE_SET, baseMaxHP, TraitChangeStruct.INFINITE, StatsChangeSource.SOURCE_SKILL, null);
 
 			return true;
 		}

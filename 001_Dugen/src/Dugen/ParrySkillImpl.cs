@@ -33,7 +33,7 @@ namespace Dugen
                 {
                     data.userStats.AddTraitChange(
                         Trait.EVASION, StatsChangeType.CHANGE_ABSOLUTE, data.skill.param[0],
-                        123456, StatsChangeSource.SOURCE_PASSIVE_SKILL, data.skill);
+                        TraitChangeStruct.INFINITE, StatsChangeSource.SOURCE_PASSIVE_SKILL, data.skill);
                     active = true;
                 }
             }
@@ -45,7 +45,7 @@ namespace Dugen
                 {
                     data.userStats.AddTraitChange(
                         Trait.EVASION, StatsChangeType.CHANGE_ABSOLUTE, data.skill.param[1],
-                        123456, StatsChangeSource.SOURCE_PASSIVE_SKILL, data.skill);
+                        TraitChangeStruct.INFINITE, StatsChangeSource.SOURCE_PASSIVE_SKILL, data.skill);
                     active = true;
                 }
             }

@@ -563,11 +563,11 @@ namespace Dugen {
 			if( armor.subtype == Dugen.Items.ArmorType.HEAVY )
 			{
 				data.userStats.AddTraitChange(
-					Trait.DEFENSE, StatsChangeType.CHANGE_ABSOLUTE, data.skill.param[0], 123456,
+					Trait.DEFENSE, StatsChangeType.CHANGE_ABSOLUTE, data.skill.param[0], TraitChangeStruct.INFINITE,
 					StatsChangeSource.SOURCE_PASSIVE_SKILL, data.skill );
 				
 				data.userStats.AddTraitChange(
-					Trait.POWER, StatsChangeType.CHANGE_ABSOLUTE, data.skill.param[1], 123456,
+					Trait.POWER, StatsChangeType.CHANGE_ABSOLUTE, data.skill.param[1], TraitChangeStruct.INFINITE,
 					StatsChangeSource.SOURCE_PASSIVE_SKILL, data.skill );
 
 				skillsState.SetActivated( data.skill, true );
@@ -596,11 +596,11 @@ namespace Dugen {
 			
 			Stats stats = data.userStats;
 			stats.AddTraitChange(
-				Trait.EVASION, StatsChangeType.CHANGE_ABSOLUTE, data.skill.param[0], 123456,
+				Trait.EVASION, StatsChangeType.CHANGE_ABSOLUTE, data.skill.param[0], TraitChangeStruct.INFINITE,
 				StatsChangeSource.SOURCE_PASSIVE_SKILL, data.skill );
 
 			stats.AddTraitChange(
-				Trait.STUN, StatsChangeType.CHANGE_ABSOLUTE, data.skill.param[1], 123456,
+				Trait.STUN, StatsChangeType.CHANGE_ABSOLUTE, data.skill.param[1], TraitChangeStruct.INFINITE,
 				StatsChangeSource.SOURCE_PASSIVE_SKILL, data.skill );
 
 			skillsState.SetActivated( data.skill, true );
