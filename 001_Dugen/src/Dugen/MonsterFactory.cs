@@ -281,7 +281,7 @@ namespace Dugen
 
 		public Monster CreateMonsterSubclass(MonsterDefinition mdef, int gameMode)
 		{
-			if ((mdef.monsterFlags & 2) == 2)
+			if ((mdef.monsterFlags & (int)MonsterFlag.MONSTER_BOSS) == (int)MonsterFlag.MONSTER_BOSS)
 			{
 				if (mdef.monsterName == "minotaur")
 				{
@@ -301,7 +301,7 @@ namespace Dugen
 
 		public Monster CreateMonsterSubclass(MonsterDefinition mdef, MonsterSaveStruct ms)
 		{
-			if ((mdef.monsterFlags & 2) == 2)
+			if ((mdef.monsterFlags & (int)MonsterFlag.MONSTER_BOSS) == (int)MonsterFlag.MONSTER_BOSS)
 			{
 				if (mdef.monsterName == "minotaur")
 				{

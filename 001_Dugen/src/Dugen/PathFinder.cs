@@ -460,7 +460,7 @@ namespace Dugen
 
       DungeonPos mdp = new DungeonPos(monster.GetPos());
 
-      while (monster.pathCount < 25)
+      while (monster.pathCount < Monster.MAX_PATH_POINTS)
       {
         if ((end.X > length - 1) || (end.Y > length - 1) || (end.X < 0) || (end.Y < 0))
         {
@@ -543,7 +543,7 @@ namespace Dugen
 
       DungeonPos mdp = new DungeonPos(monster.GetPos());
 
-      while (monster.pathCount < 25)
+      while (monster.pathCount < Monster.MAX_PATH_POINTS)
       {
         if ((end.X > length - 1) || (end.Y > length - 1) || (end.X < 0) || (end.Y < 0))
         {

@@ -299,7 +299,7 @@ namespace Dugen {
 	}
 
 	public class ActivatedSkills {
-		private bool[] activatedSkills = new bool[93];
+		private bool[] activatedSkills = new bool[(int)SkillType.ALL];
 		private bool ignoreChanges = false;
 
 		public int Index( Skill skill ) {

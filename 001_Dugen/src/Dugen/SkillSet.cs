@@ -23,7 +23,7 @@ namespace Dugen {
     public static int MAX_ACTIVE_SKILLS = 4;
     private List<Skill> skillList;
     private Skill[] activeSkill = new Skill[MAX_ACTIVE_SKILLS];
-    private int[] skillMask = new int[10];
+    private int[] skillMask = new int[(int)TriggerType.ALL];
 
     public SkillSet() {
       skillList = new List<Skill>( 10 );

@@ -176,9 +176,9 @@ namespace Dugen {
                     }
                     break;
                 case Trait.RAGE:
-                    if(inner.traits[(int)Trait.RAGE] > 20)
+                    if(inner.traits[(int)Trait.RAGE] > MAX_RAGE)
                     {
-                        inner.traits[(int)Trait.RAGE] = 20;
+                        inner.traits[(int)Trait.RAGE] = MAX_RAGE;
                     }
                     if(inner.traits[(int)Trait.RAGE] < 0)
                     {

@@ -5,7 +5,7 @@ namespace Dugen {
     public override bool Process( SkillData data, BattleLogics battleLogics, DungeonProcessor processor ) {
       Dungeon dungeon = battleLogics.GetDungeon();
       DungeonPos pos = data.user.GetPos();
-      if ( (int) data.user.GetBaseAlignment() == 0 ) {
+      if ( data.user.GetBaseAlignment() == Alignment.PLAYER ) {
         return false;
       } // if
       if ( data.skill.param[1] != 0 && dungeon.GetMonsterCount( slimes[data.skill.param[0]] ) >= data.skill.param[1] ) {
@@ -34,7 +34,7 @@ namespace Dugen {
     public override bool Process( SkillData data, BattleLogics battleLogics, DungeonProcessor processor ) {
       Dungeon dungeon = battleLogics.GetDungeon();
       DungeonPos pos = data.user.GetPos();
-      if ( (int) data.user.GetBaseAlignment() == 0 ) {
+      if ( data.user.GetBaseAlignment() == Alignment.PLAYER ) {
         return false;
       } // if
       if ( data.skill.param[0] != 0 && dungeon.GetMonsterCount( ) >= data.skill.param[0] ) {

@@ -39,19 +39,19 @@ namespace Dugen.Items
 
 	public void SetInvisible()
 	{
-	  flags |= 1;
+	  flags |= (int)ItemContainerFlags.CONTAINER_INVISIBLE;
 	}
 
 	public void SetVisible()
 	{
-	  if((flags & 1) == 1){
-	    flags-=1;
+	  if((flags & (int)ItemContainerFlags.CONTAINER_INVISIBLE) == (int)ItemContainerFlags.CONTAINER_INVISIBLE){
+	    flags-=(int)ItemContainerFlags.CONTAINER_INVISIBLE;
 	  }
 	}
 
 	public bool IsHidden()
 	{
-	  return (flags & 1) == 1;
+	  return (flags & (int)ItemContainerFlags.CONTAINER_INVISIBLE) == (int)ItemContainerFlags.CONTAINER_INVISIBLE;
 	}
 
 	public Item GetItem()
