@@ -26,7 +26,7 @@ namespace Dugen
 			
 			Stats ustat = data.userStats;
 			
-			ustat.AddTraitChange(Trait.SPEED, StatsChangeType.CHANGE_RELATIVE, (int) data.skill.param[0], 1,
+			ustat.AddTraitChange(Trait.SPEED, StatsChangeType.CHANGE_RELATIVE, data.skill.param[0], 1,
 				StatsChangeSource.SOURCE_PASSIVE_SKILL, data.skill);
 	
 			return true;

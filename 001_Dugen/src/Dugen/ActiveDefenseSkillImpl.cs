@@ -19,7 +19,7 @@ namespace Dugen
 				
 				/* Try hurting target, ignore evasion */
 				data.effect = AttackEffectType.PHYSICAL;
-				data.damage = data.userStats.GetTrait (Trait.DEFENSE) * (int) data.skill.param [0] / 100 ;
+				data.damage = data.userStats.GetTrait (Trait.DEFENSE) * data.skill.param [0] / 100 ;
 				/* Don't allow this skill to do stun */
 				data.SetFlag(SkillFlags.IGNORE_STUN);
 				data.SetFlag(SkillFlags.IGNORE_EVASION);

@@ -20,7 +20,7 @@ namespace Dugen
 				return false;
 			}
 			
-			int bonus = (data.userStats.GetTrait(Trait.SPEED) * (int) data.skill.param[0]) / 10;
+			int bonus = (data.userStats.GetTrait(Trait.SPEED) * data.skill.param[0]) / 10;
 		
 			/* Apply EVADE change - maintained as long as unit keeps moving */
 			data.userStats.AddTraitChange(Trait.EVASION, 

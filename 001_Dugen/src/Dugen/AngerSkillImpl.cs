@@ -12,7 +12,7 @@ namespace Dugen
 						
 					/* Apply trait change with infinite duration */
 					data.userStats.AddTraitChange(Trait.RAGE_GROWTH, 
-						StatsChangeType.CHANGE_ABSOLUTE, (int) data.skill.param[0], TraitChangeStruct.INFINITE,
+						StatsChangeType.CHANGE_ABSOLUTE, data.skill.param[0], TraitChangeStruct.INFINITE,
 						StatsChangeSource.SOURCE_PASSIVE_SKILL, data.skill);
 				
 					return true;

@@ -11,7 +11,7 @@ namespace Dugen
 			if (data.target != null) {
 				/* Damage is scaled with own power and speed */
 				data.damage = (data.user.GetTrait (Trait.POWER) + data.user.GetTrait (Trait.SPEED)) 
-					* (int) data.skill.param [0] / 100;
+					* data.skill.param [0] / 100;
 				data.effect = AttackEffectType.PHYSICAL;
 				/* Don't allow this attack to be critical hit, nor to be evaded */
 				data.SetFlag (SkillFlags.IGNORE_CRITICAL);

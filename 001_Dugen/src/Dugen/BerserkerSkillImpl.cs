@@ -26,11 +26,11 @@ namespace Dugen
 			
 			Stats ustat = data.userStats;
 						
-			ustat.AddTraitChange(Trait.POWER, StatsChangeType.CHANGE_RELATIVE, (int) data.skill.param[0], 1,
+			ustat.AddTraitChange(Trait.POWER, StatsChangeType.CHANGE_RELATIVE, data.skill.param[0], 1,
 				StatsChangeSource.SOURCE_PASSIVE_SKILL, data.skill); /* 1 turn = stat active */
-			ustat.AddTraitChange(Trait.SPEED, StatsChangeType.CHANGE_RELATIVE, (int) data.skill.param[1], 1,
+			ustat.AddTraitChange(Trait.SPEED, StatsChangeType.CHANGE_RELATIVE, data.skill.param[1], 1,
 				StatsChangeSource.SOURCE_PASSIVE_SKILL, data.skill);
-			ustat.AddTraitChange(Trait.MAX_MP, StatsChangeType.CHANGE_RELATIVE, - (int)  data.skill.param[2], 1,
+			ustat.AddTraitChange(Trait.MAX_MP, StatsChangeType.CHANGE_RELATIVE, - data.skill.param[2], 1,
 				StatsChangeSource.SOURCE_PASSIVE_SKILL, data.skill);
 						
 			/* Something custom specifically for berserker - special berserk status */

@@ -12,7 +12,7 @@ namespace Dugen
 		{
 			Dungeon dungeon = battleLogics.GetDungeon();
 			
-			int damage = data.userStats.GetTrait(Trait.WILL) * (int) data.skill.param [0] / 100;
+			int damage = data.userStats.GetTrait(Trait.WILL) * data.skill.param [0] / 100;
 			
 			DungeonPos pos = data.user.GetPos ();
 			DungeonObjectEnumerator<Monster> monsters = dungeon.GetMonstersInRectangle (pos.X-5, pos.Y-5, pos.X+5, pos.Y+5);

@@ -20,7 +20,7 @@ namespace Dugen
 			/* Go over all the items and search for absolute values that are passing the trait filter and should be applied */
 			ItemFactory itemFactory = ItemFactory.GetInstance();
 			Skill skUsage = data.skill;
-			int percentage = (int) skUsage.param[0];
+			int percentage = skUsage.param[0];
 			Equipment equipment = equippedPlayer.GetEquipment();
 			int placeNumber = equipment.GetPlacesNumber();
 			

@@ -12,7 +12,7 @@ namespace Dugen
 				return false;
 			}
 			
-			int time = (int)data.skill.param [0] + data.userStats.GetTrait (Trait.WILL) * (int)data.skill.param [1] / 100;
+			int time = data.skill.param [0] + data.userStats.GetTrait (Trait.WILL) * data.skill.param [1] / 100;
 			
 			/* Check effect duration at target first */
 			int scaledTime = data.targetStats.ModifyDurationByResistance(Trait.RESISTANCE_CHARM, time);
@@ -27,7 +27,7 @@ namespace Dugen
 			/* No damage is made */
 			data.damage = 0;
 			
-			data.targetStats.AddTraitChange(Trait.DEFENSE, StatsChangeType.CHANGE_RELATIVE, -(int)data.skill.param[2],
+			data.targetStats.AddTraitChange(Trait.DEFENSE, StatsChangeType.CHANGE_RELATIVE, -data.skill.param[2],
 				scaledTime, StatsChangeSource.SOURCE_SKILL, data.skill);
 			data.targetStats.AddTraitChange(Trait.EVASION, StatsChangeType.CHANGE_RELATIVE, -100, // block evasion
 				scaledTime, StatsChangeSource.SOURCE_SKILL, data.skill);

@@ -12,7 +12,7 @@ namespace Dugen
 			if (data.target != null) {
 				
 				/* Rage grows after finishing an attack */
-			    data.userStats.ModifyCharacteristic(Trait.RAGE, (int) data.skill.param[0]);
+			    data.userStats.ModifyCharacteristic(Trait.RAGE, data.skill.param[0]);
 				return true;
 			}
 			return false;

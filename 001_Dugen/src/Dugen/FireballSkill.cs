@@ -17,7 +17,7 @@ namespace Dugen
 			}
 			
 			/* Calculate damage bonus and adjust damage */
-			int damageBonus = data.originalData.damage * (int) data.skill.param [0] / 100;
+			int damageBonus = data.originalData.damage * data.skill.param [0] / 100;
 			data.originalData.damage += damageBonus;
 			return true;
 		}
@@ -38,7 +38,7 @@ namespace Dugen
 			}
 			
 			/* Calculate damage bonus and adjust damage */
-			int damageBonus = data.originalData.damage * (int) data.skill.param [0] / 100;
+			int damageBonus = data.originalData.damage * data.skill.param [0] / 100;
 			data.originalData.damage += damageBonus;
 			return true;
 		}
@@ -59,7 +59,7 @@ namespace Dugen
 			}
 			
 			/* Calculate damage bonus and adjust damage */
-			int damageBonus = data.originalData.damage * (int) data.skill.param [0] / 100;
+			int damageBonus = data.originalData.damage * data.skill.param [0] / 100;
 			data.originalData.damage += damageBonus;
 			return true;
 		}
@@ -105,9 +105,9 @@ namespace Dugen
 						/* Try burn */
 						if (data.skill.param [2] != 0) {
 							/* Calculate number of turns the target burns and check dice */
-							int burnAmount = aroundData.damage / (int)data.skill.param [2];
+							int burnAmount = aroundData.damage / data.skill.param [2];
 							if (burnAmount> 0 && Dice.Occurs (data.skill.param [1])) {
-								aroundData.targetStats.SetFired ((int) data.skill.param [2], burnAmount);
+								aroundData.targetStats.SetFired (data.skill.param [2], burnAmount);
 							
 							}
 						}

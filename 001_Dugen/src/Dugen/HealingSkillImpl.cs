@@ -12,8 +12,8 @@ namespace Dugen
 		public override bool Process (SkillData data, BattleLogics battleLogics, DungeonProcessor processor)
 		{
 			/* Healing is scaled with own will */
-			int healAmount = (int) data.skill.param[0] + data.userStats.GetTrait(Trait.WILL) 
-				* (int) data.skill.param[1] / 100;
+			int healAmount = data.skill.param[0] + data.userStats.GetTrait(Trait.WILL) 
+				* data.skill.param[1] / 100;
 			
 			
 			data.data = data.userStats.Heal (healAmount);

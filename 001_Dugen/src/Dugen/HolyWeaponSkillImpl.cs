@@ -13,7 +13,7 @@ namespace Dugen
 			}
 			
 			int addition = (data.user.GetTrait(Trait.WILL) + data.user.GetTrait (Trait.POWER)) 
-				* (int) data.skill.param [0] / 100;
+				* data.skill.param [0] / 100;
 			
 			data.originalData.damage = data.originalData.damage + addition;
 	

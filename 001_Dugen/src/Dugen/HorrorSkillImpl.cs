@@ -8,7 +8,7 @@ namespace Dugen
 		
 		public override bool Process (SkillData data, BattleLogics battleLogics, DungeonProcessor processor)
 		{
-			int duration = (int)data.skill.param [0] + data.userStats.GetTrait (Trait.WILL) * (int)data.skill.param [1] / 100;
+			int duration = data.skill.param [0] + data.userStats.GetTrait (Trait.WILL) * data.skill.param [1] / 100;
 			
 			if (data.target == null) {
 				return false;

@@ -13,7 +13,7 @@ namespace Dugen
 			}
 			
 			SkillData originalData = data.originalData;
-			originalData.damage = originalData.damage + ((originalData.damage * (int) data.skill.param [0] / 100));
+			originalData.damage = originalData.damage + ((originalData.damage * data.skill.param [0] / 100));
 			return true;
 		}
 		

@@ -21,7 +21,7 @@ namespace Dugen
 			} 
 			/* Apply CRITICAL adjustment */
 			data.userStats.AddTraitChange(Trait.CRITICAL, 
-				StatsChangeType.CHANGE_ABSOLUTE, (int) data.skill.param[0], TraitChangeStruct.INFINITE,
+				StatsChangeType.CHANGE_ABSOLUTE, data.skill.param[0], TraitChangeStruct.INFINITE,
 				StatsChangeSource.SOURCE_PASSIVE_SKILL, data.skill);
 				
 			return true;

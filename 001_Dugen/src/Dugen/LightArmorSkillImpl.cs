@@ -31,7 +31,7 @@ namespace Dugen
 			if (def.subtype == ArmorType.LIGHT) {
 				/* Apply SPEED adjustment */
 				data.userStats.AddTraitChange(Trait.SPEED, 
-					StatsChangeType.CHANGE_ABSOLUTE, (int) data.skill.param[0], TraitChangeStruct.INFINITE,
+					StatsChangeType.CHANGE_ABSOLUTE, data.skill.param[0], TraitChangeStruct.INFINITE,
 					StatsChangeSource.SOURCE_PASSIVE_SKILL, data.skill);
 					skilllist.SetActivated(data.skill, true);
 			} else {

@@ -11,13 +11,13 @@ namespace Dugen
 		{
 			/* Apply HP change bonus */
 			data.userStats.AddTraitChange(Trait.BALL_BONUS_HP, 
-				StatsChangeType.CHANGE_ABSOLUTE, (int) data.skill.param[0], TraitChangeStruct.INFINITE,
+				StatsChangeType.CHANGE_ABSOLUTE, data.skill.param[0], TraitChangeStruct.INFINITE,
 				StatsChangeSource.SOURCE_PASSIVE_SKILL, data.skill);
 			
 			if (data.skill.param[1] != 0) {
 			/* Apply MP change bonus */
 				data.userStats.AddTraitChange(Trait.BALL_BONUS_MP, 
-				  StatsChangeType.CHANGE_ABSOLUTE, (int) data.skill.param[1], TraitChangeStruct.INFINITE,
+				  StatsChangeType.CHANGE_ABSOLUTE, data.skill.param[1], TraitChangeStruct.INFINITE,
 				  StatsChangeSource.SOURCE_PASSIVE_SKILL, data.skill);
 				}
 			

@@ -12,8 +12,8 @@ namespace Dugen
 		{
 			Dungeon dungeon = battleLogics.GetDungeon();
 
-			int duration = (int)data.skill.param [0] + data.userStats.GetTrait(Trait.WILL) 
-				* (int) data.skill.param [1] / 100;
+			int duration = data.skill.param [0] + data.userStats.GetTrait(Trait.WILL) 
+				* data.skill.param [1] / 100;
 				
 			DungeonPos pos = data.user.GetPos ();
 			

@@ -19,7 +19,7 @@ namespace Dugen
 			}
 			
 			Status selfStats = data.userStats.GetStatus();
-			int duration = (int)data.skill.param [0];
+			int duration = data.skill.param [0];
 			data.targetStats.SetMadness (duration);
 			
 			data.effect = AttackEffectType.CHARM;

@@ -19,7 +19,7 @@ namespace Dugen
 				return false;
 			}
 			
-			int enthrallDuration = data.userStats.GetTrait(Trait.WILL) * (int) data.skill.param[0] / 100;
+			int enthrallDuration = data.userStats.GetTrait(Trait.WILL) * data.skill.param[0] / 100;
 			Status selfStats = data.userStats.GetStatus();
 			enthrallDuration = data.targetStats.ModifyDurationByResistance(Trait.RESISTANCE_CHARM, enthrallDuration);
 
@@ -28,10 +28,10 @@ namespace Dugen
 			
 			/* The monster also gets its max HP and SPEED changed */
 			data.targetStats.AddTraitChange(Trait.MAX_HP, 
-				StatsChangeType.CHANGE_RELATIVE, (int) data.skill.param[1],
+				StatsChangeType.CHANGE_RELATIVE, data.skill.param[1],
 				enthrallDuration, StatsChangeSource.SOURCE_SKILL, data.skill);
 			data.targetStats.AddTraitChange(Trait.SPEED, 
-				StatsChangeType.CHANGE_RELATIVE, (int) data.skill.param[2], 
+				StatsChangeType.CHANGE_RELATIVE, data.skill.param[2], 
 				enthrallDuration, StatsChangeSource.SOURCE_SKILL, data.skill);
 			
 			processor.QueueSkillEvent(data);

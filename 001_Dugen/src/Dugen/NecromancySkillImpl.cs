@@ -16,8 +16,8 @@ namespace Dugen
 			{
 				/* Heal and restore mana */
 				
-				data.userStats.Heal ((int)data.skill.param[0]);
-				data.userStats.AddMana ((int)data.skill.param[1]);
+				data.userStats.Heal (data.skill.param[0]);
+				data.userStats.AddMana (data.skill.param[1]);
 				data.data = data.skill.param[0];
 	
 				/* Queue animation effect */

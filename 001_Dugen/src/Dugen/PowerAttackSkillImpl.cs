@@ -10,7 +10,7 @@ namespace Dugen
 		{
 			if (data.target != null) {
 				data.effect = AttackEffectType.PHYSICAL;
-				data.damage = data.userStats.GetTrait(Trait.POWER) * (int) data.skill.param [0] / 100;
+				data.damage = data.userStats.GetTrait(Trait.POWER) * data.skill.param [0] / 100;
 				/* Don't allow this attack to be critical hit */
 				data.SetFlag (SkillFlags.IGNORE_CRITICAL);
 				/* Don't allow this skill to do stun */

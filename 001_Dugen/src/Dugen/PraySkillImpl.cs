@@ -16,16 +16,16 @@ namespace Dugen
 				return false; }
 			
 			/* Damage bonus */
-			data.originalData.damage += (data.originalData.damage * (int)data.skill.param [0] / 100); 
+			data.originalData.damage += (data.originalData.damage * data.skill.param [0] / 100); 
 			
 			/* Roll for effect */
-			if ( ! Dice.Occurs ( (int)data.skill.param [1]) ) {
+			if ( ! Dice.Occurs ( data.skill.param [1]) ) {
 				return true; }
 			
 			/* Sound event */
 			processor.QueueSkillEvent(data);
 			/* Horror cast */
-			data.targetStats.SetHorror( (int) data.skill.param [2]);
+			data.targetStats.SetHorror( data.skill.param [2]);
 				
 			return true;
 		}

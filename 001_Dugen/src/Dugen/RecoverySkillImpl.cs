@@ -17,8 +17,8 @@ namespace Dugen
 				/* Healing event for HUD */
 				data.userStats.ClearBad ();
 				
-				data.data = data.userStats.Heal ((int)data.skill.param[0]);
-				data.userStats.AddMana ((int)data.skill.param[1]);
+				data.data = data.userStats.Heal (data.skill.param[0]);
+				data.userStats.AddMana (data.skill.param[1]);
 	
 				/* Queue animation effect */
 				processor.QueueHealEvent (data.user, data.data);

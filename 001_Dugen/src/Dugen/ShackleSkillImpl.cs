@@ -13,14 +13,14 @@ namespace Dugen
 			}
 			
 			data.userStats.GetStatus();
-			int duration = (int)data.skill.param [0];
+			int duration = data.skill.param [0];
 			data.targetStats.SetShackled (duration, StatsChangeSource.SOURCE_SKILL, data.skill);
 
 			data.effect = AttackEffectType.CHARM;
 			data.SetFlag (SkillFlags.MAGIC);
 			data.SetFlag (SkillFlags.FAR);
 			data.damage = (data.user.GetTrait(Trait.WILL) + data.user.GetTrait (Trait.POWER)) 
-				* (int) data.skill.param [1]/ 100;
+				* data.skill.param [1]/ 100;
 			battleLogics.SkillAttack (data);
 			if (data.damage > 0) {
 				processor.QueueHitEvent (data.target, data.user, data.damage);

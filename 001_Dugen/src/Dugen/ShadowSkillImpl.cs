@@ -32,7 +32,7 @@ namespace Dugen
 				return true;
 			} else {
 				/* Yes, unit has attacked, disable invisible status and start the cool off countdown */
-				coolOff = (int) data.skill.param[0];
+				coolOff = data.skill.param[0];
 				data.userStats.SetVisible();
 				if (skilllist != null) {
 					skilllist.SetActivated(data.skill, false);

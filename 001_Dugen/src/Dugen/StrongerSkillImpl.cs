@@ -11,7 +11,7 @@ namespace Dugen
 		{			
 			/* Apply trait change with infinite duration */
 			data.userStats.AddTraitChange(Trait.MAX_HP, 
-				StatsChangeType.CHANGE_RELATIVE, (int) data.skill.param[0], TraitChangeStruct.INFINITE,
+				StatsChangeType.CHANGE_RELATIVE, data.skill.param[0], TraitChangeStruct.INFINITE,
 				StatsChangeSource.SOURCE_PASSIVE_SKILL, data.skill);
 			return true;
 		}

@@ -14,7 +14,7 @@ namespace Dugen
 				return false;
 			}
 			
-			int duration = (int)data.skill.param [0] + data.userStats.GetTrait (Trait.WILL) * (int)data.skill.param [1] / 100;
+			int duration = data.skill.param [0] + data.userStats.GetTrait (Trait.WILL) * data.skill.param [1] / 100;
 			
 			if (duration == 0) {
 				return false;
