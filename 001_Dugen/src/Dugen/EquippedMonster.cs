@@ -97,7 +97,7 @@ public class EquippedMonster : Monster
 
 	public override ActivatedSkills GetActivatedSkills()
 	{
-		return (ActivatedSkills)activatedSkills;
+		return activatedSkills;
 	}
 	public void AddSkill(Skill skill)
 	{

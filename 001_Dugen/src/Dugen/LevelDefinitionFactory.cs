@@ -257,8 +257,8 @@ namespace Dugen
 
 				foreach (XElement item in trapsDef)
 				{
-					int drop = (int)XMLParser.GetIntValue(item, "drop", 1);
-					string type = (string) XMLParser.GetStringValue(item, "type");
+					int drop = XMLParser.GetIntValue(item, "drop", 1);
+					string type = XMLParser.GetStringValue(item, "type");
 					TrapEventType dtype = TrapEventTypeName.GetTrapEventType(type);
 
 					if (dtype == TrapEventType.TRAP_NONE) continue;
@@ -351,7 +351,7 @@ namespace Dugen
 			LevelDefinition ldef = new LevelDefinition();
 			int lvl;
 			
-			lvl = (int)XMLParser.GetIntValue( definition, "number", 0 );
+			lvl = XMLParser.GetIntValue( definition, "number", 0 );
 			ldef.level = lvl;
 			
 			string name = XMLParser.GetStringValue(definition, "name", null);
@@ -374,9 +374,9 @@ namespace Dugen
 			if (curElem != null)
 			{
 				// decorations
-				ldef.tileSet = (string)XMLParser.GetStringValue(curElem, "tiles", "cave");
-				ldef.decorSet = (string)XMLParser.GetStringValue(curElem, "decor", "cave");
-				ldef.objectSet = (string)XMLParser.GetStringValue(curElem, "objects", "base");
+				ldef.tileSet = XMLParser.GetStringValue(curElem, "tiles", "cave");
+				ldef.decorSet = XMLParser.GetStringValue(curElem, "decor", "cave");
+				ldef.objectSet = XMLParser.GetStringValue(curElem, "objects", "base");
 				ldef.gen2x2 = XMLParser.GetBoolValue(curElem, "gen2x2", true);
 				ldef.gen2x1 = XMLParser.GetBoolValue(curElem, "gen2x1", true);
 				ldef.gen1x1 = XMLParser.GetBoolValue(curElem, "gen1x1", true);
@@ -395,15 +395,15 @@ namespace Dugen
 			if (curElem != null)
 			{
 				// room setup
-				ldef.baseRoomHeight = (int)XMLParser.GetIntValue(curElem, "bh", 6);
-				ldef.baseRoomWidth  = (int)XMLParser.GetIntValue(curElem, "bw", 6);
-				ldef.width          = (int)XMLParser.GetIntValue(curElem, "w", 5);
-				ldef.height         = (int)XMLParser.GetIntValue(curElem, "h", 5);
-				ldef.roomMutations  = (int)XMLParser.GetIntValue(curElem, "mutations", 35);
-				ldef.bigRoomCount   = (int)XMLParser.GetIntValue(curElem, "big", 0);
-				ldef.clearRooms     = (int)XMLParser.GetIntValue(curElem, "clear", 0);
-				ldef.maxArea        = (int)XMLParser.GetIntValue(curElem, "maxarea", 8);
-				ldef.maxSecrets		= (int)XMLParser.GetIntValue(curElem, "max_secrets", 3);
+				ldef.baseRoomHeight = XMLParser.GetIntValue(curElem, "bh", 6);
+				ldef.baseRoomWidth  = XMLParser.GetIntValue(curElem, "bw", 6);
+				ldef.width          = XMLParser.GetIntValue(curElem, "w", 5);
+				ldef.height         = XMLParser.GetIntValue(curElem, "h", 5);
+				ldef.roomMutations  = XMLParser.GetIntValue(curElem, "mutations", 35);
+				ldef.bigRoomCount   = XMLParser.GetIntValue(curElem, "big", 0);
+				ldef.clearRooms     = XMLParser.GetIntValue(curElem, "clear", 0);
+				ldef.maxArea        = XMLParser.GetIntValue(curElem, "maxarea", 8);
+				ldef.maxSecrets		= XMLParser.GetIntValue(curElem, "max_secrets", 3);
 			}
 			
 			curElem = definition.Element("light");
@@ -479,8 +479,8 @@ namespace Dugen
 			if (curElem != null)
 			{
 				// loot
-				ldef.itemsCount = (int)XMLParser.GetIntValue(curElem, "count", 0);
-				ldef.secretItemsCount = (int)XMLParser.GetIntValue(curElem, "secret", 0);
+				ldef.itemsCount = XMLParser.GetIntValue(curElem, "count", 0);
+				ldef.secretItemsCount = XMLParser.GetIntValue(curElem, "secret", 0);
 			}
 			
 			curElem = definition.Element("chest");
@@ -507,9 +507,9 @@ namespace Dugen
 
 				foreach (XElement item in chestsDef)
 				{
-					int drop = (int)XMLParser.GetIntValue(item, "drop", 1);
+					int drop = XMLParser.GetIntValue(item, "drop", 1);
 					
-					chestName = (string) XMLParser.GetStringValue(item, "name");
+					chestName = XMLParser.GetStringValue(item, "name");
 					
 					ldef.chestTable.Add(chestName, drop);
 				}
@@ -535,8 +535,8 @@ namespace Dugen
 
 				foreach (XElement item in trapsDef)
 				{
-					int drop = (int)XMLParser.GetIntValue(item, "drop", 1);
-					string type = (string) XMLParser.GetStringValue(item, "type");
+					int drop = XMLParser.GetIntValue(item, "drop", 1);
+					string type = XMLParser.GetStringValue(item, "type");
 					TrapEventType dtype = TrapEventTypeName.GetTrapEventType(type);
 
 					if (dtype == TrapEventType.TRAP_NONE) continue;

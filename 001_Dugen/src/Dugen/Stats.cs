@@ -222,9 +222,9 @@ namespace Dugen {
                 case Trait.SPEED:
                 case Trait.WILL:
                 case Trait.VIEW_RANGE:
-                    if (this.calcTrait[(int)index] < 1)
+                    if (this.calcTrait[index] < 1)
                     {
-                        calcTrait[(int)index] = 1;
+                        calcTrait[index] = 1;
                     }
                     break;
                 case Trait.CRITICAL:
@@ -232,13 +232,13 @@ namespace Dugen {
                 case Trait.EVASION:
                 case Trait.REGENERATION_HP:
                 case Trait.REGENERATION_MP:
-                    if (calcTrait[(int)index] > 90)
+                    if (calcTrait[index] > 90)
                     {
-                        calcTrait[(int)index] = 90;
+                        calcTrait[index] = 90;
                     }
-                    if (calcTrait[(int)index] < -90)
+                    if (calcTrait[index] < -90)
                     {
-                        calcTrait[(int)index] = -90;
+                        calcTrait[index] = -90;
                     }
                     break;
                 case Trait.RESISTANCE_POISON:
@@ -247,13 +247,13 @@ namespace Dugen {
                 case Trait.RESISTANCE_LIGHTNING:
                 case Trait.RESISTANCE_CHARM:
                 case Trait.RESISTANCE_PHYSICAL:
-                    if (calcTrait[(int)index] > 3)
+                    if (calcTrait[index] > 3)
                     {
-                        calcTrait[(int)index] = 3;
+                        calcTrait[index] = 3;
                     }
-                    if (calcTrait[(int)index] < -3)
+                    if (calcTrait[index] < -3)
                     {
-                        calcTrait[(int)index] = -3;
+                        calcTrait[index] = -3;
                     }
                     break;
                 case Trait.HP:
@@ -261,9 +261,9 @@ namespace Dugen {
                 case Trait.RAGE:
                     break;
                 default:
-                    if (calcTrait[(int)index] < 0)
+                    if (calcTrait[index] < 0)
                     {
-                        calcTrait[(int)index] = 0;
+                        calcTrait[index] = 0;
                     }
                     break;
             }
@@ -1217,7 +1217,7 @@ namespace Dugen {
             }
             float oldChance = BattleLogics.GetResistanceValue(existClyentResist);
 
-            int newTurns = (int)((float)turns * oldChance);
+            int newTurns = (int)(turns * oldChance);
 
             this.status.AddStatusChange(StateFlag.POISONED, newTurns, value);
         }
@@ -1253,7 +1253,7 @@ namespace Dugen {
             }
 
             float oldChance = BattleLogics.GetResistanceValue(existClyentResist);
-            int newTurns = (int)((float)turns * oldChance);
+            int newTurns = (int)(turns * oldChance);
 
             this.status.AddStatusChange(StateFlag.FROZEN, newTurns, value);
             this.AddTraitChange(Trait.SPEED, StatsChangeType.CHANGE_RELATIVE, -value, newTurns, StatsChangeSource.SOURCE_STATUS, StateFlag.FROZEN);
@@ -1274,7 +1274,7 @@ namespace Dugen {
                 return;
             }
             float oldChance = BattleLogics.GetResistanceValue(existClyentResist);
-            int newTurns = (int)((float)turns * oldChance);
+            int newTurns = (int)(turns * oldChance);
 
             this.status.AddStatusChange(StateFlag.STUNNED, newTurns, value);
             this.SetTrait(Trait.RAGE, this.GetTrait(Trait.RAGE) / 2);
@@ -1315,7 +1315,7 @@ namespace Dugen {
                 return 0;
             }
             float oldChance = BattleLogics.GetResistanceValue(resist);
-            int newTurns = (int)((float)turns * oldChance);
+            int newTurns = (int)(turns * oldChance);
 
             return newTurns;
         }
@@ -1341,7 +1341,7 @@ namespace Dugen {
             }
 
             float oldChance = BattleLogics.GetResistanceValue(existClyentResist);
-            int newTurns = (int)((float)turns * oldChance);
+            int newTurns = (int)(turns * oldChance);
 
             this.status.AddStatusChange(StateFlag.WEAKNESS, newTurns, 1);
             this.AddTraitChange(Trait.SPEED, StatsChangeType.CHANGE_RELATIVE, -30, newTurns, StatsChangeSource.SOURCE_STATUS, StateFlag.WEAKNESS);
@@ -1364,7 +1364,7 @@ namespace Dugen {
             }
 
             float oldChance = BattleLogics.GetResistanceValue(existClyentResist);
-            int newTurns = (int)((float)turns * oldChance);
+            int newTurns = (int)(turns * oldChance);
 
             this.status.AddStatusChange(StateFlag.SHACKLED, newTurns, 1);
         }
@@ -1384,7 +1384,7 @@ namespace Dugen {
             }
 
             float oldChance = BattleLogics.GetResistanceValue(existClyentResist);
-            int newTurns = (int)((float)turns * oldChance);
+            int newTurns = (int)(turns * oldChance);
             if (newTurns == 0)
             {
                 return;
@@ -1414,7 +1414,7 @@ namespace Dugen {
             }
 
             float oldChance = BattleLogics.GetResistanceValue(existClyentResist);
-            int newTurns = (int)((float)turns * oldChance);
+            int newTurns = (int)(turns * oldChance);
 
             this.status.AddStatusChange(StateFlag.HORROR, newTurns, 1);
         }
@@ -1434,7 +1434,7 @@ namespace Dugen {
             }
 
             float oldChance = BattleLogics.GetResistanceValue(existClyentResist);
-            int newTurns = (int)((float)turns * oldChance);
+            int newTurns = (int)(turns * oldChance);
 
             this.status.AddStatusChange(StateFlag.MADNESS, newTurns, 1);
         }

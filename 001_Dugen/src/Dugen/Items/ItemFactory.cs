@@ -1274,8 +1274,8 @@ namespace Dugen.Items
 					continue;
 				}
 
-				itemDropTables [(int) idef.type].Add ((ItemDefinition) idef, idef.drop);
-				itemDropTables [(int) ItemType.NONE].Add ((ItemDefinition) idef, idef.drop);
+				itemDropTables [(int) idef.type].Add (idef, idef.drop);
+				itemDropTables [(int) ItemType.NONE].Add (idef, idef.drop);
 
 				if (idef.type == ItemType.WEAPON) {
 					WeaponItemDefinition wdef = idef as WeaponItemDefinition;
