@@ -258,9 +258,8 @@ namespace Dugen
             float dmgt = (dmgtemp > 0.0f) ? dmgtemp : 0.0f;
             float dmgp = damage * piercing;
             float resistValue = BattleLogics.GetResistanceValue(targetStats.GetResistance(effect));
-            var dmgfin = (int) ((dmgt + dmgp) * resistValue);  
 
-            return dmgfin;
+            return (int) ((dmgt + dmgp) * resistValue);
         }
 
         public void SkillAttack(SkillData data)

@@ -726,16 +726,12 @@ namespace Dugen {
 
         public int HealRageIntact(int hp)
         {
-            int retValue = this.ModifyHP(hp);
-
-            return retValue;
+            return this.ModifyHP(hp);
         }
 
         public int Heal(int hp)
         {
-            int retValue = this.ModifyHP(hp);
-
-            return retValue;
+            return this.ModifyHP(hp);
         }
 
         public int AddMana(int mp)

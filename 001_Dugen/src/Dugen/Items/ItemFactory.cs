@@ -664,8 +664,7 @@ namespace Dugen.Items
 
 				case ItemType.POTION:
 				{
-					Potion ptn = CreatePotion (itemTypeInfo);
-					return ptn;
+					return CreatePotion (itemTypeInfo);
 				}
 
 				case ItemType.NONE: // item by name
