@@ -29,7 +29,6 @@ namespace Dugen
 			Dungeon dungeon = processor.GetDungeon();
 			DungeonPos pos = data.user.GetPos();
 			DirectionDescriptor[] dirstor = DirectionDescriptor.directions;
-			BattleLogics battleLogics = processor.GetBattleLogics();
 			int count = 0;
 			for (int i = 0; i < 4; i++) {
 				DungeonPos testPos = new DungeonPos(pos.X+dirstor[i].dx, pos.Y+dirstor[i].dy);

@@ -46,7 +46,6 @@ namespace Dugen
             itemFactory = Items.ItemFactory.GetInstance();
             monsterFactory = MonsterFactory.GetInstance();
             levelDefinition = dungeon.GetLevelDefinition();
-            EquippedMonster player = dungeon.GetPlayer();
 
             // Each shape runs only when its flag on the level definition is set, always in the
             // order 2x2, 1x1, 1x2, 2x1, and one call never runs both modes.

@@ -917,7 +917,6 @@ namespace Dugen
 				trapEvent.SetEndTurn(currentTurn);
 				eventProcessor.Add(trapEvent);
 				monster.SetLastAction(LastAction.ACTIVATED_TRAP);
-				Stats stats = monster.GetStats();
 				return true;
 			}
 			return false;

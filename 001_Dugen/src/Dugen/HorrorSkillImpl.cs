@@ -14,7 +14,6 @@ namespace Dugen
 				return false;
 			}
 			
-			Status selfStats = data.userStats.GetStatus();
 			data.targetStats.SetHorror(duration);
 			
 			processor.QueueSkillEvent (data);

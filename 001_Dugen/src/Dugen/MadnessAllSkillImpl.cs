@@ -17,7 +17,6 @@ namespace Dugen
 				
 			DungeonPos pos = data.user.GetPos ();
 			
-			Status selfStats = data.user.GetStatus();
 			
 			DungeonObjectEnumerator<Monster> monsters = dungeon.GetMonstersInRectangle (pos.X-5, pos.Y-5, pos.X+5, pos.Y+5);
 		

@@ -18,7 +18,6 @@ namespace Dugen
 				return true;
 			}
 			
-			Status selfStats = data.userStats.GetStatus();
 			int duration = data.skill.param [0];
 			data.targetStats.SetMadness (duration);
 			

@@ -20,7 +20,6 @@ namespace Dugen
 			}
 			
 			int enthrallDuration = data.userStats.GetTrait(Trait.WILL) * data.skill.param[0] / 100;
-			Status selfStats = data.userStats.GetStatus();
 			enthrallDuration = data.targetStats.ModifyDurationByResistance(Trait.RESISTANCE_CHARM, enthrallDuration);
 
 			data.targetStats.SetMindControl(enthrallDuration);

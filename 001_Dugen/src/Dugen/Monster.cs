@@ -1356,7 +1356,6 @@ namespace Dugen
 		public virtual void RecalcStatesAfterLoading()
 			{
            
-			var oldStatus = stats.GetStatus();
 			stats.SetStatsPreserving(baseStats);
 			stats.CalculateTraits(baseStats);
 			UpdateActiveAlignment();
@@ -1618,7 +1617,6 @@ namespace Dugen
 		/// </summary>
 		public bool ProgressAgressiveWithPath(int decAP, Dungeon dungeon, DungeonProcessor processor, PathPoint[] p)
 			{
-			var player = dungeon.GetPlayer ();
 			var dir = Direction.NONE;
 			var dirToMove = Direction.NONE;
 			// Working copy of the position, advanced by each queued move, so the second iteration

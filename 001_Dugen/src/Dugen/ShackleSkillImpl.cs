@@ -12,7 +12,6 @@ namespace Dugen
 				return false;
 			}
 			
-			data.userStats.GetStatus();
 			int duration = data.skill.param [0];
 			data.targetStats.SetShackled (duration, StatsChangeSource.SOURCE_SKILL, data.skill);
 

@@ -19,7 +19,6 @@ namespace Dugen
 				return false;
 			}
 			
-			Status stat = data.userStats.GetStatus();
 			LastAction lastAction = data.user.GetLastAction();
 			
 			/* Shadow grant stealth always - except if unit is attacking or activating a skill */

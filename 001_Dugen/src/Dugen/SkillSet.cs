@@ -140,7 +140,6 @@ namespace Dugen {
       if ( skillMask[(int) TriggerType.STATS_MOD] == 0 ) {
         return;
       } // if
-      var actvSkills = user.GetActivatedSkills();
       foreach ( Skill s in skillList ) {
         if ( s.trigger == TriggerType.STATS_MOD ) {
           PassiveSkillData data = new PassiveSkillData( user, s );

@@ -899,7 +899,6 @@ namespace Dugen
 			SetActivated();
 			TrapEvent te = new TrapEvent(monster, this);
 			BattleLogics battleLogics = dungeonProcessor.GetBattleLogics();
-			Stats ms = monster.GetStats();
 			// Fire damage is the whole effect: a positive dealt amount queues a hit event and
 			// nothing else changes.
 			int dealtDamageValue = battleLogics.MakeDamage(AttackEffectType.FIRE, monster, 1.0f, inner.p1);

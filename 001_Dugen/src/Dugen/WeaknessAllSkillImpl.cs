@@ -20,7 +20,6 @@ namespace Dugen
 				return false;
 			}
 			
-			data.userStats.GetStatus();
 		    
 			Dungeon dungeon = battleLogics.GetDungeon();
 			DungeonPos pos = data.user.GetPos ();

@@ -21,7 +21,6 @@ namespace Dugen
 			/* No damage is made */
 			data.damage = 0;
 
-			Status selfStats = data.userStats.GetStatus();
 			data.targetStats.SetWeakness(duration);
 			
 			processor.QueueSkillEvent (data);
