@@ -201,7 +201,7 @@ namespace TellaNor
 
 				version = li.version;
 
-				finish = (li.flags & 1) == 1;
+				finish = (li.flags & LevelInfo.FLAG_IS_DEAD) == LevelInfo.FLAG_IS_DEAD;
 
 				if (finish) {
 					--inner.continuesLeft;
@@ -286,11 +286,11 @@ namespace TellaNor
 			li.flags = 0;
 
 			if (player.IsDead()) {
-				li.flags |= 1; // skip next level
+				li.flags |= LevelInfo.FLAG_IS_DEAD; // skip next level
 			}
 
 			if (dungeon.IsQuestFlagSet(DungeonQuestFlag.QUEST_FINISHED)) {
-				li.flags |= 2; // skip current level
+				li.flags |= LevelInfo.FLAG_IS_FINISHED; // skip current level
 			}
 
 			li.continuesLeft = dungeon.GetContinues();
@@ -313,7 +313,7 @@ namespace TellaNor
 			SaveChunkInfo(ChunkCode.CHUNK_LEVEL, SAVE_SIZE_LEVELINFO);
 			li.Save(writer);
 
-			return (li.flags & 1) == 1;
+			return (li.flags & LevelInfo.FLAG_IS_DEAD) == LevelInfo.FLAG_IS_DEAD;
 		}
 
 		private void SaveSkillsTable()

@@ -108,7 +108,7 @@ namespace TellaNor
             rip.Hide();
             Enable();
 
-            if( ( li.flags & 1 ) == 1 )
+            if( ( li.flags & LevelInfo.FLAG_IS_DEAD ) == LevelInfo.FLAG_IS_DEAD )
             {
                 if( li.continuesLeft == 0 )
                 {
@@ -131,7 +131,7 @@ namespace TellaNor
             string lString = Localisation.StaticTranslate( "level" ) + " " + li.level.ToString();
             panel.SetColor( Color.White );
 
-            if( ( li.flags & 2 ) == 2 )
+            if( ( li.flags & LevelInfo.FLAG_IS_FINISHED ) == LevelInfo.FLAG_IS_FINISHED )
             {
                 Disable();
                 crystalIcon.SetAutoUpdate( false );
