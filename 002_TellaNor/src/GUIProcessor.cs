@@ -74,11 +74,11 @@ namespace TellaNor
 			if (lastState == finish) return;
 			lastState = finish;
 			elapsedMs = 0;
-			maxElapsedMs = frames * 33;
+			maxElapsedMs = frames * DrawingSettings.msPerFrame;
 			SetState (start);
 			int cnt = finish.elements.Count;
 			elementsState = new FloatRectangle[cnt];
-			float time = (float)(33.0f * frames);
+			float time = DrawingSettings.msPerFrameFloat * frames;
 
 			for (int a = 0; a < cnt; a ++) {
 				// find real GUIElement
