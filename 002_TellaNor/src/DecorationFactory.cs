@@ -200,7 +200,7 @@ namespace TellaNor
 				if (decorationName != null) {
 					DecorationObjectType decorationType = 
 						DecorationTypeName.GetDecorationType(decorationName);
-					// Groups that map to DECORATION_ALL are never filled directly.
+					// Groups that map to ALL are never filled directly.
 					if (decorationType != DecorationObjectType.ALL)
 						ProcessDecorationDefinition(tset, decorationType, decorationElem);
 				}

@@ -76,7 +76,7 @@ namespace TellaNor
 						axy = XMLParser.GetIntValue(phraseDef, "ay", -1);
                         actionParam = XMLParser.GetStringValue(phraseDef, "param", null);
 						bool atstart = XMLParser.GetBoolValue(phraseDef, "atstart", true);
-						// An END_ENC action on a phrase is read and then thrown away, so the
+						// A NONE action on a phrase is read and then thrown away, so the
 						// phrase gets no action.
 						if (dialogAction != DungeonAction.NONE) {
 							phrase.SetAction(dialogAction, new DungeonPos(axx, axy), actionParam, atstart);

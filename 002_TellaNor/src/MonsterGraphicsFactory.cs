@@ -148,7 +148,7 @@ namespace TellaNor
 						String stateName = XMLParser.GetStringValue(sprite, "state", null);
 						SpriteDrawer drawer = new SpriteDrawer(textureName);
 						// A sprite with no "state" attribute is stored under
-						// MonsterActionState.none.
+						// MonsterActionState.ACTION_IDLE.
 						if(stateName != null)
 						{
 							Dugen.MonsterActionState state = Dugen.ActionStateName.GetMonsterActionState(stateName);

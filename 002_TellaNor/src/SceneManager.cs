@@ -86,7 +86,7 @@ public class SceneManager {
 
 	/// <summary>
 	/// Private so that GetInstance is the only way to create the manager; the registry gets one
-	/// slot per SceneType below SCENE_TYPES_COUNT.
+	/// slot per SceneType below SCENE_ALL.
 	/// </summary>
 	private SceneManager() {
 		allScenes = new Scene[(int)SceneType.SCENE_ALL];
@@ -126,7 +126,7 @@ public class SceneManager {
 	}
 	
 	/// <summary>
-	/// SCENE_TYPES_COUNT marks "no scene" throughout this class, so it is rejected here and never
+	/// SCENE_ALL marks "no scene" throughout this class, so it is rejected here and never
 	/// used as an index.
 	/// </summary>
 	public void SetScene(SceneType sceneType, Scene scene) {
@@ -227,7 +227,7 @@ public class SceneManager {
 	}
 
 	/// <summary>
-	/// Returns SCENE_TYPES_COUNT for an empty stack, the same "no scene" marker used elsewhere.
+	/// Returns SCENE_ALL for an empty stack, the same "no scene" marker used elsewhere.
 	/// </summary>
 	public SceneType GetCurrentScene() {
 		if(sceneCount == 0) return SceneType.SCENE_ALL;
@@ -256,7 +256,7 @@ public class SceneManager {
 		else lastScene = null;
 		
 		sceneStack[sceneCount].scene = null;
-		// Leave receives SCENE_TYPES_COUNT when the stack became empty, otherwise the type of the
+		// Leave receives SCENE_ALL when the stack became empty, otherwise the type of the
 		// uncovered scene.
 		if(old != null) {
 			PushSceneEvent(old.GetSceneType(), SceneEventType.SCENE_INFO_FINISHED, null);
@@ -376,9 +376,9 @@ public class SceneManager {
 		// only sees deeper entries.
 		if(lastScene.GetSceneType() == stype) RemoveLast();
 
-		// Compacts in place while keeping order; for example [GAMESCREEN, GAME_MENU, STATS]
-		// finishing GAME_MENU becomes [GAMESCREEN, STATS] with sceneCount 2, and STATS stays the
-		// top.
+		// Compacts in place while keeping order; for example
+		// [SCENE_MAIN, SCENE_GAMEMENU, SCENE_STATS] finishing SCENE_GAMEMENU becomes
+		// [SCENE_MAIN, SCENE_STATS] with sceneCount 2, and SCENE_STATS stays the top.
 		int count = 0;
 		for(int i = 0; i < sceneCount; i++) {
 			Scene scene = sceneStack[i].scene;
@@ -523,7 +523,7 @@ public class SceneManager {
 	}
 
 	/// <summary>
-	/// Called only while a tutorial state is set. A state whose sceneType is SCENE_TYPES_COUNT
+	/// Called only while a tutorial state is set. A state whose sceneType is SCENE_ALL
 	/// matches events from any scene; otherwise only events from its own scene count.
 	/// </summary>
 	public void CheckEducationState(SceneType sType, SceneEventType eType, InputAction action) {
@@ -709,7 +709,7 @@ public class SceneManager {
 			// after Push, once Init has run.
 			beforeDialog = lastScene;
 			Push(SceneType.SCENE_DIALOG, true, true);
-			// Without a player, the dialog is shown with the WARRIOR character.
+			// Without a player, the dialog is shown with the CHARACTER_STRONG character.
 			PlayerCharacter character = player != null ? player.GetCharacter() : PlayerCharacter.CHARACTER_STRONG;
 			scene.InitData(dlg, dungeon, character, gameLogics);
 		}
