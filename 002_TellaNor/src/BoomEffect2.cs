@@ -64,7 +64,7 @@ namespace TellaNor
 				{
 					int newFrame = sprite.Update(particles[i].frame, particles[i].src.X);
 
-					particles[i].src.X += (int)msElapsed;
+					particles[i].src.X += msElapsed;
 					if (newFrame == -1)
 						particles[i].src.X = 0;
 					else

@@ -99,7 +99,7 @@ namespace TellaNor
 			CreditsPhrase[] cphs = sd.GetPhrases();
 			TextAlignment textAlign = sd.GetAlignment();
 			for(System.Int32 i = 0; i < allPhrases; ++i){
-				phrases[i].text = (string) Localisation.StaticTranslate(cphs[i].text);
+				phrases[i].text = Localisation.StaticTranslate(cphs[i].text);
 				phrases[i].font = baseFont;
 				Vector2 size = phrases[i].font.MeasureString(phrases[i].text);
 				switch(textAlign) {

@@ -134,7 +134,7 @@ namespace TellaNor
 			// root.
 			IEnumerable<XElement> dialogsList = doc.Document.Descendants(dialogName);
 			foreach (var dialog in dialogsList) {
-				string name = (string)XMLParser.GetStringValue(dialog, "name", null);
+				string name = XMLParser.GetStringValue(dialog, "name", null);
 				// Unnamed dialogs are parsed nowhere and cannot be looked up; a duplicate name
 				// makes Dictionary.Add throw and stops loading.
 				if (name != null) {

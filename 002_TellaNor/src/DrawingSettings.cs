@@ -219,10 +219,10 @@ namespace TellaNor
 				if (wState == WindowState.Snap1Quarter) {
 					rowOffset = 0;
 				} else {
-					rowOffset = (int)(taskBarHeight - boxedwidth) / 2;
+					rowOffset = (taskBarHeight - boxedwidth) / 2;
 				}
 
-				int missingForFullOffset = (int)taskBarHeight - (rowOffset + boxedwidth);
+				int missingForFullOffset = taskBarHeight - (rowOffset + boxedwidth);
 				if (rowOffset == 0 && missingForFullOffset == 0) {
 					UpdateDisplayResolutionNativeAspectRatio (newWidth, newHeight);
 					return;
@@ -235,7 +235,7 @@ namespace TellaNor
 				nonscaledViewport = new Viewport (0, rowOffset, newRealWidth, boxedwidth); 
 
 				if (wState == WindowState.Snap1Quarter) {
-					restofViewport = new Viewport (0, boxedwidth, newRealWidth, (int)taskBarHeight - boxedwidth);
+					restofViewport = new Viewport (0, boxedwidth, newRealWidth, taskBarHeight - boxedwidth);
 				}
 
 				// update our display width and height
@@ -252,7 +252,7 @@ namespace TellaNor
 				colOffset = (newRealWidth - boxheight) / 2;
 				rowOffset = 0;
 
-				int missingForFullOffset = (int)newRealWidth - (colOffset + boxheight);
+				int missingForFullOffset = newRealWidth - (colOffset + boxheight);
 
 				if (colOffset == 0 && missingForFullOffset == 0) {
 					UpdateDisplayResolutionNativeAspectRatio (newWidth, newHeight);
@@ -263,10 +263,10 @@ namespace TellaNor
 				mouseOffsetX = colOffset;
 
 				// create non scaled viewport
-				nonscaledViewport = new Viewport (colOffset, 0, boxheight, (int)taskBarHeight);
+				nonscaledViewport = new Viewport (colOffset, 0, boxheight, taskBarHeight);
 
 				// update our display width and height
-				UpdateDisplayResolutionBase(boxheight, (int)taskBarHeight, newRealWidth, taskBarHeight);
+				UpdateDisplayResolutionBase(boxheight, taskBarHeight, newRealWidth, taskBarHeight);
 				useViewport = true;
 
 				return;

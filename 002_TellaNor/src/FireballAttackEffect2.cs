@@ -70,7 +70,7 @@ namespace TellaNor
 				finished = true;
 			}
 			
-			counter += (int)msElapsed;
+			counter += msElapsed;
 			origin += vel*msElapsed;
 			drawer.Update(msElapsed);
 		}

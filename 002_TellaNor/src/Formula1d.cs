@@ -29,7 +29,7 @@ namespace TellaNor
             values = new float[ 64 ];
 
             for( int i=0; i < 64; i++) {
-                values[ i ] = 20 * (float)Math.Sin( (float)(i/64.0f) * Math.PI );
+                values[ i ] = 20 * (float)Math.Sin( (i/64.0f) * Math.PI );
             }
         }
 

@@ -175,7 +175,7 @@ namespace TellaNor
 					case GUIEventType.EVENT_LONG_TAP:
 						for(int i = 0; i < allTabs; i++)
 						{
-							if((GUIElement) tabs[i] == evt.source)
+							if(tabs[i] == evt.source)
 							{
 								SelectTab(i);
 								break;

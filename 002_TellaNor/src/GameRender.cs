@@ -497,11 +497,11 @@ namespace TellaNor {
 		}
 
 		public HeroDrawer GetHeroDrawer() {
-			return monsterLayer.GetPlayerDrawer () as HeroDrawer;
+			return monsterLayer.GetPlayerDrawer ();
 		}
 
 		public void UpdatePlayerEquipmentGraphics(int num) {
-			HeroDrawer hd = monsterLayer.GetPlayerDrawer () as HeroDrawer;
+			HeroDrawer hd = monsterLayer.GetPlayerDrawer ();
 			if (hd != null) {
 				hd.UpdateEquipmentGraphics (num);
 			}

@@ -590,11 +590,11 @@ namespace TellaNor
 				return false;
 			}
 			
-			miAction = CheckRangeAttack((int)x, (int)y);
+			miAction = CheckRangeAttack(x, y);
 			
 			if (miAction == InputAction.NONE)
 			{
-				miAction = SelectMove((int)x, (int)y);
+				miAction = SelectMove(x, y);
 			}
 			
 			if (miAction != InputAction.NONE)

@@ -73,8 +73,8 @@ namespace TellaNor
 			greenBarPos=newPos;
 			// Scale is relative to the base layout. For example, bounds of 512 by 256 give 2.0 on
 			// both axes, and the offsets below are in base units.
-			scaleX=(float)newBounds.Width/(float)baseWidth;
-			scaleY=(float)newBounds.Height/(float)baseHeight;
+			scaleX=(float)newBounds.Width/baseWidth;
+			scaleY=(float)newBounds.Height/baseHeight;
 			newPos.X+=(36)*scaleX;
 			newPos.Y+=(37)*scaleY;
 			for(int i=0;i<3;i++)

@@ -916,14 +916,14 @@ namespace TellaNor
 				object origin = null;
 				switch (tc[i].source) {
 				case StatsChangeSource.SOURCE_SKILL:
-					origin = skillFactory.GetSkill(skillTable, (int)tc[i].objIndex);
+					origin = skillFactory.GetSkill(skillTable, tc[i].objIndex);
 					break;
 				case StatsChangeSource.SOURCE_POTION:
 					origin = (PotionType)tc[i].objIndex;
 					break;
 				case StatsChangeSource.SOURCE_TRAP:
 					if ((inner.dungeonTraps != null) && (tc[i].objIndex < inner.dungeonTraps.Count) && (tc[i].objIndex != -1)) {
-						origin = inner.dungeonTraps[(int)tc[i].objIndex];
+						origin = inner.dungeonTraps[tc[i].objIndex];
 					}
 					break;
 				case StatsChangeSource.SOURCE_STATUS:

@@ -138,10 +138,10 @@ namespace TellaNor
 		public override void SetBounds(Rectangle rect)
 		{
 			base.SetBounds(rect);
-			destIcon.X = this.bounds.X + (int)(6);
-			destIcon.Y = this.bounds.Y + (int)(6);
-			destIcon.Width = this.bounds.Width - (int)(12);
-			destIcon.Height = this.bounds.Height - (int)(12);
+			destIcon.X = this.bounds.X + 6;
+			destIcon.Y = this.bounds.Y + 6;
+			destIcon.Width = this.bounds.Width - 12;
+			destIcon.Height = this.bounds.Height - 12;
 			destLevel.X = (int)(this.bounds.X + this.bounds.Width - 22f * DrawingSettings.guiZoom);
 			destLevel.Y = (int)(this.bounds.Y + 6f * DrawingSettings.guiZoom);
 		}
@@ -149,10 +149,10 @@ namespace TellaNor
 		public override void SetBounds(int x, int y, int width, int height)
 		{
 			base.SetBounds(x, y, width, height);
-			destIcon.X = this.bounds.X + (int)(6);
-			destIcon.Y = this.bounds.Y + (int)(6);
-			destIcon.Width = this.bounds.Width - (int)(12);
-			destIcon.Height = this.bounds.Height - (int)(12);
+			destIcon.X = this.bounds.X + 6;
+			destIcon.Y = this.bounds.Y + 6;
+			destIcon.Width = this.bounds.Width - 12;
+			destIcon.Height = this.bounds.Height - 12;
 		}
 
 		public void SetColor(Color colorToSet)
