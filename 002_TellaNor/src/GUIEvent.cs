@@ -31,8 +31,7 @@ namespace TellaNor
             Y += dy * ms;
             Width += dw * ms;
             Height += dh * ms;
-            Rectangle res = new Rectangle((int)X, (int)Y, (int)Width, (int)Height);
-            return res;
+            return new Rectangle((int)X, (int)Y, (int)Width, (int)Height);
         }
         public FloatRectangle(Rectangle start, Rectangle finish, float stepValue, int id)
         {

@@ -317,9 +317,7 @@ namespace TellaNor
                 return false;
             }
 
-            bool ret = finished && (!guiProcessor.AnimationInProgress());
-
-            return ret;
+            return finished && (!guiProcessor.AnimationInProgress());
         }
 
         public override void Update(GameTime gm, bool top)

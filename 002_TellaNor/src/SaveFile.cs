@@ -105,8 +105,7 @@ namespace TellaNor
 					Logger.Log("Failed to open file {0}", filename);
 					return null;
 				}
-				GZipStream gzStream = new GZipStream(bstream, CompressionMode.Decompress);
-				return gzStream;
+				return new GZipStream(bstream, CompressionMode.Decompress);
 			} catch (Exception e) {
 				Logger.Log("Failed to open file {0}, exception: {1}", filename, e.ToString());
 			}

@@ -359,9 +359,7 @@ namespace TellaNor
         }
       }
 
-      GameFactories gameFactories = new GameFactories();
-
-      return gameFactories;
+      return new GameFactories();
 
     }
     /// <summary>
