@@ -470,21 +470,21 @@ namespace TellaNor
 
             for (int i = totalStrings - 1; i >= 0; i--)
             {
-                Trait traitSmallest = drawableStrings[i].trait;
-                int indexSmallest = i;
+                Trait traitLargest = drawableStrings[i].trait;
+                int indexLargest = i;
                 for (int j = 0; j < i; j++)
                 {
-                    if (drawableStrings[j].trait > traitSmallest)
+                    if (drawableStrings[j].trait > traitLargest)
                     {
-                        traitSmallest = drawableStrings[j].trait;
-                        indexSmallest = j;
+                        traitLargest = drawableStrings[j].trait;
+                        indexLargest = j;
                     }
                 }
-                if (indexSmallest != i)
+                if (indexLargest != i)
                 {
                     DrawableString swap = drawableStrings[i];
-                    drawableStrings[i] = drawableStrings[indexSmallest];
-                    drawableStrings[indexSmallest] = swap;
+                    drawableStrings[i] = drawableStrings[indexLargest];
+                    drawableStrings[indexLargest] = swap;
                 }
             }
         }
