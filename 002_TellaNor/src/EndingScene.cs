@@ -110,23 +110,23 @@ namespace TellaNor
 				}
 				break;
 			case 2:
-				string cls = PlayerClassName.GetClassName(classes[0]);
-				MonsterDefinition cls1 = factory.GetPlayerDefinition(cls);
-				string cls2 = PlayerClassName.GetClassName(classes[1]);
-				MonsterDefinition cls3 = factory.GetPlayerDefinition(cls2);
-				if (cls1 != null && cls3 != null) {
-					class1.SetMonsterClass(cls1);
-					class2.SetMonsterClass(cls3);
-					className1.SetLocalizedText(cls1.monsterName);
-					className2.SetLocalizedText(cls3.monsterName);
+				string name1 = PlayerClassName.GetClassName(classes[0]);
+				MonsterDefinition definition1 = factory.GetPlayerDefinition(name1);
+				string name2 = PlayerClassName.GetClassName(classes[1]);
+				MonsterDefinition definition2 = factory.GetPlayerDefinition(name2);
+				if (definition1 != null && definition2 != null) {
+					class1.SetMonsterClass(definition1);
+					class2.SetMonsterClass(definition2);
+					className1.SetLocalizedText(definition1.monsterName);
+					className2.SetLocalizedText(definition2.monsterName);
 					guiProcessor.Animate("showending", "unlocked_classes_two", 15);
-				} else if (cls1 != null) {
-					class1.SetMonsterClass(cls1);
-					className1.SetLocalizedText(cls1.monsterName);
+				} else if (definition1 != null) {
+					class1.SetMonsterClass(definition1);
+					className1.SetLocalizedText(definition1.monsterName);
 					guiProcessor.Animate("showending", "unlocked_classes_one", 15);
-				} else if (cls3 != null) {
-					class1.SetMonsterClass(cls3);
-					className1.SetLocalizedText(cls3.monsterName);
+				} else if (definition2 != null) {
+					class1.SetMonsterClass(definition2);
+					className1.SetLocalizedText(definition2.monsterName);
 					guiProcessor.Animate("showending", "unlocked_classes_one", 15);
 				}
 				break;
