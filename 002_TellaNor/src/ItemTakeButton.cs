@@ -363,9 +363,9 @@ namespace TellaNor
 
 			itemName = curItem.GetFullName();
 
-			int x;
+			int lines;
 			if ( curItem.GetItemType() != ItemType.POTION ) {
-				itemName = GUIHelper.ItemName( curItem, statsFont, 300, out x );
+				itemName = GUIHelper.ItemName( curItem, statsFont, 300, out lines );
 			}
 
 			Vector2 namePosSize = statsFont.MeasureString( itemName );

@@ -45,7 +45,7 @@ namespace TellaNor
 
 			bool reset = XMLParser.GetBoolValue (def, "reset", false);
 
-			int fpm = XMLParser.GetIntValue (def, "fps", 2);
+			int fps = XMLParser.GetIntValue (def, "fps", 2);
             
             IEnumerable<XElement> elements = def.Elements ("phrase");
 			int count = elements.Count ();
@@ -77,7 +77,7 @@ namespace TellaNor
 
 			Array.Resize (ref phrases, index);
 
-			return new StoryData (phrases, name, al, reset, fpm);
+			return new StoryData (phrases, name, al, reset, fps);
 		}
 
 		void Load()
