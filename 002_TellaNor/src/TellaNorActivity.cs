@@ -41,7 +41,7 @@ namespace TellaNor
         TellaNor game;
       
         private AdView _smallBannerad;
-        private InterstitialAd _bannerad;
+        private InterstitialAd _interstitialAd;
         CitadelAdListener citadelListener;
         
         private static TellaNorActivity previousActivity = null;
@@ -68,9 +68,9 @@ namespace TellaNor
         {            
             try
             {                
-                if (_bannerad != null)
+                if (_interstitialAd != null)
                 {
-                    AdWrapper.CustomBuild(_bannerad, TEST_DEVICE_ID);
+                    AdWrapper.CustomBuild(_interstitialAd, TEST_DEVICE_ID);
                 }
                 if (_smallBannerad != null)
                 {
@@ -88,9 +88,9 @@ namespace TellaNor
             
             try
             {
-                if (_bannerad != null)
+                if (_interstitialAd != null)
                 {
-                    AdWrapper.CustomBuild(_bannerad, TEST_DEVICE_ID);
+                    AdWrapper.CustomBuild(_interstitialAd, TEST_DEVICE_ID);
                 }
             }
             catch (Exception ex)
@@ -101,15 +101,15 @@ namespace TellaNor
 
         void _ShowAds()
         {
-            if (!_bannerad.IsLoaded)
+            if (!_interstitialAd.IsLoaded)
                 return;
             TellaNor.SetHaveAds(false);
-            _bannerad.Show();
+            _interstitialAd.Show();
         }
 
         public bool ShowAds()
         {
-            if (_bannerad == null)
+            if (_interstitialAd == null)
                 return false;
             this.RunOnUiThread(() => { _ShowAds(); });
             return true;
@@ -126,11 +126,11 @@ namespace TellaNor
             layout.AddView(window);
 
             _smallBannerad = AdWrapper.ConstructStandardBanner(this, AdSize.SmartBanner, AD_UNIT);
-            _bannerad = AdWrapper.ConstructFullPageAd(this, AD_UNIT_FULLSCREEN);
+            _interstitialAd = AdWrapper.ConstructFullPageAd(this, AD_UNIT_FULLSCREEN);
             citadelListener = new CitadelAdListener();
             citadelListener.AdLoaded += new CitadelAdListener.AdLoadedEvent(() =>
                                                                             {
-                                                                                if (_bannerad.IsLoaded)
+                                                                                if (_interstitialAd.IsLoaded)
                                                                                 {
                                                                                     TellaNor.failedToLoadAdCounter = 0;
                                                                                     TellaNor.SetHaveAds(true);
@@ -144,7 +144,7 @@ namespace TellaNor
                                                                             {
                                                                                 TellaNor.failedToLoadAdCounter++;
                                                                             });
-            _bannerad.AdListener = citadelListener;
+            _interstitialAd.AdListener = citadelListener;
 
             bottom.AddView(_smallBannerad);
             
