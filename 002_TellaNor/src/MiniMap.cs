@@ -93,10 +93,9 @@ namespace TellaNor
                 height * 4);
 
             DungeonTile[,] map = dungeon.GetMap();
-            Rectangle src = new Rectangle(0, 0, 512, 512);
             spriteBatch.Draw(this.icons, minimapDestination, srcWhite, Color.White);
 
-            src = new Rectangle(minimapDestination.X, minimapDestination.Y, 4, 4);
+            Rectangle src = new Rectangle(minimapDestination.X, minimapDestination.Y, 4, 4);
             for (int j = 0; j < height; j++)
             {
                 for (int i = 0; i < width; i++)
