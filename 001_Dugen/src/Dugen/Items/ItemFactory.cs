@@ -250,14 +250,6 @@ namespace Dugen.Items
 			}
 			
 			levelChestTable.Build ();
-
-			if (secret == null) {
-				return;
-			}
-
-			if (chestTable.TryGetValue (secret, out secretChest) == false) {
-				secretChest = null;
-			}
 		}
 
 		public EquipmentSet SelectArmorSet (ArmorTypeInfo atype)
