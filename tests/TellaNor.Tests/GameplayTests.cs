@@ -146,6 +146,16 @@ namespace TellaNor.Tests
 			WaitForTurn();
 		}
 
+		/// A monster beside the hero at 1 HP: the hero spends his turns until it kills him and the game is over.
+		static void Die()
+		{
+			MonsterAt(FreeWay());
+			Hero.GetStats().SetHP(1);
+			for (int i = 0; i < 30 && !Hero.IsDead(); i++)
+				Act(InputAction.DRINK_HP_POTION);
+			WaitForScene(SceneType.SCENE_GAME_OVER);
+		}
+
 		/// Back (Escape), then Yes: the game returns to the main menu.
 		static void QuitToMenu()
 		{
@@ -384,11 +394,7 @@ namespace TellaNor.Tests
 			NewGame();
 			Dungeon dead = Level;
 			int continues = dead.GetContinues();
-			MonsterAt(FreeWay());
-			Hero.GetStats().SetHP(1);
-			for (int i = 0; i < 30 && !Hero.IsDead(); i++)
-				Act(InputAction.DRINK_HP_POTION);
-			WaitForScene(SceneType.SCENE_GAME_OVER);
+			Die();
 			Touch(SceneType.SCENE_GAME_OVER, 6);
 			WaitForTurn();
 			Assert.NotSame(dead, Level);
@@ -401,11 +407,7 @@ namespace TellaNor.Tests
 		public void ADeadSlotShowsRipUntilItIsContinuedAndSavedAlive()
 		{
 			NewGame();
-			MonsterAt(FreeWay());
-			Hero.GetStats().SetHP(1);
-			for (int i = 0; i < 30 && !Hero.IsDead(); i++)
-				Act(InputAction.DRINK_HP_POTION);
-			WaitForScene(SceneType.SCENE_GAME_OVER);
+			Die();
 			Touch(SceneType.SCENE_GAME_OVER, 4);
 			Touch(SceneType.SCENE_MAINMENU, 1);
 			Assert.True(Rip().IsVisible());
@@ -432,11 +434,7 @@ namespace TellaNor.Tests
 		{
 			NewGame();
 			Level.SetContinues(0);
-			MonsterAt(FreeWay());
-			Hero.GetStats().SetHP(1);
-			for (int i = 0; i < 30 && !Hero.IsDead(); i++)
-				Act(InputAction.DRINK_HP_POTION);
-			WaitForScene(SceneType.SCENE_GAME_OVER);
+			Die();
 			InputQueue.Add(InputAction.CONFIRM);
 			Thread.Sleep(500);
 			Assert.Equal(SceneType.SCENE_GAME_OVER, GameFixture.CurrentScene);
