@@ -652,7 +652,6 @@ namespace Dugen
 		public void StartPlayerTurn(){
 			currentTurn++;
 			dungeon.NextTurn();
-			this.ProcessMonstersEndOfTurn();
 			turnPhase = TurnPhase.PHASE_PLAYER;
 			bool doHealTurn = (currentTurn % dungeon.config.healTurn == 0);
 			if (doHealTurn){
