@@ -28,7 +28,7 @@ namespace Dugen
             {
                 DungeonPos newpos = new DungeonPos(pos.X + di[i].dx, pos.Y + di[i].dy);
                 DungeonTile tile = dungeon.GetTile(newpos);
-                if ((tile.occupied != null) && (tile.occupied != data.user))
+                if ((tile.occupied != null) && data.user.CanAttack(tile.occupied))
                 {
                     SkillData data2 = new SkillData(data);
                     data2.SetFlag(SkillFlags.MAGIC);
