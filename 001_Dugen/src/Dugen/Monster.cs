@@ -1568,6 +1568,9 @@ namespace Dugen
 
 			Monster target = null;
 
+			if (skillsTable == null)
+				return false;
+
 			if ((skill = skillsTable.Get ()) != null && IsPossibleToUse (skill))
 			{
 				target = TargetForSkillInMadness (skill, inner.pos, dir, dungeon);
