@@ -412,8 +412,8 @@ public class SceneManager {
 	/// stop the frame.
 	/// </summary>
 	public void ProcessSceneEvents() {
+		List<SceneEvent> list = null;
 		try {
-			List<SceneEvent> list = null;
 			if(curEventList == 0) list = sceneEventList1;
 			else list = sceneEventList2;
 			// The list is switched before handling, so events pushed by the handlers below go to
@@ -432,6 +432,8 @@ public class SceneManager {
 			list.Clear();
 		} catch(Exception e) {
 			Logger.Log("Caught exception: {0}", new object[] { e.ToString() });
+			// The handled list is emptied here too, so the failing event is not handled again.
+			list.Clear();
 		}
 	}
 	
