@@ -7,7 +7,7 @@ namespace Dugen {
      * Контейнер с "сохранялкой".
      */
     public class Stats {
-        private const int ETERNAL_CHANGE = 123456;
+        private const int ETERNAL_CHANGE = TraitChangeStruct.INFINITE;
 
         private Status status;
         private StatsSaveStruct inner;
